@@ -1,0 +1,100 @@
+using System;
+using System.Configuration;
+using System.Management;
+using System.Runtime.ExceptionServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+using DSlite.Interface;
+using DSOFrameWork;
+using DSOGen3.Result;
+using DSOGen3.UserControls;
+using DSOGen3.Utility;
+using DSOGen3.Validations;
+using DSOGraphManager;
+using MLFrameWork;
+using MLFrameWork.XmlSerialization;
+using Multilane.DSO.DotNet.Configuration;
+using Multilane.DSO.DotNet.E2EAnalysis;
+using Multilane.DSO.DotNet.ExtensionCore;
+using Multilane.DSO.DotNet.ICRScan;
+using Multilane.DSO.DotNet.Serialization;
+using Multilane.DSO.DotNet.SystemFramework.Visualization;
+using Multilane.DSO.Visualization;
+using Multilane.DSO.Visualization.Configuration;
+using Multilane.DSO.Visualization.DataDisplay;
+using Multilane.DSO.Visualization.EvAssassin;
+using Multilane.DSO.Visualization.TestProcessor;
+using ML;
+using MLCasaFrameWork.Reporting;
+using MLDataDisplay;
+using MLDataDisplay.SubControls;
+using MLDataProcessor;
+using MLReporting;
+using MLThemes;
+using MLUIUtilities;
+using MultiLane.DSO.DotNet.UI;
+using MultiLane.DSO.DotNet.UI.Dialog;
+using Syncfusion.UI.Xaml.Spreadsheet;
+using DSOGen3.Configuration;
+using Syncfusion.UI.Xaml.TreeView;
+using Syncfusion.UI.Xaml.TreeView.Engine;
+using ML.Serialization;
+using DSOFrameWork.ICR;
+using DSOGen3.ML.UI;
+using DSOGen3;
+using ml = ML.MLReflectionExtension;
+
+
+namespace DSOGen3
+{
+    /// <summary>
+    /// Channel enable state is kept as a 16-bit mask in the device configuration, where bit i
+    /// stands for channel i.
+    /// </summary>
+    public static class ConfigurationSettings
+    {
+        private static ushort _enabledChannel = 1;
+        public static ushort EnabledChannel
+        {
+            // Reads the device configuration rather than the backing field, so changes made
+            // elsewhere on the device show up here.
+            get
+            {
+                return App.Context.DSODevice.ConfigurationData.EnabledChannels;
+            }
+            private set
+            {
+                _enabledChannel = value;
+                App.Context.DSODevice.ConfigurationData.EnabledChannels = _enabledChannel;
+            }
+        }
+        /// <summary>
+        /// The getter refills and returns this same array on every read, so a held reference
+        /// changes along with the device mask. Example: mask 5 (binary 101) gives channels 0 and 2
+        /// enabled.
+        /// </summary>
+        private static bool[] _enabledChannels = new bool[16];
+        public static bool[] EnabledChannels
+        {
+            get
+            {
+                for (ushort i = 0; i < _enabledChannels.Length; i++)
+                    _enabledChannels[i] = (((ushort)Math.Pow(2, i) & EnabledChannel) != 0);
+                return _enabledChannels;
+            }
+            // Keeps the caller's array. Entry i sets bit i; entries 16 to 31 fall outside the
+            // ushort and are lost.
+            set
+            {
+                _enabledChannels = value;
+                ushort temp = 0;
+                for (ushort i = 0; i < _enabledChannels.Length; i++)
+                    temp |= (ushort)((_enabledChannels[i] ? 1 : 0) << i);
+                EnabledChannel = temp;
+            }
+        }
+
+    }
+}
