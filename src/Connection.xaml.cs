@@ -12,12 +12,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ML.MLThemes;
 using DSlite.Interface;
-using Multilane.DSO.DotNet.E2EAnalysis;
-using Multilane.DSO.DotNet.SystemFramework.Visualization;
-using Multilane.DSO.DotNet.Utilities;
-using MultiLane.DSO.DotNet.UI.Dialog;
+using Fenlato.DSO.DotNet.E2EAnalysis;
+using Fenlato.DSO.DotNet.SystemFramework.Visualization;
+using Fenlato.DSO.DotNet.Utilities;
+using Fenlato.DSO.DotNet.UI.Dialog;
 using DSOGraphManager;
-using MultiLane.DSO.DotNet.UI;
+using Fenlato.DSO.DotNet.UI;
 using ML.Serialization;
 
 namespace DSOGen3
@@ -112,7 +112,7 @@ namespace DSOGen3
             {
                 await Connect(txtIP.GetIp());
             }
-            catch (Multilane.DSO.DotNet.SystemFramework.FileNotLoadedException ex)
+            catch (Fenlato.DSO.DotNet.SystemFramework.FileNotLoadedException ex)
             {
                 if (MLMsgBox.Show("Fatal Error",
                     ex.Message + ". Quiting...") == MessageBoxResult.OK)

@@ -1,8 +1,8 @@
 using ML;
 using ML.DataGridEditors;
 using ML.PropertyGridEditors;
-using Multilane.DSO.DotNet;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet;
+using Fenlato.DSO.DotNet.SystemFramework;
 using DSOGen3.CustomEditors;
 using DSOGen3.Sections;
 using DSOGen3.Wrappers;

@@ -1,7 +1,7 @@
 using ML;
 using ML.UserControls.DataGridCutomization;
 using ML.UtilityFiles;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -24,7 +24,7 @@ using System.Windows.Threading;
 using MoreLinq;
 using System.Windows.Shapes;
 using DSOGen3.Factory;
-using Multilane.DSO.DotNet.SystemFramework.Enums;
+using Fenlato.DSO.DotNet.SystemFramework.Enums;
 using DSOGen3.Sections.FilterTemplatesManager;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.Windows.Tools;

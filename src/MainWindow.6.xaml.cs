@@ -10,11 +10,11 @@ using System.Windows.Media;
 //Controls
 using ML;
 using DSOGen3.Windows;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using DSOGen3.Sections;
 using DSOGen3.Collections;
 using DSOGen3.Helpers;
-using static Multilane.DSO.DotNet.SystemFramework.MeasurementItem;
+using static Fenlato.DSO.DotNet.SystemFramework.MeasurementItem;
 using DSOGen3.Measurements;
 using DSOGen3.Factory;
 using DSOGen3.Classes;

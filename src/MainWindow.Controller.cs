@@ -28,7 +28,7 @@ using System.Windows.Controls.Primitives;
 
 using System.Windows.Input;
 
-using Multilane.DSO.DotNet;
+using Fenlato.DSO.DotNet;
 
 using ML;
 
@@ -145,7 +145,7 @@ namespace DSOGen3
         private void HeaderPanelObj_OnEyeModeClick(object sender, EventArgs e)
         {
             // The pop-up is 200 px tall when PAM4 is supported, otherwise 130.
-            double height = App.Context.DSODevice.DisplayConfig.Pam4 == Multilane.DSO.DotNet.SystemFramework.FeatureSupportType.Supported ? 200 : 130;
+            double height = App.Context.DSODevice.DisplayConfig.Pam4 == Fenlato.DSO.DotNet.SystemFramework.FeatureSupportType.Supported ? 200 : 130;
             floatingPopup.PopupContent = EyeModeSelectionControl;
             floatingPopup.PopupAlignment = ML.PopupAlignment.TopCenter;
             floatingPopup.PopupProperties = new PopupProperties() { width = 130, height = height };

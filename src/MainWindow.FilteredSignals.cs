@@ -1,6 +1,6 @@
 using DSOGen3.Sections;
 using ML;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using static DSOGen3.Sections.DataContours;
-using static Multilane.DSO.DotNet.Enums;
+using static Fenlato.DSO.DotNet.Enums;
 
 namespace DSOGen3
 {

@@ -1,4 +1,4 @@
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using System;
 using System.IO;
 using System.Linq;

@@ -7,13 +7,13 @@ using Cursor = System.Windows.Input.Cursor;
 using Cursors = System.Windows.Input.Cursors;
 using ML;
 using System.ComponentModel;
-using Multilane.DSO.DotNet.SystemFramework;
-using Multilane.DSO.DotNet.Logging.SdkTrace;
+using Fenlato.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.Logging.SdkTrace;
 using DSOGen3.Measurements;
 using DSOGen3.Measurements.Measurement_Config_Window;
 using DSOGen3.Measurements.Measurement_Config_Window.RJ_DJ_Measurement_Config;
 using DSOGen3.Sections;
-using Multilane.DSO.DotNet.SystemFramework.SignalInfo;
+using Fenlato.DSO.DotNet.SystemFramework.SignalInfo;
 using static DSOGen3.Measurements.Measurement_Config_Window.HistogramSpecs;
 
 namespace DSOGen3

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using DSOGen3.Sections;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 
 namespace DSOGen3
 {

@@ -1,5 +1,5 @@
 using DSOGen3.SParameters.States;
-using Multilane.DSP.DotNet;
+using Fenlato.DSP.DotNet;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
@@ -40,7 +40,7 @@ namespace DSOGen3.SParameters
             get { return StateMachine.State; }
         }
         public SParamSetup SParamSetup;
-        public List<Multilane.DSP.DotNet.Component> main2ref;
+        public List<Fenlato.DSP.DotNet.Component> main2ref;
         public StateMachineUserAction userAction;
 
         public SParamSetupWindow()

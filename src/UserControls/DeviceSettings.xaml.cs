@@ -10,7 +10,7 @@ using DSOGen3;
 using DSOGen3.BusinessLogic;
 using DSOGen3.Converters;
 using DSOGen3.Sections;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using ML;
 using DSOGen3.Utilities;
 using static ML.MLThemes;

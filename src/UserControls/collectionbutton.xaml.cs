@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Syncfusion;
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 
 
 using ML;
-using Multilane.UIUtilities;
-using Multilane.UIUtilities.RunTime;
+using Fenlato.UIUtilities;
+using Fenlato.UIUtilities.RunTime;
 using System.Timers;
-using Multilane.UIUtilities.Resources.CustomControls.Shapes;
+using Fenlato.UIUtilities.Resources.CustomControls.Shapes;
 using System.Windows.Automation;
 using DSOGen3.UserControls;
 

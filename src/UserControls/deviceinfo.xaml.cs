@@ -1,4 +1,4 @@
-using Multilane.DSO.DotNet.SystemFramework;
+using Fenlato.DSO.DotNet.SystemFramework;
 using ML;
 using System.Ext;
 using System.Windows;

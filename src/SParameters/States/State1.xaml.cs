@@ -1,4 +1,4 @@
-using Multilane.DSP.DotNet;
+using Fenlato.DSP.DotNet;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,5 @@
 using DSOGen3.SParameters.Usercontrols;
-using Multilane.DSP.DotNet;
+using Fenlato.DSP.DotNet;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

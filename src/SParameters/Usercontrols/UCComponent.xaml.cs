@@ -1,11 +1,11 @@
-using Multilane.DSO.DotNet.SystemFramework;
-using Multilane.DSP.DotNet;
+using Fenlato.DSO.DotNet.SystemFramework;
+using Fenlato.DSP.DotNet;
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Component = Multilane.DSP.DotNet.Component;
+using Component = Fenlato.DSP.DotNet.Component;
 
 namespace DSOGen3.SParameters.Usercontrols
 {
