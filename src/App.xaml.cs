@@ -1,4 +1,3 @@
-using DSOGen3.Generators;
 using DSOGen3.GUI;
 using MLFrameWork;
 using System;

@@ -2,7 +2,6 @@ using ML;
 using Fenlato.DSO.DotNet;
 using Fenlato.DSO.DotNet.SystemFramework;
 using Fenlato.UIUtilities.Chart;
-using Newtonsoft.Json.Serialization;
 using Syncfusion.SfSkinManager;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-using DSOGen3.Utility;
 using ML;
-using DSOGen3.Result;
 using DSOGen3.UserControls;
 using DSOGen3.Validations;
 using MLFrameWork;
@@ -11,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using ML.MLThemes;
-using DSlite.Interface;
 using Fenlato.DSO.DotNet.E2EAnalysis;
 using Fenlato.DSO.DotNet.SystemFramework.Visualization;
 using Fenlato.DSO.DotNet.Utilities;
@@ -28,21 +25,21 @@ namespace DSOGen3
     public partial class Connection : UserControl
     {
         public static readonly DependencyProperty FilterModeProperty =
-        DependencyProperty.Register("FilterMode", typeof(Result.Modes), typeof(Connection), new PropertyMetadata(Modes.None));
+        DependencyProperty.Register("FilterMode", typeof(Modes), typeof(Connection), new PropertyMetadata(Modes.None));
 
         /// <summary>
         /// GetValue must run on the owning thread, so reads are marshalled through the dispatcher
         /// and can come from any thread. The setter is not marshalled and must be called on the UI
         /// thread.
         /// </summary>
-        public Result.Modes FilterMode
+        public Modes FilterMode
         {
             get
             {
-                Result.Modes mode = Modes.Eye;
+                Modes mode = Modes.Eye;
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    mode = (Result.Modes)GetValue(FilterModeProperty);
+                    mode = (Modes)GetValue(FilterModeProperty);
                 }));
                 return mode;
             }

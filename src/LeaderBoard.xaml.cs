@@ -1,7 +1,6 @@
 namespace DSOGen3
 {
     using ML;
-    using MLWind;
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;

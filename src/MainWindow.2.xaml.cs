@@ -1,6 +1,4 @@
-using DSOGen3.Controller;
 using DSOGen3.Factory;
-using DSOGen3.Helpers;
 using DSOGen3.Sections;
 using DSOGen3.UserControls;
 using Fenlato.DSO.DotNet;
@@ -174,7 +172,7 @@ namespace DSOGen3
                     {
                         MeasurementsFactory.Remove(measurement.MeasurementEnum.Value, graph);
                     }
-                    CaptureMeasurementData(measurement.MeasurementEnum.Value, ft, true);
+                    ApplyMeasurement(ft, measurement.MeasurementEnum.Value, true);
                 }
             }
         }
@@ -237,7 +235,7 @@ namespace DSOGen3
             catch (KeyNotFoundException)
             {
                 var index = App.Context.FiltersTemplates.ToList().IndexOf(filtersTemplate.FindRootTemplate());
-                AddSignalGraph(filtersTemplate, index);
+                RenderFilteredSignal(filtersTemplate, index);
             }
 
         }
@@ -298,6 +296,7 @@ namespace DSOGen3
 
         private void ConxCtrl_OnConnectionInitialized()
         {
+            InitializeLogging(App.Context.DSODevice.IpAddress);
             List<UserControls.OperationModeButton> buttons = new List<UserControls.OperationModeButton>();
             //Check if any connected mode is not visible in the gui for other device version
             buttons.Add(MainController.OthersSettingsPanelObj.btnEyeMode);
@@ -379,7 +378,7 @@ namespace DSOGen3
                 ChannelSelectionControl.EnabledChannels = App.Context.DSODevice.ConfigurationData.EnabledChannels;
             }
 
-            AddSignalGraph(App.Context.FiltersTemplates[(int)App.Context.DSODevice.ConfigurationData.DefaultChannel],
+            RenderFilteredSignal(App.Context.FiltersTemplates[(int)App.Context.DSODevice.ConfigurationData.DefaultChannel],
                 (int)App.Context.DSODevice.ConfigurationData.DefaultChannel);
             // First() throws if no graph was added.
             MainController.GraphDictObj.First().Value.Active = true;

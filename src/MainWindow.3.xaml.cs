@@ -173,7 +173,7 @@ namespace DSOGen3
             var sci = ((sender as Grid).Children[0] as Sections.Graph);
             var dropData = e.Data.GetData("MLDragObject") as MLDragObject;
 
-            if (dropData != null && (FilterDragObject)dropData.DraggedDataType == FilterDragObject.FromFilters)
+            if (dropData != null && dropData.DraggedDataType == MlDraggedDataType.Filter)
             {
                 e.Effects = DragDropEffects.None;
                 var treeView = MainController.FiltersTemplateTreeView.tvFiltersTemplates;

@@ -3,7 +3,6 @@ using ML;
 using ML.DSO.ProcessingEngine;
 using Fenlato.DSO.DotNet.SystemFramework;
 using Fenlato.NetML.HWIOML.IO;
-using Ng;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.TreeView.Engine;
 using Syncfusion.Windows.PropertyGrid;
@@ -267,7 +266,7 @@ namespace DSOGen3
                                 if (signalMeasurement != null)
                                 {
                                     var filterTemplate = MainController.FiltersTemplateTreeView.tvFiltersTemplates.FindByFilterTemplateID(signalMeasurement.SignalId).Content as FiltersTemplate;
-                                    await CaptureMeasurementData((MeasurementItemUI)measurementItem.MeasurementEnum, filterTemplate, false);
+                                    await ApplyMeasurement(filterTemplate, (MeasurementItemUI)measurementItem.MeasurementEnum, false);
                                     signalMeasurement.ValuesNeedUpdate = false;
                                 }
                             }

@@ -7,11 +7,7 @@ using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using DSOSeabornGraph;
-using DSOSeabornGraph.WPF;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Newtonsoft.Json;
-using Firmware;
 using Syncfusion.Windows.FileExplorerLib;
 using System.Windows;
 using System.Windows.Input;
@@ -40,9 +36,7 @@ using Fenlato.UIUtilities.Struct;
 using DSOGen3.Factory;
 using Syncfusion.SfChartExt.Annotations;
 using Stack = System.Collections.Generic.Stack<object>;
-using DSOGen3.SciChartCore;
 using Fenlato.DSO.DotNet.SciChartCore;
-using Newtonsoft.Json.Serialization;
 using SciChart.Charting.Visuals;
 using AnnotationBase = SciChart.Charting.Visuals.Annotations.AnnotationBase;
 
@@ -74,6 +68,9 @@ namespace DSOGen3
         /// </summary>
         private static readonly object _object = new object();
         public static int s21PolygonCount = 0;
+        private Action captureDone1 => en;
+        private Func<Task> generateMeasurements => eo;
+        private Action captureDone2 => ep;
         
         #endregion
 
@@ -140,7 +137,7 @@ namespace DSOGen3
         }
 
         private async Task<Dictionary<MeasurementItemUI, MeasurementResult>> ApplyMeasurement(
-            Sections.Graph g, MeasurementItemUI[] measurements, Mode mode, DeviceConfiguration config, Signal signal, int channel, MaskConfig mask)
+            Sections.Graph g, MeasurementItemUI[] measurements, Modes mode, DeviceConfiguration config, Signal signal, int channel, MaskConfig mask)
         {
             // An empty measurement array returns an empty dictionary without calling the
             // measurement engine.
@@ -161,7 +158,7 @@ namespace DSOGen3
         }
 
         private async Task<Dictionary<MeasurementItemUI, MeasurementResult>> ApplyMeasurement(FiltersTemplate filterTemplate,
-            MeasurementItemUI[] measurements, Mode mode, DeviceConfiguration config, SignalData signalData, int channel, MaskConfig mask)
+            MeasurementItemUI[] measurements, Modes mode, DeviceConfiguration config, SignalData signalData, int channel, MaskConfig mask)
         {
             try
             {
@@ -194,138 +191,6 @@ namespace DSOGen3
         }
 
         private static readonly SemaphoreLocker _locker = new SemaphoreLocker();
-
-        [HandleProcessCorruptedStateExceptions]
-        private async Task CaptureMeasurementData(Sections.Graph g, bool cacheData = false, bool lastMeasurementOnly = false)
-        {
-            try
-            {
-                if (g != null && g.IsVisible && g.SignalInfo.Signal.ContainsWaveformData)
-                {
-                    if (lastMeasurementOnly)
-                    {
-                        // Last() throws InvalidOperationException on an empty MeasurementsData, so
-                        // callers passing lastMeasurementOnly need at least one entry.
-                        if (g.MeasurementsData.Last().Data.IsNullOrEmpty())
-                        {
-                            // If no UCMeasurement matches, ucm?. yields null and null == false is
-                            // false, so the async path is taken. Only an existing, unchecked
-                            // toggle selects the synchronous Measure.
-                            UCMeasurement ucm = MeasurementsModel.SelectedMeasurements.FirstOrDefault(m => (int)m.MeasurementEnum == g.MeasurementsData.Last().MeasurementEnum);
-                            if (ucm?.tbtn.ToggleButtonIsChecked == false)
-                            {
-                                g.MeasurementsData.Last().Measure(g.DeviceSignal, cacheData);
-                            }
-                            else
-                            {
-                                await g.MeasurementsData.Last().MeasureAsync(g.DeviceSignal, cacheData);
-                            }
-                        }
-                    }
-                    else
-                    {
-                        if (g.MeasurementsData.OrderByDescending(data => data.WaveFormPriority).ToList().Any(m => m.Data.IsNullOrEmpty()))
-                        {
-                            // Only entries with no data are measured, and all of them run
-                            // concurrently. The priority ordering affects only the order in which
-                            // they are started, not the order in which they finish.
-                            await Task.WhenAll(g.MeasurementsData.OrderByDescending(data => data.WaveFormPriority)
-                                .Where(m => m.Data.IsNullOrEmpty())
-                                .Select(m =>
-                                {
-                                    UCMeasurement ucm = MeasurementsModel.SelectedMeasurements.FirstOrDefault(m1 => (int)m1.MeasurementEnum == m.MeasurementEnum);
-                                    if (ucm?.tbtn.ToggleButtonIsChecked == false)
-                                    {
-                                        return Task.Run(() => m.Measure(g.DeviceSignal, cacheData));
-                                    }
-                                    else
-                                    {
-                                        return m.MeasureAsync(g.DeviceSignal, cacheData);
-                                    }
-                                })
-                            );
-                        }
-                    }
-                }
-                
-            }
-            catch (MeasurementCalculationFailed ex)
-            {
-                // A calculation failure is shown as a message at Background priority and not
-                // rethrown, so callers see the task complete normally.
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
-                {
-                    MLMsgBox.Show("DSO", $"{ex.Message}", MessageBoxButton.OK);
-                }));
-            }
-            catch (PatternLockFailed ex)
-            {
-                // A PatternLockFailed blocks the current thread for one second and then retries
-                // with the same arguments. There is no cap on attempts, so it keeps retrying until
-                // pattern lock succeeds or another exception escapes.
-                Thread.Sleep(1000);
-                await CaptureMeasurementData(g, cacheData, lastMeasurementOnly);
-            }
-        }
-        
-        [HandleProcessCorruptedStateExceptions]
-        private async Task CaptureMeasurementData(MeasurementItemUI measurement, FiltersTemplate filtersTemplate, bool updateValues = true)
-        {
-                try
-                {
-                    if (measurement != MeasurementItemUI.None)
-                    {
-                        SignalMeasurement sm = App.Context.SelectedMeasurements[measurement].FirstOrDefault(s => s.SignalId == filtersTemplate.Id || s.SignalName.Equals(filtersTemplate.FilterTemplateName));
-                        if (sm == null)
-                        {
-                            // If neither the ID/name lookup nor the stage-3/DataPattern fallback
-                            // finds an entry, sm stays null and the next line throws. The indexer
-                            // also requires the measurement key to be present.
-                            sm = App.Context.SelectedMeasurements[measurement].FirstOrDefault(d => d.FilterStage == 3 || d.FilterStageName.Equals(_FilterStageName.DataPattern));
-                        }
-                        // Stage 1 is measured even when its signal holds no waveform data.
-                        if (filtersTemplate.Signals[Convert.ToInt32(sm.FilterStage)].ContainsWaveformData || sm.FilterStage == 1)
-                        {
-                            UCMeasurement ucm = MeasurementsModel.SelectedMeasurements.FirstOrDefault(m => m.MeasurementEnum == measurement);
-                            Size s = sm.Size;
-                            int f = sm.FilterStage;
-                            int channel = sm.Channel;
-                            // FindIndex returns -1 when sm.Channel is not displayed, and indexing
-                            // the signal with -1 fails. So the channel must be among the displayed
-                            // channels.
-                            int chIdx = App.Context.DisplayedChannels.FindIndex(c => c == sm.Channel);
-                            // When updateValues is false, ValuesNeedUpdate keeps whatever value it
-                            // already had.
-                            if(updateValues)
-                            {
-                                sm.ValuesNeedUpdate = true;
-                            }
-                            // With two or more channels, the synchronous Measure on the thread
-                            // pool is always used, regardless of the toggle state.
-                            if ((ucm != null && !ucm.tbtn.ToggleButtonIsChecked) || App.Context.UserSettings.ChCount >= 2)
-                            {
-                                await Task.Run(() => sm.Measure(filtersTemplate, filtersTemplate.Signals[Convert.ToInt32(f)][chIdx], s));
-                            }
-                            else
-                            {
-                                await sm.MeasureAsync(filtersTemplate, filtersTemplate.Signals[Convert.ToInt32(f)][chIdx], s);
-                            }
-                        }
-                    }
-                    
-                }
-                catch (MeasurementCalculationFailed ex)
-                {
-                    throw ex;
-                }
-                catch (PatternLockFailed ex)
-                {
-                    // The retry calls the two-argument form, so updateValues is always true on
-                    // retry, whatever the first call passed.
-                    Thread.Sleep(1000);
-                    await CaptureMeasurementData(measurement, filtersTemplate);
-                }
-        }
 
         private void FooterPanelObj_OnMeasurementRemoved(object sender, MeasurementDetailModel mesInfo)
         {
@@ -477,7 +342,7 @@ namespace DSOGen3
                         FiltersTemplate ft = MainController.FiltersTemplateTreeView.tvFiltersTemplates.FindByFilterTemplateID(sm.SignalId).Content as FiltersTemplate;
                         // Each capture is awaited before the next one starts, so signals are
                         // measured one at a time.
-                        await CaptureMeasurementData((MeasurementItemUI)ucm.MeasurementEnum, ft, true);
+                        await ApplyMeasurement(ft, (MeasurementItemUI)ucm.MeasurementEnum, true);
                         // The flag is cleared only after the capture finishes, because the capture
                         // itself sets it to true.
                         sm.ValuesNeedUpdate = false;

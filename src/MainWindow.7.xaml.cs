@@ -1,11 +1,5 @@
-using DSOGen3.Caliberation;
 using DSOGen3.Factory;
 using DSOGen3.Sections;
-using DSOGen3.Sections.Measurements;
-using DSOGen3.Sections.Stat;
-using DSOGen3.UI.Controls;
-using DSOGen3.UI.Dialog;
-using SkiaSharp.Views.WPF;
 using Syncfusion.SfSkinManager;
 using System;
 using System.Collections.Generic;
@@ -18,15 +12,11 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
-using DSOGen3.Sections.DetailsTable;
 using Fenlato.DSO.DotNet.SystemFramework;
 using System.Threading.Tasks;
-using DSOGen.Model;
 using ML;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using DSOGen.Assert;
-using DSOGen.InfraStructure.Async;
 using Fenlato.UIUtilities.Chart.WPF;
 
 namespace DSOGen3
@@ -47,8 +37,8 @@ namespace DSOGen3
             var displayedMeasurements = App.Context.Measurements.DisplayedMeasurements;
             // Precondition: the signal must already be in this measurement's selection list, or
             // First() throws.
-            var signalMeasurement = App.Context.SelectedMeasurements[measurement].Where(s => s.ID == filtersTemplate.Id).First();
-            MaskConfig maskConfig = MeasurementsModel.SelectedMeasurements.Where(m => m.measurement == measurement).FirstOrDefault()?.measurementData?.maskConfig;
+            var signalMeasurement = App.Context.SelectedMeasurements[measurement].Where(s => s.SignalId == filtersTemplate.Id).First();
+            MaskConfig maskConfig = MeasurementsModel.SelectedMeasurements.Where(m => m.MeasurementEnum == measurement).FirstOrDefault()?.mC?.maskConfig;
             // IndexOf yields -1 when the root template is not in the list.
             int rootIndex = App.Context.FiltersTemplates.ToList().IndexOf(filtersTemplate.FindRootTemplate());
 
@@ -129,7 +119,7 @@ namespace DSOGen3
                         displayedMeasurements.Remove(detail);
                     }
 
-                    await Task.Run(() => AppLogger.Logger.Error(ex.Message));
+                    await Task.Run(() => MLFrameWork.Logger.Error(ex.Message));
                     // Returning here skips marker drawing and the empty-selection check below.
                     return;
                 }
@@ -192,7 +182,7 @@ namespace DSOGen3
 
             if (!MainController.FooterPanelObj.chkbxHideMarkers.IsChecked)
             {
-                Graph graph = MainController.GraphDictObj.Values.Where(g => g.FiltersTemplate == filtersTemplate).FirstOrDefault();
+                Graph graph = MainController.GraphDictObj.Values.Where(g => g.ID == filtersTemplate.Id).FirstOrDefault();
                 if (graph != null && signalMeasurement.Graphics != null)
                 {
                     MeasurementsFactory.Draw(measurement, signalMeasurement.Graphics, graph);
@@ -203,7 +193,7 @@ namespace DSOGen3
             // When no signal keeps this measurement, it is removed from the panel as well.
             if (App.Context.SelectedMeasurements[measurement].Count < 1)
             {
-                UCMeasurement ucMeasurement = MeasurementsModel.SelectedMeasurements.Where(m => m.measurement == measurement).FirstOrDefault();
+                UCMeasurement ucMeasurement = MeasurementsModel.SelectedMeasurements.Where(m => m.MeasurementEnum == measurement).FirstOrDefault();
                 if (ucMeasurement != null)
                 {
                     LeftPanelMeasurementsObj_OnRemoveMeasurementClick(ucMeasurement, false);

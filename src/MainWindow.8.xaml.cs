@@ -1,8 +1,5 @@
 using DSOGen3.Properties;
 using DSOGen3.Sections;
-using DSOGen3.UI.Controls;
-using DSOGen3.UI.Event_and_Delegates;
-using DSOGen3.VM;
 using DSOGraphManager;
 using Fenlato.DSO.DotNet.DSODevice;
 using Fenlato.DSO.DotNet.SystemFramework;
@@ -19,7 +16,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using static DSOGen3.Extensions;
-using static DSOGen3.TLSExtender;
 
 namespace DSOGen3
 {
@@ -328,8 +324,8 @@ namespace DSOGen3
                                     // does not wait for it. Control returns at the first await
                                     // that has not completed, and another settings change can
                                     // start before this pass ends.
-                                    await CaptureMeasurementData(measInCollection.MeasurementEnum.Value,
-                                                    filtTemplate, measForCurSignal.ValuesNeedUpdate);
+                                    await ApplyMeasurement(filtTemplate,
+                                                    measInCollection.MeasurementEnum.Value, measForCurSignal.ValuesNeedUpdate);
                                     // The flag is cleared after the first capture, so when a later
                                     // graph in the same pass reaches this entry it is captured
                                     // again with false.

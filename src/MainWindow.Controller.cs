@@ -1,4 +1,3 @@
-using DSOGen3.Helpers;
 
 using Syncfusion.Windows.Tools.Controls;
 
@@ -6,7 +5,6 @@ using Syncfusion.Windows.PropertyGrid;
 
 using DSOGen3.UserControls;
 
-using DSOGen3.WondowsHelpers;
 
 using Microsoft.Win32;
 
@@ -40,7 +38,6 @@ using System.IO;
 using Microsoft.Win32.SafeHandles;
 
 
-using DSOGen3.Sections.UserControls;
 
 #pragma warning restore SF5006
 
@@ -305,7 +302,7 @@ namespace DSOGen3
                 ucm.tbtn.ToggleButtonIsChecked = false;
                 return;
             }
-            LeftPanelMeasurementsObj_OnAddMeasurementClick(sender, true);
+            OnMeasurementSelected(sender, EventArgs.Empty);
         }
 
         private void Wnd_Deactivated(object sender, EventArgs e)

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static DSOGen3.Sections.DataContours;
 using static Fenlato.DSO.DotNet.Enums;
 
 namespace DSOGen3
@@ -152,7 +151,7 @@ namespace DSOGen3
                     }
                     // find filter template
                     var filterTemplate = (Extensions.FindByFilterTemplateID(MainController.FiltersTemplateTreeView.tvFiltersTemplates, sm.SignalId).Content) as FiltersTemplate;
-                    await CaptureMeasurementData(ucm.MeasurementEnum.Value, filterTemplate, sm.ValuesNeedUpdate);
+                    await ApplyMeasurement(filterTemplate, ucm.MeasurementEnum.Value, sm.ValuesNeedUpdate);
                     // Cleared after the capture so later passes receive false until something sets
                     // the flag again.
                     sm.ValuesNeedUpdate = false;
@@ -162,92 +161,5 @@ namespace DSOGen3
             G_OnResetZoomGraph(g, null);
         }
 
-        /// <summary>
-        /// Runs the current mode's measurements on the graph's parent signal and adds each result
-        /// to the graph's measurement history.
-        /// </summary>
-        private async Task CaptureMeasurementData(Graph g, bool lastMeasurementOnly)
-        {
-            if (userSettingsData.CaptureMode == CaptureModes.Single)
-            {
-                Dispatcher.Invoke(new Action(async () =>
-                {
-                    if (App.Context.UserSettings.DataTransferScheme == DataTransferProtocol.Bulk)
-                    {
-                        await Task.Delay(App.Context.UserSettings.ProcessingDelay);
-                    }
-                }), System.Windows.Threading.DispatcherPriority.Background);
-            }
-
-            // Calculate Measurements
-            if (MeasurementsModel.SelectedMeasurements.Count > 0 && MainController.GraphDictObj.Count > 0)
-            {
-                Dictionary<MeasurementItemUI, MeasurementResult> measResults = null;
-                MeasurementItemUI[] measItems;
-                if (!lastMeasurementOnly)
-                {
-                    measItems = MeasurementsModel.SelectedMeasurements
-                    .Where(uc => uc.SelectedMode == App.Context.UserSettings.Mode)
-                    .Select(uc => uc.MeasurementEnum.Value).ToArray();
-                }
-                else
-                {
-                    // Last() throws if no selected measurement has the current mode, so callers
-                    // passing true need at least one.
-                    measItems = new MeasurementItemUI[] { MeasurementsModel.SelectedMeasurements.Where(uc => uc.SelectedMode == App.Context.UserSettings.Mode).Last().MeasurementEnum.Value };
-                }
-
-                var mode = App.Context.UserSettings.Mode;
-                var config = App.Context.DSODevice.ConfigurationData;
-                var signal = g.DeviceSignal.ParentSignal;
-                var chIndex = g.ChannelIndex;
-                // Uses the mask config of this graph's first measurement copy in the current mode,
-                // or null when there is none.
-                var selectedmeasurement = g.LstSelectedMeasurements.FirstOrDefault(ucm => ucm.SelectedMode == App.Context.UserSettings.Mode);
-                measResults = await ApplyMeasurement(g, measItems, mode, config, signal, chIndex, selectedmeasurement?.mC.maskConfig);
-
-                // Appends every result value to the graph's history, creating the per-measurement
-                // and per-item containers the first time a key appears. Two captures of one item
-                // leave two values in its list.
-                foreach (var measResult in measResults)
-                {
-                    foreach (var itemValue in measResult.Value.ItemsValues)
-                    {
-                        if (g.MeasurementsData.ContainsKey(measResult.Key))
-                        {
-                            if (g.MeasurementsData[measResult.Key].MeasurementsValues.ContainsKey(itemValue.Key))
-                            {
-                                g.MeasurementsData[measResult.Key].MeasurementsValues[itemValue.Key].MeasurementItems.Add(itemValue.Value);
-                            }
-                            else
-                            {
-                                g.MeasurementsData[measResult.Key].MeasurementsValues.Add(itemValue.Key, new DSOGen3.Measurements.MeasurementItemData());
-                                g.MeasurementsData[measResult.Key].MeasurementsValues[itemValue.Key].MeasurementItems.Add(itemValue.Value);
-                            }
-                        }
-                        else
-                        {
-                            g.MeasurementsData.Add(measResult.Key, new DSOGen3.Measurements.MeasurementData());
-                            g.MeasurementsData[measResult.Key].MeasurementsValues.Add(itemValue.Key, new DSOGen3.Measurements.MeasurementItemData());
-                            g.MeasurementsData[measResult.Key].MeasurementsValues[itemValue.Key].MeasurementItems.Add(itemValue.Value);
-                        }
-                    }
-                    // Graphics are replaced rather than accumulated, so only the latest set is
-                    // kept.
-                    g.MeasurementsData[measResult.Key].Graphics = measResult.Value.Graphics;
-                }
-
-                if (measResults != null && measResults.Count > 0)
-                {
-                    Dispatcher.Invoke(() => { UpdateMeasResultsToGraphData(g, measResults); }, System.Windows.Threading.DispatcherPriority.Background);
-                }
-            }
-            // Awaiting an empty Background-priority operation means this method only completes
-            // after dispatcher work queued at higher priority, or earlier at Background, has run.
-            await Dispatcher.InvokeAsync(() =>
-            {
-            }
-            , System.Windows.Threading.DispatcherPriority.Background);
-        }
     }
 }

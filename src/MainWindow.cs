@@ -359,7 +359,7 @@ namespace DSOGen3
                                         // Because the handler is async void, an exception here is
                                         // not caught by this method and surfaces on the
                                         // dispatcher.
-                                        await CaptureMeasurementData(meas.MeasurementEnum.Value, template, true);
+                                        await ApplyMeasurement(template, meas.MeasurementEnum.Value, true);
 
                                         // The flag is cleared only after that signal's capture has
                                         // completed.

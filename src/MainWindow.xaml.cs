@@ -17,11 +17,8 @@ using System.ComponentModel;
 using DSOGen3.Sections;
 using ML;
 using Syncfusion.SfSkinManager;
-using MHApplicationException;
-using DSOGen3.Communication.Base;
 using System.Media;
 using System.Windows.Data;
-using DSO.GraphManager;
 using System.Collections.ObjectModel;
 using System.IO;
 using Fenlato.UIUtilities.Chart.Manager;
@@ -32,25 +29,13 @@ using Fenlato.UIUtilities.Chart.Binders;
 using Syncfusion.Windows.Shared;
 using Fenlato.UIUtilities.Chart;
 using Fenlato.UIUtilities.Chart.Interactions.Handlers;
-using MHApplicationException.MHMessage;
-using DSOGen3.Filters;
-using DSO.GraphManager.VisualData;
 using Fenlato.DSO.DotNet.SystemFramework.Exceptions;
-using DSOGen3.Resources;
-using SmartXaml;
-using DSOGen3.Preprocessing.Base;
-using DSOGen3.Preprocessing.Creators;
-using DSOGen3.Preprocessing;
-using DSOGen3.Commands;
 using DSOGen3.UserControls;
 using System.Runtime.CompilerServices;
-using static DSOGen3.SplashScreen;
-using MHJsonSerializeWrapper;
 using Syncfusion.Windows.PropertyGrid.Internal;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Helpers;
 using Fenlato.UIUtilities.Chart.Interactions;
-using static DSO.GraphManager.ViewXYSignal;
 using static Fenlato.UIUtilities.Chart.Interactions.AreaFinalization;
 using Fenlato.UIUtilities.Chart.Formatting;
 using Fenlato.UIUtilities.Chart.Renderable;
@@ -502,7 +487,7 @@ namespace DSOGen3
                 MainController.DevicePropertiesPanelObj.OnEyeModeClick += HeaderPanelObj_OnEyeModeClick;
                 MainController.DevicePropertiesPanelObj.OnChannelSelectionClick += DevicePropeptiesPanelObj_OnChannelSelectionClick;
               
-                MainController.DevicePropertiesPanelObj.ConfigSettings.OnConfigSettingMenuItemClick += ConfigSettings_OnConfigSettingMenuItemlick;
+                MainController.DevicePropertiesPanelObj.ConfigSettings.OnConfigSettingMenuItemClick += OnMeasurementMenuItemSelected;
                 MainController.DevicePropertiesPanelObj.ConfigSettings.OnRun += ConfigSettings_OnRun;
                 MainController.DevicePropertiesPanelObj.ConfigSettings.OnPause += ConfigSettings_OnPause;
                 MainController.DevicePropertiesPanelObj.ConfigSettings.OnThemeChanged += ConfigSettings_OnThemeChanged;
@@ -515,6 +500,7 @@ namespace DSOGen3
                 UCDSOClockSelectionControl.OnClockModeChanged += UCDSOClockSelectionControl_OnClockModeChanged;
 
                 MainController.LeftPanelMeasurementsObj.OnMeasurementMouseClicked += LeftPanelMeasurementsObj_OnMouseClicked;
+                MainController.LeftPanelMeasurementsObj.OnRemoveMeasurementClick += LeftPanelMeasurementsObj_OnRemoveMeasurementClick;
                 MainController.LeftPanelMeasurementsObj.OnMeasurementPriorityActionTaken += LeftPanelMeasurementsObj_MeasurementPriorityActionTaken;
 
                 MainController.FooterPanelObj.AllowDrop = true;
@@ -530,7 +516,7 @@ namespace DSOGen3
     
                 MainController.PropertyGridObj.OnSignalPropertyValueChanged += PropertyGridObj_OnSignalPropertyValueChanged;
 
-                App.Context.UserSettings.PropertyChanged += UserSettings_PropertyChanged;
+                App.Context.UserSettings.PropertyChanged += UserSettingsData_OnPropertyChanged;
                 App.Context.OnEnabledChannelChanged += Context_OnEnabledChannelChanged;
 
                 pnlDeviceProperties.Content = MainController.DevicePropertiesPanelObj;
@@ -550,6 +536,8 @@ namespace DSOGen3
                 MainController.DockingManagerObj.DockStateChanged += DockingManagerObj_DockStateChanged;
 
                 DC = MainController.DockingManagerObj.DocContainer as DocumentContainer;
+                DC.TabClosed += DC_TabClosed;
+                MainController.DockingManagerObj.ActiveWindowChanged += DockingManagerObj_ActiveWindowChanged;
                 var d = new System.Windows.Media.ImageBrush
                 {
                     ImageSource = new BitmapImage(new Uri("pack://application:,,,/Images/GraphContainerBackground.jpg"))

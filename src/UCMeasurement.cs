@@ -11,10 +11,8 @@ using Fenlato.DSO.DotNet.SystemFramework;
 using Fenlato.DSO.DotNet.Logging.SdkTrace;
 using DSOGen3.Measurements;
 using DSOGen3.Measurements.Measurement_Config_Window;
-using DSOGen3.Measurements.Measurement_Config_Window.RJ_DJ_Measurement_Config;
 using DSOGen3.Sections;
 using Fenlato.DSO.DotNet.SystemFramework.SignalInfo;
-using static DSOGen3.Measurements.Measurement_Config_Window.HistogramSpecs;
 
 namespace DSOGen3
 {

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 
 using ML.MLThemes;
 using DSOGen3.Sections;
-using DSOGen3.Datahandling;
 using System.Runtime.CompilerServices;
 
 namespace DSOGen3

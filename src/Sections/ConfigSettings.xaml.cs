@@ -213,7 +213,7 @@ namespace DSOGen3.Sections
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
 
-                chkbxPNQDoubled.SetBinding(MLHyperLink.ImagePathProperty, new System.Windows.Data.Binding("IsPNQDoubled")
+                chkbxPNQDoubled.SetBinding(MLCheckBox.IsCheckedProperty, new System.Windows.Data.Binding("IsPNQDoubled")
                 {
                     Source = App.Context.DSODevice.ConfigurationData,
                     Mode = BindingMode.OneWay
@@ -646,8 +646,8 @@ namespace DSOGen3.Sections
         private static readonly DependencyProperty DropDownItemsProperty = DependencyProperty.Register("DropDownItems", typeof(List<CaptureModeModel>),
             typeof(ConfigSettings), new PropertyMetadata(
                 new List<CaptureModeModel>() {
-                    new CaptureModeModel() { Name= CaptureModes.Single.ToString(), IsChecked=true, Flag = new BitmapImage(new Uri("/Images/Dark/PlayIconGray.png.png", UriKind.RelativeOrAbsolute)) },
-            new CaptureModeModel() { Name= CaptureModes.Continuous.ToString(), IsChecked=false, Flag = new BitmapImage(new Uri("/Images/Dark/PlayIconGray.png.png", UriKind.RelativeOrAbsolute)) }
+                    new CaptureModeModel() { Name= CaptureModes.Single.ToString(), IsChecked=true, Flag = new BitmapImage(new Uri("/Images/Dark/PlayIconGray.png", UriKind.RelativeOrAbsolute)) },
+            new CaptureModeModel() { Name= CaptureModes.Continuous.ToString(), IsChecked=false, Flag = new BitmapImage(new Uri("/Images/Dark/PlayIconGray.png", UriKind.RelativeOrAbsolute)) }
             }));
 
         public System.Collections.Generic.List<CaptureModeModel> DropDownItems

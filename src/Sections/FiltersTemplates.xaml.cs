@@ -1,5 +1,4 @@
 using Fenlato.DSO.DotNet.SystemFramework;
-using ProcessingEngine;
 using Syncfusion.SfSkinManager;
 using Syncfusion.UI.Xaml.TreeView;
 using Syncfusion.UI.Xaml.TreeView.Engine;
@@ -540,7 +539,7 @@ namespace DSOGen3.Sections
             MLDragObject draggedObj = e.Data.GetData("MLDragObject") as MLDragObject;
             // Only dragged filter types are accepted. The drop target becomes the selection, so
             // the dialog adds under it.
-            if ((draggedObj != null) && (draggedObj.DraggedDataType == DraggedDataTypes.FilterType))
+            if ((draggedObj != null) && (draggedObj.DraggedDataType == MlDraggedDataType.Filter))
             {
                 this.tvFiltersTemplates.SelectedItem = e.TargetNode;
                 OpenFilterProperties((Filter)(draggedObj.DraggedData), FilterProperties.PropertiesOpenMode.Add);

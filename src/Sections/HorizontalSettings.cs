@@ -1,5 +1,3 @@
-using DSOGen3.Enums;
-using DSOGen3.Helper;
 using System;
 using System.ComponentModel;
 using System.Windows;

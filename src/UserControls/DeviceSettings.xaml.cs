@@ -7,12 +7,10 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using DSOGen3;
-using DSOGen3.BusinessLogic;
 using DSOGen3.Converters;
 using DSOGen3.Sections;
 using Fenlato.DSO.DotNet.SystemFramework;
 using ML;
-using DSOGen3.Utilities;
 using static ML.MLThemes;
 
 namespace DSOGen3.UserControls

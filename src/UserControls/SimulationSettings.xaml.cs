@@ -11,8 +11,6 @@ using DSOGen3.Sections;
 using DSOGen3.GUI;
 using Fenlato.DSO.DotNet.ExternalInterface;
 using Fenlato.DSO.DotNet.SystemFramework;
-using static DSOGen3.GUI.mwm;
-using static DSOGen3.GUI.BaseWindow;
 
 
 using Brushes = System.Windows.Media.Brushes;
@@ -67,7 +65,7 @@ nameof(SupportedPatterns), typeof(ObservableCollection<PATTERN>), typeof(Simulat
 
               
         public static readonly DependencyProperty EnableLineRateProperty = DependencyProperty.Register(
-nameof(EnableLineRate), typeof(bool), typeof(ConnectionSettings), new PropertyMetadata(true));
+nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMetadata(true));
 
         /// <summary>
         /// One popup is used for both the mode picker and the line-rate picker. Each opener sets

@@ -3,7 +3,6 @@ using ML;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Ext;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

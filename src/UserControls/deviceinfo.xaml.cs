@@ -1,6 +1,5 @@
 using Fenlato.DSO.DotNet.SystemFramework;
 using ML;
-using System.Ext;
 using System.Windows;
 using System.Windows.Controls;
 
