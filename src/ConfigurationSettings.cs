@@ -9,27 +9,10 @@ using DSOGen3.UserControls;
 using DSOGen3.Validations;
 using DSOGraphManager;
 using MLFrameWork;
-using MLFrameWork.XmlSerialization;
-using Fenlato.DSO.DotNet.Configuration;
-using Fenlato.DSO.DotNet.E2EAnalysis;
-using Fenlato.DSO.DotNet.ExtensionCore;
-using Fenlato.DSO.DotNet.ICRScan;
-using Fenlato.DSO.DotNet.Serialization;
-using Fenlato.DSO.DotNet.SystemFramework.Visualization;
-using Fenlato.DSO.Visualization;
-using Fenlato.DSO.Visualization.Configuration;
-using Fenlato.DSO.Visualization.DataDisplay;
-using Fenlato.DSO.Visualization.EvAssassin;
-using Fenlato.DSO.Visualization.TestProcessor;
 using ML;
-using Fenlato.DSO.DotNet.UI;
-using Fenlato.DSO.DotNet.UI.Dialog;
-using Syncfusion.UI.Xaml.Spreadsheet;
 using Syncfusion.UI.Xaml.TreeView;
 using Syncfusion.UI.Xaml.TreeView.Engine;
-using ML.Serialization;
 using DSOGen3;
-using ml = ML.MLReflectionExtension;
 
 
 namespace DSOGen3

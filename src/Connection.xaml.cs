@@ -8,14 +8,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using ML.MLThemes;
-using Fenlato.DSO.DotNet.E2EAnalysis;
-using Fenlato.DSO.DotNet.SystemFramework.Visualization;
-using Fenlato.DSO.DotNet.Utilities;
-using Fenlato.DSO.DotNet.UI.Dialog;
+using System.Runtime.ExceptionServices;
 using DSOGraphManager;
-using Fenlato.DSO.DotNet.UI;
-using ML.Serialization;
 
 namespace DSOGen3
 {
@@ -135,7 +129,7 @@ namespace DSOGen3
                    BitmapHeight = 90,
                    BackgroundOpacity = 0.5,
                    BackgroundBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF393735")),
-                   TextBrush = App.Context.UserSettings.Theme == Themes.Light ? Brushes.Black : Brushes.White,
+                   TextBrush = App.Context.UserSettings.Theme == MLThemes.Themes.Light ? Brushes.Black : Brushes.White,
                    TextSize = 20
                };
                LoadingPanel.ShowLoadingPanel(ConGrd, loaderProperties);
@@ -370,12 +364,12 @@ namespace DSOGen3
         {
             if (lightThemeChecked)
             {
-                App.Context.UserSettings.InitialTheme = Themes.Dark;
+                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Dark;
                 btnTheme.ToolTip = "Switch to Dark theme";
             }
             else
             {
-                App.Context.UserSettings.InitialTheme = Themes.Light;
+                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Light;
                 btnTheme.ToolTip = "Switch to Light theme";
             }
         }

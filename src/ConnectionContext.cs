@@ -1,5 +1,4 @@
 using ML;
-using ML.DataGridEditors;
 using ML.PropertyGridEditors;
 using Fenlato.DSO.DotNet;
 using Fenlato.DSO.DotNet.SystemFramework;
@@ -197,7 +196,7 @@ namespace DSOGen3
         /// <summary>
         /// List of device's available wavelengths
         /// </summary>
-        public List<OToEWavelength> AvailableWavelengths { get; } = new List<OToEWavelength>() { OToEWavelength.wl_850, OToEWavelength.wl_1310 };
+        public List<OToEWavelength> AvailableWavelengths { get; } = new List<OToEWavelength>() { OToEWavelength.MULTI_MODE_850nm, OToEWavelength.SINGLE_MODE_1310nm };
         /// <summary>
         /// List of available input signal rates
         /// </summary>
@@ -225,7 +224,7 @@ namespace DSOGen3
         public List<MeasurementItemUI> ElectricalOnlyMeasurementsList = new List<MeasurementItemUI>() { MeasurementItemUI.VrmsElec, MeasurementItemUI.AC_RMS };
 
         public double DefaultLineRate = 26.5625;
-        public SignalCodingEnum DefaultSignalCoding = SignalCodingEnum.SignalNRZ;
+        public SignalCodingEnum DefaultSignalCoding = SignalCodingEnum.NRZ;
         public int DefaultPatternLength = 127;
         /// <summary>
         /// 16384 * 8 = 131072.
@@ -765,11 +764,11 @@ namespace DSOGen3
             DSODevice.ConfigurationData.PTBEnabled = _deviceHistory[0].PTBEnabled;
             DSODevice.ConfigurationData.PTBFrequency = _deviceHistory[0].PTBFrequency;
 
-            if (UserSettings.SignalCoding == SignalCodingEnum.SignalNRZ)
+            if (UserSettings.SignalCoding == SignalCodingEnum.NRZ)
             {
                 DSODevice.ConfigurationData.TargetBER = 1E-12;
             }
-            else if (UserSettings.SignalCoding == SignalCodingEnum.SignalPAM4)
+            else if (UserSettings.SignalCoding == SignalCodingEnum.PAM4)
             {
                 DSODevice.ConfigurationData.TargetBER = 1E-5;
             }
@@ -878,11 +877,11 @@ namespace DSOGen3
 
                 // NRZ targets a BER of 1e-12 and PAM4 1e-5. Any other coding keeps the device's
                 // current target.
-                if (UserSettings.SignalCoding == SignalCodingEnum.SignalNRZ)
+                if (UserSettings.SignalCoding == SignalCodingEnum.NRZ)
                 {
                     DSODevice.ConfigurationData.TargetBER = 1E-12;
                 }
-                else if (UserSettings.SignalCoding == SignalCodingEnum.SignalPAM4)
+                else if (UserSettings.SignalCoding == SignalCodingEnum.PAM4)
                 {
                     DSODevice.ConfigurationData.TargetBER = 1E-5;
                 }
@@ -1196,11 +1195,11 @@ namespace DSOGen3
             String myIcon = "";
             // Theme 0 selects the Dark image set; any other value selects Light.
             string colorScheme = App.Context.UserSettings.Theme == 0 ? "Dark" : "Light";
-            if (mode == SignalCodingEnum.SignalNRZ)
+            if (mode == SignalCodingEnum.NRZ)
             {
                 myIcon = $"/Images/{colorScheme}/NRZIconW.png";
             }
-            else if (mode == SignalCodingEnum.SignalPAM4)
+            else if (mode == SignalCodingEnum.PAM4)
             {
                 myIcon = $"/Images/{colorScheme}/PAM4IconW.png";
             }

@@ -3,15 +3,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Fenlato.DSO.DotNet.ConcreteClasses;
-using Fenlato.DSO.DotNet.Interfaces;
 using System;
 using System.Collections.Generic;
-using Fenlato.DSO.DotNet.EventArguments;
 using Fenlato.DSO.DotNet.SystemFramework;
 using DSOGen3;
-using Fenlato.UIUtilities.UIModel;
-using Fenlato.DSO.DotNet.Instrument.DSOInstrument;
 
 namespace DSOGen3
 {

@@ -4,11 +4,9 @@ using System;
 using System.Linq;
 using ML;
 using Syncfusion.UI.Xaml.TreeView.Engine;
-using Fenlato.DSO.DotNet.DsoDevice;
 using Fenlato.DSO.DotNet.SystemFramework;
 using System.Collections.Concurrent;
 using System.ComponentModel;
-using Syncfusion.Data.Extensions;
 using System.Windows.Threading;
 using DSOGen3.CustomEditors;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 
-using Fenlato.DSO.DotNet.DsoDevice;
 using ML;
 
 using System.Collections.Concurrent;

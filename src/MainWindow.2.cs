@@ -1,6 +1,4 @@
 using ML;
-using ML.UserControls.DataGridCutomization;
-using ML.UtilityFiles;
 using Fenlato.DSO.DotNet.SystemFramework;
 using System;
 using System.Collections.Generic;
@@ -12,27 +10,20 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
-using Syncfusion.PropertyGrid;
 using DSOGen3.Sections;
 using DSOGen3.UserControls.MeasurementSignalSelection;
-using ML.DataModel;
 using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.UI.Xaml.TreeGrid;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Shapes;
 using DSOGen3.Factory;
-using Fenlato.DSO.DotNet.SystemFramework.Enums;
 using Syncfusion.Windows.Tools.Controls;
-using Syncfusion.Windows.Tools;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using static DSOGen3.App;
 using System.Drawing;
 using System.Drawing.Imaging;
-using ML.DataModel.ProcessingEngine;
-using Syncfusion.Data.Extensions;
 using HelpProvider = System.Windows.Forms.HelpProvider;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
@@ -263,7 +254,7 @@ namespace DSOGen3
                                     ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                     Value = Math.Round(miResult.Value.DisplayValue[0], 3),
                                     Color = new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color),
-                                    BackColor = ML.UtilityFiles.Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(System.Windows.Media.Color.FromRgb(57, 60, 64))),
+                                    BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(System.Windows.Media.Color.FromRgb(57, 60, 64))),
                                     Graphics = new Dictionary<Dictionary<MeasurementItemType, MeasurementItemUI>, List<MeasurementGraphicItem>>()
                                     {
                                         { new Dictionary<MeasurementItemType, MeasurementItemUI>() { { miResult.Key, measurement.MeasurementEnum.Value } }, results[measurement.MeasurementEnum.Value].Graphics.ToList() }
@@ -322,7 +313,7 @@ namespace DSOGen3
                                 ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                 Value = Math.Round(miResult.Value.DisplayValue, 3),
                                 Color = new SolidColorBrush(((SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color),
-                                BackColor = ML.UtilityFiles.Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
+                                BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
                                 Graphics = new Dictionary<Dictionary<MeasurementItemType, MeasurementItemUI>, List<MeasurementGraphicItem>>()
                                 {
                                     {
@@ -366,6 +357,7 @@ namespace DSOGen3
                 // existing-items pass sends it back through this pass on a later run.
                 SignalMeasurement signalMeasurement = new SignalMeasurement();
                 signalMeasurement.SignalId = signalId;
+                signalMeasurement.Mode = App.Context.UserSettings.Mode;
                 Graph graph = MainController.GraphDictObj.Values.Where(g => g.ID == signalId).FirstOrDefault();
 
                 if (App.Context.LatestSignal != null && TX3OtherSliceCheck)
@@ -439,7 +431,7 @@ namespace DSOGen3
                                     ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                     Value = Math.Round(miResult.Value.DisplayValue[0], 3),
                                     Color = new SolidColorBrush(((SolidColorBrush)filterTemplate.FilterParameters.Color).Color),
-                                    BackColor = ML.UtilityFiles.Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplate.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
+                                    BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplate.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
                                     Graphics = new Dictionary<Dictionary<MeasurementItemType, MeasurementItemUI>, List<MeasurementGraphicItem>>()
                                     {
                                         {

@@ -561,7 +561,7 @@ namespace DSOGen3
                         {
                             if (currentGraph.HistogramEnabled == true)
                             {
-                                currentGraph.GraphManager.HideAnnotation(ShapeType.Polygon);
+                                currentGraph.GraphManager.HideAnnotation("Polygon");
                                 currentGraph.HistogramEnabled = false;
                                 graph.HistogramEnabled = true;
                                 isHistEnabled = true;

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using ML;
-using ML.DSO.ProcessingEngine;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Fenlato.NetML.HWIOML.IO;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.TreeView.Engine;
 using Syncfusion.Windows.PropertyGrid;

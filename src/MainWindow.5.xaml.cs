@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Syncfusion.Windows.FileExplorerLib;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Resources;
@@ -24,21 +23,13 @@ using Syncfusion.UI.Xaml.TreeView;
 using Syncfusion.UI.Xaml.TreeView.Engine;
 using Syncfusion.Windows.Shared;
 using Syncfusion.Windows.Tools.Controls;
-using Fenlato.DSO.DotNet.SystemFramework.Wrappers;
 using Fenlato.UIUtilities.Chart;
-using SciChart.Charting.Visuals.Annotations;
 using System.Runtime.InteropServices.ComTypes;
 using System.Data;
 using System.Windows.Threading;
 using System.Numerics;
-using SciChart.Charting.Model.DataSeries;
-using Fenlato.UIUtilities.Struct;
 using DSOGen3.Factory;
-using Syncfusion.SfChartExt.Annotations;
 using Stack = System.Collections.Generic.Stack<object>;
-using Fenlato.DSO.DotNet.SciChartCore;
-using SciChart.Charting.Visuals;
-using AnnotationBase = SciChart.Charting.Visuals.Annotations.AnnotationBase;
 
 namespace DSOGen3
 {
@@ -145,7 +136,7 @@ namespace DSOGen3
             {
                 // isFFE is only ever set to true here, never cleared. A config that arrives with
                 // true stays true.
-                if (App.Context.DSODevice.ProcessingEngine.FiltersTemplates[channel].FindById(g.ID).FilterType == Filter.FeedForwardEqualizer)
+                if (App.Context.DSODevice.ProcessingEngine.FiltersTemplates[channel].FindById(g.ID).FilterType == Filter.FFE)
                 {
                     config.isFFE = true;
                 }
@@ -164,7 +155,7 @@ namespace DSOGen3
             {
                 if (measurements.Length > 0)
                 {
-                    if (filterTemplate.FilterType == Filter.FeedForwardEqualizer)
+                    if (filterTemplate.FilterType == Filter.FFE)
                     {
                         config.isFFE = true;
                     }

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using ML;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using Fenlato.UIUtilities.Chart.WPF;
 
 namespace DSOGen3
 {

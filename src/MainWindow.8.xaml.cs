@@ -1,13 +1,8 @@
 using DSOGen3.Properties;
 using DSOGen3.Sections;
 using DSOGraphManager;
-using Fenlato.DSO.DotNet.DSODevice;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Fenlato.DSO.ProcessingEngineNet;
-using Fenlato.SismoDiagnostics.UIModule.Controls;
 using Fenlato.UIUtilities.Chart;
-using Fenlato.Utilities;
-using Fenlato.VisaInstrument;
 using Syncfusion.UI.Xaml.TreeView;
 using System;
 using System.Collections.Generic;
@@ -147,7 +142,7 @@ namespace DSOGen3
 
                                     graph.GraphManager.RefreshGraphCurveColor(
                                         graph.Name,
-                                        App.Context.UserSettings.IsColorGraded ? InitialGraphType.Heatmap : InitialGraphType.Solid,
+                                        App.Context.UserSettings.IsColorGraded ? InitialGraphType.ColorGradedEye : InitialGraphType.NRZPAM4,
                                         graph.GraphColor,
                                         graph.DeviceSignal.xEyeDoubled,
                                         graph.DeviceSignal.yValuesDoubled,
@@ -189,7 +184,7 @@ namespace DSOGen3
 
                                     graph.GraphManager.RefreshGraphCurveColor(
                                         graph.Name,
-                                        InitialGraphType.Solid,
+                                        InitialGraphType.NRZPAM4,
                                         graph.GraphColor,
                                         graph.DeviceSignal.ParentSignal.Data[graph.ChannelIndex].xPattern,
                                         graph.DeviceSignal.yValuesDoubled,

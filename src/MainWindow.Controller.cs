@@ -101,7 +101,7 @@ namespace DSOGen3
                     // Each graph's chart is found by the child name "graph"; any theme other than
                     // Dark gets the White chart theme.
                     var obj = ML.Helpers.FindChildByName<DSOGraphManager.SciGraph>(g, "graph");
-                    obj.SetGraphTheme(App.Context.UserSettings.Theme == MLThemes.Themes.Dark ? DSOGraphManager.GraphTheme.Dark : DSOGraphManager.GraphTheme.White);
+                    obj.SetGraphTheme(App.Context.UserSettings.Theme == MLThemes.Themes.Dark ? DSOGraphManager.GraphTheme.Dark : DSOGraphManager.GraphTheme.Light);
                 }
 
                 this.MainController.PropertyGridObj.PropertyInfoGrid.ChangeVisual(App.Context.UserSettings.Theme);

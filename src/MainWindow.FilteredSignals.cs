@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static Fenlato.DSO.DotNet.Enums;
 
 namespace DSOGen3
 {
@@ -76,7 +75,7 @@ namespace DSOGen3
             // Only the active tab shows a close button.
             MainController.DockingManagerObj.CloseTabs = Syncfusion.Windows.Tools.Controls.CloseTabsMode.ActiveTab;
 
-            g.GraphManager.SetupGraph(g.Name, App.Context.UserSettings.IsColorGraded ? DSOGraphManager.InitialGraphType.SpectrogramWithFFT : DSOGraphManager.InitialGraphType.IntensityGraph, g.GraphColor);
+            g.GraphManager.SetupGraph(g.Name, App.Context.UserSettings.IsColorGraded ? DSOGraphManager.InitialGraphType.ColorGraded : DSOGraphManager.InitialGraphType.BlackAndWhite, g.GraphColor);
 
             if (MeasurementsModel.SelectedMeasurements.Count > 0)
             {
@@ -105,7 +104,7 @@ namespace DSOGen3
             string customError = "";
             if (App.Context.UserSettings.Mode == Modes.S21)
             {
-                App.Context.DSODevice.ConfigurationData.CalculateSParam(g.DeviceSignal, out customError);
+                App.Context.DSODevice.ConfigurationData.CalculateSParam(g.DeviceSignal, ref customError);
             }
             else if (App.Context.UserSettings.Mode == Modes.Jit)
             {

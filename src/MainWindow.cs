@@ -407,7 +407,7 @@ namespace DSOGen3
                         MainController.DevicePropertiesPanelObj.ConfigSettings.cmbLineRate.ComboboxText = "26.5625";
                         MainController.DevicePropertiesPanelObj.ConfigSettings.cmbInputFreq.SelectedItem = "Rate/64";
                         MainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.SelectedItem = "127";
-                        App.Context.UserSettings.SignalCoding = SignalCodingEnum.Nrz;
+                        App.Context.UserSettings.SignalCoding = SignalCodingEnum.NRZ;
                         // The defaults are applied immediately only when no edit is pending. If
                         // the Apply/Cancel bar is visible, they join the pending edits and wait
                         // for the user.

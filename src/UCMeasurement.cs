@@ -8,11 +8,9 @@ using Cursors = System.Windows.Input.Cursors;
 using ML;
 using System.ComponentModel;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Fenlato.DSO.DotNet.Logging.SdkTrace;
 using DSOGen3.Measurements;
 using DSOGen3.Measurements.Measurement_Config_Window;
 using DSOGen3.Sections;
-using Fenlato.DSO.DotNet.SystemFramework.SignalInfo;
 
 namespace DSOGen3
 {

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Windows;
-using Fenlato.DSO.DotNet.DsoDevice;
 using Fenlato.DSO.DotNet.SystemFramework;
 
 using DSOGen3.CustomEditors;
 using System.Windows.Controls;
 
-using ML.MLThemes;
 using DSOGen3.Sections;
 using System.Runtime.CompilerServices;
 

@@ -157,7 +157,7 @@ namespace DSOGen3.SParameters
             {
 
                 g.GraphManager.SetSeriesVisibility(g.Name + graphType.ToString() + mode.ToString(), true);
-                for (int i = 0; i < MainWindow.s21PolygonCount; i++) g.GraphManager.SetSeriesVisibility(g.Name + InitialGraphType.sParams.ToString() + App.Context.UserSettings.Mode.ToString() + i.ToString(), false); //to remove the label of the s-parameters graphs when switching between Graph and section
+                for (int i = 0; i < MainWindow.s21PolygonCount; i++) g.GraphManager.SetSeriesVisibility(g.Name + InitialGraphType.S21.ToString() + App.Context.UserSettings.Mode.ToString() + i.ToString(), false); //to remove the label of the s-parameters graphs when switching between Graph and section
                 foreach (var graphType0 in Enum.GetValues(typeof(InitialGraphType)).Cast<InitialGraphType>().ToList())
                 {
                     foreach (var mode0 in Enum.GetValues(typeof(Modes)).Cast<Modes>().ToList())
@@ -168,7 +168,7 @@ namespace DSOGen3.SParameters
                         }
                     }
                 }
-                g.GraphManager.Draw(g.Name + graphType.ToString() + mode.ToString(), x, y, graphType, updateTicks: true, color: g.GraphColor, densityGrid: densityGrid);
+                g.GraphManager.Draw(g.Name + graphType.ToString() + mode.ToString(), x, y, graphType, updateTicks: true, color: g.GraphColor, heatMap: densityGrid);
 
             }
             catch (Exception ex) { }
@@ -189,10 +189,10 @@ namespace DSOGen3.SParameters
                 {
                     if (g.DeviceSignal.xEyeDoubledSmoothed != null)
 
-                        RenderSciChart(g, g.DeviceSignal.xEyeDoubledSmoothed, g.DeviceSignal.yValuesDoubledSmoothed, mode, App.Context.UserSettings.IsColorGraded ? InitialGraphType.colorGraded : InitialGraphType.sampledPoints, g.DeviceSignal.heatMap);
+                        RenderSciChart(g, g.DeviceSignal.xEyeDoubledSmoothed, g.DeviceSignal.yValuesDoubledSmoothed, mode, App.Context.UserSettings.IsColorGraded ? InitialGraphType.ColorGraded : InitialGraphType.BlackAndWhite, g.DeviceSignal.heatMap);
 
                     else
-                        RenderSciChart(g, g.DeviceSignal.xEyeDoubled, g.DeviceSignal.yValuesDoubled, mode, App.Context.UserSettings.IsColorGraded ? InitialGraphType.colorGraded : InitialGraphType.sampledPoints, g.DeviceSignal.heatMap);
+                        RenderSciChart(g, g.DeviceSignal.xEyeDoubled, g.DeviceSignal.yValuesDoubled, mode, App.Context.UserSettings.IsColorGraded ? InitialGraphType.ColorGraded : InitialGraphType.BlackAndWhite, g.DeviceSignal.heatMap);
                     // The range always comes from the unsmoothed doubled arrays, even when the
                     // smoothed series was drawn.
                     g.GraphManager.ResetVisibleRange(g.DeviceSignal.xEyeDoubled.Min(), g.DeviceSignal.xEyeDoubled.Max(), g.DeviceSignal.yValuesDoubled.Min(), g.DeviceSignal.yValuesDoubled.Max());
@@ -200,7 +200,7 @@ namespace DSOGen3.SParameters
                 }
                 else
                 {
-                    RenderSciChart(g, g.DeviceSignal.xPattern, g.DeviceSignal.yValues, mode, InitialGraphType.sampledPoints, g.DeviceSignal.heatMapPattern);
+                    RenderSciChart(g, g.DeviceSignal.xPattern, g.DeviceSignal.yValues, mode, InitialGraphType.BlackAndWhite, g.DeviceSignal.heatMapPattern);
                     g.GraphManager.ResetVisibleRange(g.DeviceSignal.xPattern.Min(), g.DeviceSignal.xPattern.Max(), g.DeviceSignal.yValues.Min(), g.DeviceSignal.yValues.Max());
 
                 }
@@ -243,7 +243,7 @@ namespace DSOGen3.SParameters
             eyeGraph.GraphColor = Brushes.Yellow.Color;
             // The graph type is chosen from IsColorGraded here and again on each draw, so a change
             // to the setting applies at the next draw.
-            eyeGraph.GraphManager.SetupGraph(eyeGraph.Name, App.Context.UserSettings.IsColorGraded ? InitialGraphType.colorGraded : InitialGraphType.sampledPoints, eyeGraph.GraphColor);
+            eyeGraph.GraphManager.SetupGraph(eyeGraph.Name, App.Context.UserSettings.IsColorGraded ? InitialGraphType.ColorGraded : InitialGraphType.BlackAndWhite, eyeGraph.GraphColor);
 
 
             patternGraph = new Graph(false);
@@ -260,7 +260,7 @@ namespace DSOGen3.SParameters
 
 
             patternGraph.GraphColor = Brushes.Yellow.Color;
-            patternGraph.GraphManager.SetupGraph(patternGraph.Name, App.Context.UserSettings.IsColorGraded ? InitialGraphType.colorGraded : InitialGraphType.sampledPoints, patternGraph.GraphColor);
+            patternGraph.GraphManager.SetupGraph(patternGraph.Name, App.Context.UserSettings.IsColorGraded ? InitialGraphType.ColorGraded : InitialGraphType.BlackAndWhite, patternGraph.GraphColor);
 
 
             mainGrid.Children.Add(eyeGraph);

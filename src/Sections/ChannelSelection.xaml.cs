@@ -1,5 +1,4 @@
 using ML;
-using ML.MLThemes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -227,10 +226,10 @@ namespace DSOGen3.Sections
 
         }
 
-        public void ChangeVisual(Themes visualStyle)
+        public void ChangeVisual(MLThemes.Themes visualStyle)
         {
             // Any theme other than Dark uses the light image.
-            if (visualStyle == Themes.Dark)
+            if (visualStyle == MLThemes.Themes.Dark)
             {
                 ImgChannel.Source = new BitmapImage(new Uri("/Images/Dark/Channel.png", UriKind.Relative));
             }

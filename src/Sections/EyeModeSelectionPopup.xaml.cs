@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using ML;
-using ML.MLThemes;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 
@@ -100,7 +99,7 @@ namespace DSOGen3.Sections
         /// </summary>
         private void UCEyeMode_Loaded(object sender, RoutedEventArgs e)
         {
-            if (App.Context.UserSettings.Theme == MLThemes.Themes.DARK)
+            if (App.Context.UserSettings.Theme == MLThemes.Themes.Dark)
             {
                 imgnrz.Source = new BitmapImage(new Uri("/Images/Dark/NRZIconW.PNG", System.UriKind.Relative));
                 imgpam.Source = new BitmapImage(new Uri("/Images/Dark/PAM4IconW.PNG", System.UriKind.Relative));

@@ -159,6 +159,7 @@ namespace DSOGen3.Sections
         /// </summary>
         public bool ValuesNeedUpdate { get { return _valuesNeedUpdate; } set { _valuesNeedUpdate = value; } }
         public string SignalId { get; set; }
+        public Modes Mode { get; set; }
 
         private MeasurementGraphicItem[] _graphics;
         public MeasurementGraphicItem[] Graphics { get { return _graphics; } set { _graphics = value; } }

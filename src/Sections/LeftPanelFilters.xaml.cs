@@ -1,4 +1,3 @@
-using Fenlato.ML;
 using System;
 using System.Windows;
 using ML;
@@ -6,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Fenlato.DSO.DotNet.SystemFramework;
 using System.Net.Sockets;
-using Fenlato.DSO.Device;
 using DSOGen3.Converters;
 using System.Windows.Data;
 

@@ -1,6 +1,5 @@
 using DSOGen3.Sections;
 using Fenlato.DSO.DotNet.SystemFramework;
-using Syncfusion.Windows.PropertyGrid.Internal;
 using System;
 using System.Collections.Generic;
 using System.Linq;

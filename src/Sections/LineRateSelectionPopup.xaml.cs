@@ -5,7 +5,6 @@ using ML;
 using System;
 using System.Windows.Input;
 using System.Collections.Generic;
-using ML.MLThemes;
 
 namespace DSOGen3.Sections
 {
@@ -170,7 +169,7 @@ namespace DSOGen3.Sections
 
         public void ChangeVisual(ML.MLThemes.Themes visualStyle)
         {
-            MLThemeManager.SetTheme(this, visualStyle);
+            MLThemes.MLThemeManager.SetTheme(this, visualStyle);
         }
 
         public void ChangeVisual(DependencyObject obj, string resourcePath)

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ML;
-using ML.MLThemes;
 
 namespace DSOGen3.Sections
 {
@@ -42,7 +41,7 @@ namespace DSOGen3.Sections
             InitializeComponent();
             // Applies the saved theme at construction. ChangeVisual reapplies it when the theme
             // changes.
-            MLThemeManager.SetTheme(this.grdLineRateTbx, App.Context.UserSettings.Theme);
+            MLThemes.MLThemeManager.SetTheme(this.grdLineRateTbx, App.Context.UserSettings.Theme);
         }
 
         /// <summary>
@@ -74,7 +73,7 @@ namespace DSOGen3.Sections
         #region IMLThemesVisual
         public void ChangeVisual(MLThemes.Themes visualStyle)
         {
-            MLThemeManager.SetTheme(this.grdLineRateTbx, visualStyle);
+            MLThemes.MLThemeManager.SetTheme(this.grdLineRateTbx, visualStyle);
         }
 
         public void ChangeVisual(DependencyObject obj, string uri)

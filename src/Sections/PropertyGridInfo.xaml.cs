@@ -1,10 +1,8 @@
 using Fenlato.DSO.DotNet.SystemFramework;
-using Fenlato.ML;
 using Syncfusion.Windows.PropertyGrid;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Fenlato.ML.MLXml;
 
 namespace DSOGen3.Sections
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ML;
-using ML.MLThemes;
 
 namespace DSOGen3.Sections
 {
@@ -41,7 +40,7 @@ namespace DSOGen3.Sections
             InitializeComponent();
             // Applies the saved theme once at construction; ChangeVisual re-applies a given theme
             // later.
-            MLThemeManager.SetTheme(grdDSOClock, App.Context.UserSettings.Theme);
+            MLThemes.MLThemeManager.SetTheme(grdDSOClock, App.Context.UserSettings.Theme);
         }
         #endregion
 

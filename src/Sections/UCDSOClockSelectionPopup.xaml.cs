@@ -165,7 +165,7 @@ namespace DSOGen3.Sections
         {
             cb_ExternalRef.ItemsSource = ExternalReferences;
             // The separator colour follows the saved theme at load time only.
-            Sep.SeparatorColor = (App.Context.UserSettings.Theme == ML.MLThemes.Themes.LIGHT) ? Brushes.White : Brushes.Black;
+            Sep.SeparatorColor = (App.Context.UserSettings.Theme == ML.MLThemes.Themes.Light) ? Brushes.White : Brushes.Black;
         }
         /// <summary>
         /// Converts between the two ways of stating the reference when the mode changes, so the

@@ -9,7 +9,6 @@ using System.IO;
 using DSOGen3.Converters;
 using DSOGen3.Sections;
 using DSOGen3.GUI;
-using Fenlato.DSO.DotNet.ExternalInterface;
 using Fenlato.DSO.DotNet.SystemFramework;
 
 

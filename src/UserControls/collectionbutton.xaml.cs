@@ -3,15 +3,12 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Syncfusion;
 using Fenlato.DSO.DotNet.SystemFramework;
 
 
 using ML;
 using Fenlato.UIUtilities;
-using Fenlato.UIUtilities.RunTime;
 using System.Timers;
-using Fenlato.UIUtilities.Resources.CustomControls.Shapes;
 using System.Windows.Automation;
 using DSOGen3.UserControls;
 

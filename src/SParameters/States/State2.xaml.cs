@@ -50,7 +50,7 @@ namespace DSOGen3.SParameters.States
         private void btn_Prev_Click(object sender, RoutedEventArgs e)
         {
             //previuos button takes back to state1
-            parentWindow.userAction = StateMachineUserAction.Prev;
+            parentWindow.userAction = StateMachineUserAction.PREVIOUS;
             parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
             parentWindow.updateStateView(loaded: false);
         }

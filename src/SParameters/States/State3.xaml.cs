@@ -54,7 +54,7 @@ namespace DSOGen3.SParameters.States
         private void btn_Prev_Click(object sender, RoutedEventArgs e)
         {
             //loads state 2
-            parentWindow.userAction = StateMachineUserAction.Prev;
+            parentWindow.userAction = StateMachineUserAction.PREVIOUS;
             parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
             parentWindow.updateStateView(loaded: false);
         }

@@ -41,7 +41,7 @@ namespace DSOGen3.SParameters.States
         }
         private void btn_Next_Click(object sender, RoutedEventArgs e)
         {
-            parentWindow.userAction = StateMachineUserAction.NEXT;
+            parentWindow.userAction = StateMachineUserAction.Next;
             parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
             parentWindow.updateStateView();
         }

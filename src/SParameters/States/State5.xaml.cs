@@ -1,6 +1,5 @@
 using DSOGen3.SParameters.Usercontrols;
 using ML;
-using Fenlato.DSO.DotNet.Processor;
 using Fenlato.DSO.DotNet.SystemFramework;
 using Fenlato.DSP.DotNet;
 using Syncfusion.UI.Xaml.TreeView.Engine;
@@ -42,7 +41,7 @@ namespace DSOGen3.SParameters.States
 
         private void btn_Done_Click(object sender, RoutedEventArgs e)
         {
-            parentWindow.userAction = StateMachineUserAction.NEXT;
+            parentWindow.userAction = StateMachineUserAction.Next;
             parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
             parentWindow.updateStateView();
         }

@@ -57,7 +57,7 @@ namespace DSOGen3.SParameters.States
                 // The combined filter is built before the state advances and before the setup is
                 // handed to the device configuration.
                 parentWindow.SParamSetup.PrepareComponentsCombinedFilter();
-                parentWindow.userAction = StateMachineUserAction.NEXT;
+                parentWindow.userAction = StateMachineUserAction.Next;
                 parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
                 parentWindow.updateStateView();
                 // Any earlier setup is disposed before being replaced. Afterwards the device

@@ -1,0 +1,8 @@
+namespace DSOGen3
+{
+    public enum CaptureModes
+    {
+        Single,
+        Continuous
+    }
+}

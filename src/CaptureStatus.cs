@@ -1,0 +1,10 @@
+namespace DSOGen3
+{
+    public enum CaptureStatus
+    {
+        Ready,
+        Acquiring,
+        Stopped,
+        Error
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Data;
+
+namespace DSOGen3.Converters
+{
+    public class CaptureStatusToStringConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return Common.CaptureStatusToStringDic[(CaptureStatus)value];
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DSOGen3
+{
+    public enum MlDraggedDataType
+    {
+        None,
+        Signal,
+        Measurement,
+        Filter
+    }
+}

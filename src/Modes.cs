@@ -1,0 +1,13 @@
+namespace DSOGen3
+{
+    public enum Modes
+    {
+        Eye,
+        Pat,
+        S21,
+        Freq,
+        Jit,
+        Time,
+        None
+    }
+}
