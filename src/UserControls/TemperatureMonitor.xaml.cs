@@ -14,7 +14,8 @@ namespace DSOGen3.UserControls
     public partial class TemperatureMonitor : UserControl
     {
         /// <summary>
-        /// Shows only an empty grid. This view holds no state and takes no input of its own.
+        /// Lists the temperature entries of App.Context.Controls.Temps by name and value. This view
+        /// holds no state and takes no input of its own.
         /// </summary>
         public TemperatureMonitor()
         {

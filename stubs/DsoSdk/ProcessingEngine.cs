@@ -79,17 +79,6 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             }
         }
 
-        public bool StartEngine()
-        {
-            return true;
-        }
-
-        // Nothing is drawn by the engine, so the resolution changes nothing.
-        public Task ChangeResolution(ushort resolution)
-        {
-            return Task.CompletedTask;
-        }
-
         // The partition arrives before the call returns; the capture-done event follows on a worker thread,
         // as the device's capture thread would raise it.
         public Signal GetSingleSignal()

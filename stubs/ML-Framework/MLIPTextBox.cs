@@ -1,9 +1,7 @@
-// Stand-in for the framework's IP address box.
-using System.Windows.Controls;
-
+// Stand-in for the framework's IP address box: a framework text box holding the address.
 namespace ML
 {
-    public class MLIPTextBox : TextBox
+    public class MLIPTextBox : MLTextBox
     {
         public void SetIp(string ip)
         {
