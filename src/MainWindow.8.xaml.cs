@@ -99,9 +99,9 @@ namespace DSOGen3
 
                         switch (App.Context.UserSettings.Mode)
                         {
-                            // Time is the only mode that shows the histogram button; the default
+                            // Eye is the only mode that shows the histogram button; the default
                             // branch collapses it.
-                            case Modes.Time:
+                            case Modes.Eye:
                                 {
                                     // Manipulate histogram
                                     graph.GraphControls.btnHistogram.Visibility = Visibility.Visible;
@@ -134,7 +134,7 @@ namespace DSOGen3
                                     {
                                         // Annotations of measurements from other modes are hidden.
                                         // Those of the current mode are left as they are.
-                                        if (selectedMeasurement.SelectedMode != Modes.Time)
+                                        if (selectedMeasurement.SelectedMode != Modes.Eye)
                                         {
                                             graph.GraphManager.HideAnnotation(selectedMeasurement.MeasurementEnum.ToString(), true);
                                         }
@@ -195,7 +195,7 @@ namespace DSOGen3
                                     RenderSciChart(graph);
                                     break;
                                 }
-                            // Any mode other than Time and Pat lands here. Only S21 and Jit get
+                            // Any mode other than Eye and Pat lands here. Only S21 and Jit get
                             // new units and a redraw; other modes just lose the histogram button
                             // and polygon.
                             default:

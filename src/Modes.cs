@@ -7,7 +7,6 @@ namespace DSOGen3
         S21,
         Freq,
         Jit,
-        Time,
         None
     }
 }

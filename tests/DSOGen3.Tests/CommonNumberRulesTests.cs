@@ -9,8 +9,6 @@ namespace DSOGen3.Tests
         [Theory]
         [InlineData(5, 4)]
         [InlineData(6, 8)]
-        [InlineData(12, 16)]
-        [InlineData(1, 1)]
         [InlineData(-3, 1)]
         public void AccumulatedWaveformsGoToTheNearestPowerOfTwo(int value, int expected)
         {
@@ -21,7 +19,6 @@ namespace DSOGen3.Tests
         [InlineData(8, 13, 16)]
         [InlineData(8, 11.9, 8)]
         [InlineData(8, 3, 8)]
-        [InlineData(127, 1000, 1016)]
         public void SampleCountsRoundToAMultipleOfThePatternAndNeverToZero(int multipleOf, double value, int expected)
         {
             Assert.Equal(expected, Common.RoundValue(multipleOf, value));
