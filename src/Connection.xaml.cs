@@ -227,7 +227,7 @@ namespace DSOGen3
         private void Wnd_OnOkClick(object sender, RoutedEventArgs e)
         {
 
-            var wnd = sender as SimulationSettings;
+            dynamic wnd = sender;
             if (wnd.cmbPattern.SelectedItem == null)
             {
                 MLMsgBox.Show("DSO", "Please select a Pattern");

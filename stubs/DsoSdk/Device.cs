@@ -151,11 +151,16 @@ namespace Fenlato.DSO.DotNet.SystemFramework
     {
         private readonly DeviceConfiguration config;
         private readonly int[] resolution;
+        private readonly double[][] sircGains;
+        private readonly double[][] dcaFilters;
 
+        // The filters stored on the device are the configuration's defaults; changing the wavelength rewrites the configuration's arrays, not these.
         internal ConfigurationManager(DeviceConfiguration config)
         {
             this.config = config;
             resolution = new int[config.ChannelCount];
+            sircGains = config.SIRCFilterGain;
+            dcaFilters = config.DCAFilter;
         }
 
         public int GetNumberOfSessions() => 1;
@@ -176,8 +181,8 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         {
         }
 
-        public double[][] GetSIRCGain(int channel, OToEWavelength wavelength) => config.SIRCFilterGain.Skip(3 * channel).Take(3).ToArray();
-        public double[] GetDCA(int channel, OToEWavelength wavelength) => config.DCAFilter[channel];
+        public double[][] GetSIRCGain(int channel, OToEWavelength wavelength) => sircGains.Skip(3 * channel).Take(3).ToArray();
+        public double[] GetDCA(int channel, OToEWavelength wavelength) => dcaFilters[channel];
         public double GetACalibrationFactorAOPG1(int channel, OToEWavelength wavelength) => config.ACalibrationFactorsAOPG1[channel];
         public double GetACalibrationFactorAOPG2(int channel, OToEWavelength wavelength) => config.ACalibrationFactorsAOPG2[channel];
         public double GetACalibrationFactorAOPG3(int channel, OToEWavelength wavelength) => config.ACalibrationFactorsAOPG3[channel];

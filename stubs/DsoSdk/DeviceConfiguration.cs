@@ -87,6 +87,10 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             GainControl2 = Enumerable.Range(0, channelCount).Select(i => new ChannelSetting<double>()).ToArray();
             GainControl3 = Enumerable.Range(0, channelCount).Select(i => new ChannelSetting<double>()).ToArray();
             vrmsGains = Enumerable.Range(0, 3).Select(i => Enumerable.Repeat(1.0, channelCount).ToArray()).ToArray();
+            OToEReceiverInfo receiver = new OToEReceiverInfo { DefaultWavelength = SelectedWavelength };
+            receiver.Gains[OToEWavelength.MULTI_MODE_850nm] = new double[3];
+            receiver.Gains[OToEWavelength.SINGLE_MODE_1310nm] = new double[3];
+            OToEGainsDictionary[OToEType.None] = receiver;
         }
 
         public int ChannelCount { get; }
@@ -98,8 +102,27 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         public string[] TemperatureSensorsNames { get; set; }
         public SParamSetup SparamSetup { get; set; }
 
-        public double LineRate { get => Get<double>(); set => Set(value); }
-        public double InputFrequency { get => Get<double>(); set => Set(value); }
+        // The divider is the line rate (Gb/s) over the input frequency (MHz): 26.5625 at 3320.3125 gives 8.
+        public double LineRate
+        {
+            get => Get<double>();
+            set
+            {
+                Set(value);
+                InputFrequencyDiv = value * 1000 / InputFrequency;
+            }
+        }
+
+        public double InputFrequency
+        {
+            get => Get<double>();
+            set
+            {
+                Set(value);
+                InputFrequencyDiv = LineRate * 1000 / value;
+            }
+        }
+
         public double InputFrequencyDiv { get => Get<double>(); set => Set(value); }
         public double SamplingFrequency { get => Get<double>(); set => Set(value); }
         public double AdcRate { get => Get<double>(); set => Set(value); }

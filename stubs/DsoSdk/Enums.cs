@@ -87,16 +87,13 @@ namespace Fenlato.DSO.DotNet.SystemFramework
 
     public enum MeasurementItemType
     {
-        FP
     }
 
     public enum MeasurementItemUI
     {
-        None,
         Mask,
         DestructiveMask,
         EYE_POSITIONS,
-        FP,
         Mean,
         ER,
         OMA_Outer,

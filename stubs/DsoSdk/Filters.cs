@@ -1,5 +1,4 @@
 // Stand-in for the oscilloscope SDK's filter templates and parameters; a filter passes its input through.
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -2,8 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Fenlato.DSO.DotNet.SystemFramework
@@ -79,15 +79,21 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             }
         }
 
-        // The partition arrives before the call returns; the capture-done event follows on a worker thread,
-        // as the device's capture thread would raise it.
+        // The partition arrives before the call returns; the capture-done event follows on a worker thread, as the
+        // device's capture thread would raise it after the acquisition: once the capturing thread has gone on to wait
+        // for it (the continuous loop's Monitor.Wait), or after 100 ms for a caller that does not wait.
         public Signal GetSingleSignal()
         {
             IsCapturing = true;
             Signal signal = Capture();
             IsCapturing = false;
             OnCapturePartitionReceived?.Invoke(this, new CapturePartitionEventArgs(signal));
-            Task.Run(() => OnPhaseShifterCaptureDone?.Invoke(this, new CaptureDoneEventArgs()));
+            Thread capturingThread = Thread.CurrentThread;
+            Task.Run(() =>
+            {
+                SpinWait.SpinUntil(() => (capturingThread.ThreadState & ThreadState.WaitSleepJoin) != 0, 100);
+                OnPhaseShifterCaptureDone?.Invoke(this, new CaptureDoneEventArgs());
+            });
             return signal;
         }
 
@@ -102,9 +108,10 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             signalData?.ParentSignalData.ChildSignals.Remove(signalData);
         }
 
-        // Random and periodic jitter are not worked out; the signal's jitter data stays empty.
+        // Random and periodic jitter are not worked out; the jitter data is the histogram of the threshold crossings.
         public void CalculateRjAndPj(SignalData signalData)
         {
+            signalData.FillJitterHistogram();
         }
 
         private Signal Capture()

@@ -97,6 +97,28 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             return s21Data;
         }
 
+        // Crossings of the mean level, interpolated between samples and taken modulo the bit time, counted in 100 bins
+        // keyed by bin start in the time axis's units (ps).
+        internal void FillJitterHistogram()
+        {
+            double step = bitTime / 100;
+            int[] counts = new int[100];
+            double mean = yValues.Average();
+            for (int i = 1; i < yValues.Length; i++)
+            {
+                if (yValues[i - 1] < mean != yValues[i] < mean)
+                {
+                    double t = xPattern[i - 1] + (mean - yValues[i - 1]) / (yValues[i] - yValues[i - 1]) * (xPattern[i] - xPattern[i - 1]);
+                    counts[Math.Min(99, (int)((t % bitTime + bitTime) % bitTime / step))]++;
+                }
+            }
+            jitterData.Clear();
+            for (int bin = 0; bin < 100; bin++)
+            {
+                jitterData[bin * step] = counts[bin];
+            }
+        }
+
         // Counts the samples inside the marker box, in 100 bins along the histogram's axis.
         public Dictionary<double, int> GenerateHistogram(Enum mode, bool isXHistogram, double x1, double x2, double y1, double y2, double bitTime, int rejectLessCount)
         {

@@ -1,4 +1,5 @@
 // Stand-in for the framework's visual tree helpers.
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
@@ -8,9 +9,20 @@ namespace ML
     {
         public static T FindChildByName<T>(DependencyObject parent, string name) where T : DependencyObject
         {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            List<DependencyObject> children = new List<DependencyObject>();
+            if (parent is Visual)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+                    children.Add(VisualTreeHelper.GetChild(parent, i));
+            }
+            // Logical children not yet in a visual tree (content of a control whose template was never applied).
+            foreach (object logical in LogicalTreeHelper.GetChildren(parent))
+            {
+                if (logical is DependencyObject d && !(d is Visual && VisualTreeHelper.GetParent(d) != null))
+                    children.Add(d);
+            }
+            foreach (DependencyObject child in children)
+            {
                 if (child is T match && (child as FrameworkElement)?.Name == name)
                     return match;
                 T found = FindChildByName<T>(child, name);

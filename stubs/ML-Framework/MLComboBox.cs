@@ -8,7 +8,8 @@ namespace ML
 {
     public class MLComboBox : ComboBox
     {
-        public static readonly DependencyProperty ComboboxTextProperty = TextProperty;
+        public static readonly DependencyProperty ComboboxTextProperty = DependencyProperty.Register("ComboboxText", typeof(string), typeof(MLComboBox),
+            new PropertyMetadata("", (d, e) => d.SetCurrentValue(TextProperty, e.NewValue)));
 
         public MLComboBox()
         {
@@ -24,8 +25,15 @@ namespace ML
 
         public string ComboboxText
         {
-            get { return Text; }
-            set { Text = value; }
+            get { return (string)GetValue(ComboboxTextProperty); }
+            set { SetValue(ComboboxTextProperty, value); }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property == TextProperty)
+                SetCurrentValue(ComboboxTextProperty, Text);
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)

@@ -1,7 +1,9 @@
 // Stand-in for the framework's on/off switch with a text.
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace ML
 {
@@ -17,8 +19,19 @@ namespace ML
 
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            OnTextClick?.Invoke(this, e);
+            if (IsOnText(e.OriginalSource as DependencyObject))
+                OnTextClick?.Invoke(this, e);
             base.OnPreviewMouseLeftButtonDown(e);
+        }
+
+        private bool IsOnText(DependencyObject source)
+        {
+            for (DependencyObject d = source; d != null && d != this; d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d))
+            {
+                if (d is TextBlock)
+                    return true;
+            }
+            return false;
         }
     }
 }

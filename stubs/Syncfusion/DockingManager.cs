@@ -60,13 +60,17 @@ namespace Syncfusion.Windows.Tools.Controls
             TabItem tab = (TabItem)element;
             Button close = new Button { Content = "\u00D7", Margin = new Thickness(6, 0, 0, 0), Padding = new Thickness(3, 0, 3, 0) };
             close.SetBinding(VisibilityProperty, new Binding("IsSelected") { Source = tab, Converter = new BooleanToVisibilityConverter() });
+            // TabClosed comes first, so its listener finds the closed graph missing from Items while still registered.
             close.Click += (s, e) =>
             {
                 Items.Remove(item);
                 TabClosed?.Invoke(this, new CloseTabEventArgs());
+                DockingManager.SetState((DependencyObject)item, DockState.Hidden);
             };
             StackPanel header = new StackPanel { Orientation = Orientation.Horizontal };
-            header.Children.Add(new ContentPresenter { Content = DockingManager.GetHeader((DependencyObject)item) });
+            ContentPresenter title = new ContentPresenter();
+            title.SetBinding(ContentPresenter.ContentProperty, new Binding { Path = new PropertyPath(DockingManager.HeaderProperty), Source = item });
+            header.Children.Add(title);
             header.Children.Add(close);
             tab.Header = header;
         }
@@ -87,7 +91,7 @@ namespace Syncfusion.Windows.Tools.Controls
             DependencyProperty.RegisterAttached("IsNative", typeof(bool), typeof(DockingManager), new PropertyMetadata(false));
 
         public static readonly DependencyProperty HeaderProperty =
-            DependencyProperty.RegisterAttached("Header", typeof(object), typeof(DockingManager), new PropertyMetadata(null));
+            DependencyProperty.RegisterAttached("Header", typeof(object), typeof(DockingManager), new PropertyMetadata(null, OnHeaderChanged));
 
         public static readonly DependencyProperty CanDockProperty =
             DependencyProperty.RegisterAttached("CanDock", typeof(bool), typeof(DockingManager), new PropertyMetadata(true));
@@ -229,6 +233,17 @@ namespace Syncfusion.Windows.Tools.Controls
             return true;
         }
 
+        // XAML adds children before setting their attributes, so they are placed once all are set.
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            foreach (UIElement child in Children)
+            {
+                initialStates[child] = GetState(child);
+                Place(child);
+            }
+        }
+
         private void Children_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             foreach (UIElement child in e.OldItems ?? new UIElement[0])
@@ -240,8 +255,11 @@ namespace Syncfusion.Windows.Tools.Controls
             foreach (UIElement child in e.NewItems ?? new UIElement[0])
             {
                 AddLogicalChild(child);
-                initialStates[child] = GetState(child);
-                Place(child);
+                if (IsInitialized)
+                {
+                    initialStates[child] = GetState(child);
+                    Place(child);
+                }
             }
         }
 
@@ -262,6 +280,7 @@ namespace Syncfusion.Windows.Tools.Controls
             if (state == DockState.Document && UseDocumentContainer)
             {
                 DocContainer.Items.Add(child);
+                DocContainer.SelectedItem = child;
             }
             else if (state != DockState.Hidden)
             {
@@ -281,11 +300,19 @@ namespace Syncfusion.Windows.Tools.Controls
 
         private static void OnStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is FrameworkElement child && child.Parent is DockingManager manager)
+            if (d is FrameworkElement child && child.Parent is DockingManager manager && manager.IsInitialized)
             {
                 manager.Unplace(child);
                 manager.Place(child);
                 manager.DockStateChanged?.Invoke(child, new DockStateEventArgs { NewState = (DockState)e.NewValue });
+            }
+        }
+
+        private static void OnHeaderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is FrameworkElement child && child.Parent is DockingManager manager && manager.panes.TryGetValue(child, out GroupBox pane))
+            {
+                pane.Header = e.NewValue;
             }
         }
 

@@ -15,7 +15,7 @@ namespace Syncfusion.UI.Xaml.TreeView
     {
         public static readonly DependencyProperty SelectedItemProperty =
             DependencyProperty.Register("SelectedItem", typeof(object), typeof(SfTreeView),
-                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemChanged));
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemChanged, CoerceSelectedItem));
 
         public static readonly DependencyProperty SelectionModeProperty =
             DependencyProperty.Register("SelectionMode", typeof(SelectionMode), typeof(SfTreeView), new PropertyMetadata(SelectionMode.Single));
@@ -159,6 +159,16 @@ namespace Syncfusion.UI.Xaml.TreeView
                 element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
             }
             return (element as NodeContainer)?.DataContext as TreeViewNode;
+        }
+
+        // A node's Content given as the selection selects that node.
+        private static object CoerceSelectedItem(DependencyObject d, object value)
+        {
+            if (value == null || value is TreeViewNode)
+            {
+                return value;
+            }
+            return ((SfTreeView)d).Nodes.Select(n => n.Find(value)).FirstOrDefault(n => n != null) ?? value;
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -306,6 +316,11 @@ namespace Syncfusion.UI.Xaml.TreeView.Engine
             {
                 child.ExpandAll();
             }
+        }
+
+        internal TreeViewNode Find(object content)
+        {
+            return Content == content ? this : ChildNodes.Select(c => c.Find(content)).FirstOrDefault(n => n != null);
         }
 
         internal void Show()
