@@ -224,16 +224,14 @@ namespace DSOGen3
                                     Unit = miResult.Value.Unit,
                                     DisplayName = miResult.Value.DisplayName
                                 };
-                                // The first result for a key becomes the stored entry, and later
-                                // results are only appended to that entry's ValuesHistory. On a
-                                // new key, the same object is both the entry and its own first
-                                // history element.
+                                // The first result for a key becomes the stored entry, and each
+                                // result is appended to that entry's ValuesHistory as a copy.
                                 if (!item.Values.ContainsKey(miResult.Key))
                                 {
                                     item.Values.Add(miResult.Key, newMIT);
                                 }
 
-                                item.Values[miResult.Key].ValuesHistory.Add(newMIT);
+                                item.Values[miResult.Key].ValuesHistory.Add(new MeasurementItemTypeValue(newMIT));
 
                                 // For DestructiveMask, the name gets the mask type with
                                 // underscores shown as spaces. This reads maskCfg, so that
@@ -413,7 +411,7 @@ namespace DSOGen3
                                     signalMeasurement.Values.Add(miResult.Key, newMIT);
                                 }
 
-                                signalMeasurement.Values[miResult.Key].ValuesHistory.Add(newMIT);
+                                signalMeasurement.Values[miResult.Key].ValuesHistory.Add(new MeasurementItemTypeValue(newMIT));
 
                                 MeasurementDetailModel measurementDetails = new MeasurementDetailModel()
                                 {

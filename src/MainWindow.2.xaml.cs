@@ -481,6 +481,15 @@ namespace DSOGen3
                 }
                 App.Context.Controls.IsCaptureButtonEnabled = true;
             }
+            else if (CancellationToken.IsCancellationRequested)
+            {
+                // A pause during a pass releases the continuous loop waiting on _object.
+                lock (_object)
+                {
+                    Monitor.Pulse(_object);
+                }
+                App.Context.Controls.StatusBarCaptureStatus = CaptureStatus.Ready;
+            }
             // captureDone2 runs even when the capture was cancelled or failed. captureDone1 and
             // the measurements run only on success.
             base.Dispatcher.Invoke(captureDone2);

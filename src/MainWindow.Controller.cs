@@ -325,7 +325,7 @@ namespace DSOGen3
         /// </summary>
         public void ClearAllMeasurement()
         {
-            foreach (var measurement in MeasurementsModel.SelectedMeasurements)
+            foreach (var measurement in MeasurementsModel.SelectedMeasurements.ToList())
             {
                 ML.MLToggleButton selectedToggleButton = measurement.tbtn as ML.MLToggleButton;
                 if (selectedToggleButton != null)

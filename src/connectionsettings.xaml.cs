@@ -143,6 +143,7 @@ namespace DSOGen3
                 this.Width = 600;
                 this.tbtnElectricalOptical.Visibility = Visibility.Visible;
                 this.cmbInputFreq.Visibility = Visibility.Visible;
+                cmbInputFreq.ItemsSource = InputFreq;
                 cmbInputFreq.SelectedItem = InputFreq[0];
                 this.lbl_InputFreq.Visibility = Visibility.Visible;
                 // Only the left margins change; these offsets go with the 600 width, and the

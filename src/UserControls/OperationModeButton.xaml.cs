@@ -25,7 +25,8 @@ namespace DSOGen3.UserControls
             "RadioButtonGroupName", typeof (string), typeof (OperationModeButton));
 
         public static readonly DependencyProperty RadioButtonIsCheckedProperty = DependencyProperty.Register(
-            "RadioButtonIsChecked", typeof (bool), typeof (OperationModeButton));
+            "RadioButtonIsChecked", typeof (bool), typeof (OperationModeButton),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public event Action<object, bool> IsCheckedChanged;
 

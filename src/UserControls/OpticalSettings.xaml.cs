@@ -14,6 +14,8 @@ namespace DSOGen3.UserControls
         public OpticalSettings()
         {
             InitializeComponent();
+            cmbbxWavelength.ItemsSource = App.Context.AvailableWavelengths;
+            cmbbxWavelength.SelectedItem = App.Context.DSODevice.ConfigurationData.SelectedWavelength;
         }
 
         private void btnCancel_OnClick(object sender, RoutedEventArgs e)

@@ -9,7 +9,7 @@ namespace DSOGen3.Validations
         /// </summary>
         public static bool ValidIPFormat(string ip)
         {
-            return Regex.IsMatch(ip ?? string.Empty, @"^((25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)\.){3}(25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)$");
+            return Regex.IsMatch(ip, @"^((25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)\.){3}(25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)$");
         }
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace DSOGen3.Validations
         {
             if (!Regex.IsMatch(text, @"^[\d.]+$"))
                 return true;
-            return CountStringOccurrences((currentText ?? string.Empty) + text, ".") > 3;
+            return CountStringOccurrences(currentText + text, ".") > 3;
         }
 
         /// <summary>

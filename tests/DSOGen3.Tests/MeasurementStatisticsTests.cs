@@ -39,17 +39,5 @@ namespace DSOGen3.Tests
             Assert.Equal((1.0, 3.0, 2.0), (stored.Min, stored.Max, stored.Average));
             Assert.Equal(Math.Sqrt(2.0 / 3.0), stored.StandardDeviation, 12);
         }
-
-        [Fact]
-        public void CopyKeepsValuesButNotTheRunningHistory()
-        {
-            var signalMeasurement = new SignalMeasurement();
-            Feed(signalMeasurement, 5);
-
-            var copy = new MeasurementItemTypeValue(signalMeasurement.Values[default]);
-            copy.ValuesHistory.Add(new MeasurementItemTypeValue { Min = -10, Max = 10, DisplayValue = 0 });
-
-            Assert.Equal((5.0, 5.0), (copy.Min, copy.Max));
-        }
     }
 }

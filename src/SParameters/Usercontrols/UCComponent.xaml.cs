@@ -102,7 +102,7 @@ namespace DSOGen3.SParameters.Usercontrols
 
         private void S2PNegligible_Click(object sender, RoutedEventArgs e)
         {
-            Comp.ChangeSpIsPNegligible(!S2PNegligible.IsChecked);
+            Comp.ChangeSpIsPNegligible(S2PNegligible.IsChecked);
             if (PropertyChanged != null)
             {
                 PropertyChanged(this, new PropertyChangedEventArgs("Sparamloaded"));
