@@ -11,6 +11,12 @@ namespace ML
         public static readonly DependencyProperty ComboboxTextProperty = DependencyProperty.Register("ComboboxText", typeof(string), typeof(MLComboBox),
             new PropertyMetadata("", (d, e) => d.SetCurrentValue(TextProperty, e.NewValue)));
 
+        // The selection binds one way unless a binding asks for TwoWay: a pick reaches the source only when the program writes it.
+        static MLComboBox()
+        {
+            SelectedItemProperty.OverrideMetadata(typeof(MLComboBox), new FrameworkPropertyMetadata { BindsTwoWayByDefault = false });
+        }
+
         public MLComboBox()
         {
             IsEditable = true;
