@@ -1,7 +1,6 @@
-// Stand-in for the framework's taps editor of the property grid: shows the taps as a read-only list.
-using System.Collections;
-using System.Collections.Specialized;
-using System.Linq;
+// Stand-in for the framework's taps editor of the property grid: shows the taps as a comma-separated list and takes the list typed into it.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Reflection;
 using Syncfusion.Windows.PropertyGrid;
 
@@ -13,24 +12,42 @@ namespace ML.PropertyGridEditors
 
         public void Attach(PropertyViewItem property, PropertyItem info)
         {
-            var taps = info.Value as IEnumerable;
-            ShowTaps(taps);
-            if (taps is INotifyCollectionChanged changes)
-                changes.CollectionChanged += (s, e) => ShowTaps(taps);
+            MLTextBox box = textBox;
+            var taps = (ObservableCollection<double>)info.Value;
+            ShowTaps(box, taps);
+            taps.CollectionChanged += (s, e) => ShowTaps(box, taps);
+            box.LostFocus += (s, e) => TakeTaps(box, taps);
         }
 
         public object Create(PropertyInfo propertyInfo)
         {
-            return textBox = new MLTextBox { IsReadOnly = true };
+            return textBox = new MLTextBox();
         }
 
         public void Detach(PropertyViewItem property)
         {
         }
 
-        private void ShowTaps(IEnumerable taps)
+        private static void ShowTaps(MLTextBox box, ObservableCollection<double> taps)
         {
-            textBox.TextBoxContent = taps == null ? "" : string.Join(", ", taps.Cast<object>());
+            box.TextBoxContent = string.Join(", ", taps);
+        }
+
+        // The typed numbers replace the taps; text that is not a list of numbers gives way to the taps again.
+        private static void TakeTaps(MLTextBox box, ObservableCollection<double> taps)
+        {
+            List<double> typed = new List<double>();
+            foreach (string part in box.TextBoxContent.Split(','))
+            {
+                if (!double.TryParse(part, out double tap))
+                {
+                    ShowTaps(box, taps);
+                    return;
+                }
+                typed.Add(tap);
+            }
+            taps.Clear();
+            typed.ForEach(taps.Add);
         }
     }
 }
