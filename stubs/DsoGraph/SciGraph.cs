@@ -116,6 +116,7 @@ namespace DSOGraphManager
         private Point dragStart;
         private bool panAndZoom;
         private bool wheelZoom;
+        private bool rangeSet;
 
         public event Action<double, double> MousePositionChanged;
         public event Action<string, double, double> VisibleRangeUpdated;
@@ -151,6 +152,7 @@ namespace DSOGraphManager
         public void Draw(string name, double[] x, double[] y, InitialGraphType type, bool updateTicks, Color color, double[,] heatMap = null)
         {
             items[name] = new Item { GraphType = type, Color = color, X = x, Y = y, HeatMap = heatMap };
+            FitUnlessRangeSet();
             if (updateTicks)
             {
                 UpdateAxis();
@@ -178,6 +180,7 @@ namespace DSOGraphManager
         public void AddAnnotation(string name, AnnotationType type, Color color, bool fill, double[] x, double[] y, int layer = 0)
         {
             items[name] = new Item { Annotation = type, Color = color, Fill = fill, X = x, Y = y };
+            FitUnlessRangeSet();
         }
 
         // An annotation is hidden when its name contains the given text (a base name hides all its numbered parts).
@@ -406,8 +409,19 @@ namespace DSOGraphManager
             SetRange(yAxis, y - (y - yAxis.Min) * factor, y + (yAxis.Max - y) * factor);
         }
 
+        // Until a range is set (reset, pan or zoom), the axes follow what the graph is drawn with.
+        private void FitUnlessRangeSet()
+        {
+            if (!rangeSet)
+            {
+                ResetVisibleRange();
+                rangeSet = false;
+            }
+        }
+
         private void SetRange(Axis axis, double min, double max)
         {
+            rangeSet = true;
             axis.Min = min;
             axis.Max = max;
             VisibleRangeUpdated?.Invoke(axis.Name, min, max);
