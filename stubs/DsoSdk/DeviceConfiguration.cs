@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Numerics;
 using Fenlato.DSP.DotNet;
 
 namespace Fenlato.DSO.DotNet.SystemFramework
@@ -127,7 +128,7 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         public double SamplingFrequency { get => Get<double>(); set => Set(value); }
         public double AdcRate { get => Get<double>(); set => Set(value); }
         public double SignalRate { get => Get<double>(); set => Set(value); }
-        public double BitTime => 1000 / LineRate;
+        public double BitTime => 1 / (LineRate * 1E9);
         public int PatternLength { get => Get<int>(); set => Set(value); }
         public bool IsSSPRQ { get => Get<bool>(); set => Set(value); }
         public bool IsPNQDoubled { get => Get<bool>(); set => Set(value); }
@@ -233,11 +234,48 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         internal double GetVrmsGain(int level, int channel) => vrmsGains[level][channel];
         public double GetCurrentVrmsGain(int channel) => vrmsGains[(int)GainLevel][channel];
 
-        // S-parameter calculation is not rebuilt: the signal's S21 data stays empty and no warning is added.
+        // De-embedding is not rebuilt: S21 is the signal's spectrum up to Nyquist, keyed in Hz, relative to the spectrum of
+        // the S-parameter setup's reference capture when it has as many samples, else to the signal's largest bin.
         public void CalculateSParam(SignalData signal, ref string message)
         {
-            signal.s21Data = new Dictionary<double, System.Numerics.Complex>();
+            double[] x = signal.xPattern;
+            Complex[] spectrum = Spectrum(signal.yValues);
+            double[] reference = SparamSetup?.referenceCircuit.sParamDataSource.PatternPointsY;
+            Complex[] divisors = reference?.Length == signal.yValues.Length ? Spectrum(reference) : null;
+            double largest = spectrum.Max(c => c.Magnitude);
+            double binWidth = (x.Length - 1) / ((x[x.Length - 1] - x[0]) * spectrum.Length);
+            signal.s21Data = Enumerable.Range(0, spectrum.Length / 2 + 1).ToDictionary(k => k * binWidth, k => spectrum[k] / (divisors?[k] ?? largest));
             signal.ShouldCalculateSParam = false;
+        }
+
+        // The discrete Fourier transform of the samples zero-padded to a power of two, split into even and odd halves.
+        private static Complex[] Spectrum(double[] samples)
+        {
+            int length = 1;
+            while (length < samples.Length)
+            {
+                length *= 2;
+            }
+            return Dft(samples.Select(v => new Complex(v, 0)).Concat(Enumerable.Repeat(Complex.Zero, length - samples.Length)).ToArray());
+        }
+
+        private static Complex[] Dft(Complex[] values)
+        {
+            int half = values.Length / 2;
+            if (half == 0)
+            {
+                return values;
+            }
+            Complex[] even = Dft(values.Where((v, i) => i % 2 == 0).ToArray());
+            Complex[] odd = Dft(values.Where((v, i) => i % 2 == 1).ToArray());
+            Complex[] result = new Complex[values.Length];
+            for (int k = 0; k < half; k++)
+            {
+                Complex turned = Complex.FromPolarCoordinates(1, -Math.PI * k / half) * odd[k];
+                result[k] = even[k] + turned;
+                result[k + half] = even[k] - turned;
+            }
+            return result;
         }
     }
 }

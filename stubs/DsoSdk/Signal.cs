@@ -13,7 +13,7 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             Data = data;
             foreach (SignalData root in data.Where(d => d != null))
             {
-                root.ParentSignal = this;
+                root.SetParentSignal(this);
             }
         }
 
@@ -70,6 +70,12 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             return output;
         }
 
+        internal void SetParentSignal(Signal signal)
+        {
+            ParentSignal = signal;
+            ChildSignals.ForEach(c => c.SetParentSignal(signal));
+        }
+
         public SignalData FindById(string id)
         {
             return Id == id ? this : ChildSignals.Select(c => c.FindById(id)).FirstOrDefault(c => c != null);
@@ -98,7 +104,7 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         }
 
         // Crossings of the mean level, interpolated between samples and taken modulo the bit time, counted in 100 bins
-        // keyed by bin start in the time axis's units (ps).
+        // keyed by bin start in seconds.
         internal void FillJitterHistogram()
         {
             double step = bitTime / 100;
