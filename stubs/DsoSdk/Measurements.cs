@@ -1,7 +1,8 @@
-// Stand-in for the oscilloscope SDK's measurements: not rebuilt, every requested measurement gives a result with no items.
+// Stand-in for the oscilloscope SDK's measurements: not rebuilt, each requested measurement gives one simple figure of the samples.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Fenlato.DSO.DotNet.SystemFramework
 {
@@ -71,7 +72,82 @@ namespace Fenlato.DSO.DotNet.SystemFramework
     {
         public static Dictionary<MeasurementItemUI, MeasurementResult> Apply(MeasurementItemUI[] measurements, Enum mode, DeviceConfiguration config, SignalData signal, int channel, MaskConfig mask)
         {
-            return measurements.Distinct().ToDictionary(m => m, m => new MeasurementResult());
+            if (signal == null)
+            {
+                throw new MeasurementCalculationFailed("No signal to measure");
+            }
+            if (signal.yValues.Min() == signal.yValues.Max())
+            {
+                throw new MeasurementCalculationFailed("The signal's samples are flat");
+            }
+            return measurements.Distinct().ToDictionary(m => m, m =>
+            {
+                MeasurementResult result = new MeasurementResult();
+                if (Regex.IsMatch(m.ToString(), "Time|TRise|TFall", RegexOptions.IgnoreCase))
+                {
+                    result.ItemsValues[MeasurementItemType.TransitionTime] = Item(TransitionTime(signal) * 1E12, "ps", "Mean 20-80% transition");
+                }
+                else
+                {
+                    double low, high;
+                    Levels(signal.yValues, out low, out high);
+                    string unit = config.IsOptical.ElementAtOrDefault(channel) ? "μW" : "mV";
+                    result.ItemsValues[MeasurementItemType.LevelDifference] = Item(high - low, unit, "High - low level");
+                }
+                return result;
+            });
+        }
+
+        private static MeasurementItem Item(double value, string unit, string name)
+        {
+            return new MeasurementItem { Value = new[] { value }, DisplayValue = new[] { value }, Unit = unit, DisplayName = name };
+        }
+
+        // The low and high levels are the means of the samples below and above the mid level.
+        private static void Levels(double[] y, out double low, out double high)
+        {
+            double mid = (y.Min() + y.Max()) / 2;
+            low = y.Where(v => v <= mid).Average();
+            high = y.Where(v => v > mid).Average();
+        }
+
+        // Mean time, in seconds, a rising or falling edge takes from 20 % to 80 % of the way between the low and high levels.
+        private static double TransitionTime(SignalData signal)
+        {
+            double[] x = signal.xPattern;
+            double[] y = signal.yValues;
+            double low, high;
+            Levels(y, out low, out high);
+            double level20 = low + 0.2 * (high - low);
+            double level80 = low + 0.8 * (high - low);
+            Func<double, int> band = v => v < level20 ? 0 : v > level80 ? 2 : 1;
+            Func<int, int, double> cross = (i, b) => x[i - 1] + ((b == 0 ? level20 : level80) - y[i - 1]) / (y[i] - y[i - 1]) * (x[i] - x[i - 1]);
+            List<double> times = new List<double>();
+            double start = double.NaN;
+            int from = 1;
+            for (int i = 1; i < y.Length; i++)
+            {
+                int a = band(y[i - 1]);
+                int b = band(y[i]);
+                if (a != b && a != 1)
+                {
+                    start = cross(i, a);
+                    from = a;
+                }
+                if (a != b && b != 1)
+                {
+                    if (b != from && !double.IsNaN(start))
+                    {
+                        times.Add(cross(i, b) - start);
+                    }
+                    start = double.NaN;
+                }
+            }
+            if (times.Count == 0)
+            {
+                throw new MeasurementCalculationFailed("The signal has no complete transition");
+            }
+            return times.Average();
         }
     }
 
@@ -84,6 +160,9 @@ namespace Fenlato.DSO.DotNet.SystemFramework
 
     public class MeasurementCalculationFailed : Exception
     {
+        internal MeasurementCalculationFailed(string message) : base(message)
+        {
+        }
     }
 
     public class PatternLockFailed : Exception
