@@ -60,6 +60,7 @@ namespace Fenlato.DSO.DotNet
                 }
                 ConfigurationData.LineRate = SimulationData.LineRate;
                 ConfigurationData.PatternLength = SimulationData.PatternLength;
+                ConfigurationData.SignalCoding = SimulationData.SignalCoding;
             }
             IsConnected = true;
             OnConnectionStatusChanged?.Invoke(true);
@@ -128,11 +129,12 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         }
 
         public List<ChannelInfo> ChannelsInfo { get; }
-        public FeatureSupportType ChannelSelector { get => Get(FeatureSupportType.Present); set => Set(value); }
+        public FeatureSupportType ChannelSelector { get => Get(FeatureSupportType.MANDATORY); set => Set(value); }
         public FeatureSupportType DisplayEvenPatterns { get => Get(FeatureSupportType.Supported); set => Set(value); }
         public FeatureSupportType Pam4 { get => Get(FeatureSupportType.Supported); set => Set(value); }
-        public FeatureSupportType ProbeForAOP { get => Get(FeatureSupportType.Occult); set => Set(value); }
-        public FeatureSupportType ProbeForTemperature { get => Get(FeatureSupportType.Occult); set => Set(value); }
+        public FeatureSupportType ProbeForAOP { get => Get(FeatureSupportType.Present); set => Set(value); }
+        public FeatureSupportType ProbeForTemperature { get => Get(FeatureSupportType.ProbeRequest); set => Set(value); }
+        public FeatureSupportType ProbeForNumberOfSessions { get => Get(FeatureSupportType.Present); set => Set(value); }
         public FeatureSupportType AccumulatedWaveForms { get => Get(FeatureSupportType.Supported); set => Set(value); }
         public FeatureSupportType AdcRate { get => Get(FeatureSupportType.Supported); set => Set(value); }
         public FeatureSupportType HardwareAveraging { get => Get(FeatureSupportType.Supported); set => Set(value); }

@@ -55,9 +55,11 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             TargetSER = 1E-5;
             MaxThreshold = -10;
             HasElectrical = true;
+            HasOptical = true;
+            HasDC = true;
             SelectedWavelength = OToEWavelength.SINGLE_MODE_1310nm;
-            TemperatureSensorsNames = new string[0];
-            IsOptical = new bool[channelCount];
+            TemperatureSensorsNames = new[] { "FPGA", "ADC", "Board" };
+            IsOptical = Enumerable.Range(0, channelCount).Select(i => i < channelCount / 2).ToArray();
             AmplitudeValid = Enumerable.Repeat(true, channelCount).ToArray();
             SircValid = Enumerable.Repeat(true, channelCount).ToArray();
             OToETypes = Enumerable.Repeat(OToEType.None, channelCount).ToArray();

@@ -227,7 +227,7 @@ namespace Fenlato.DSP.DotNet
 
         public static Circuit Deserialize(string path, SParamSetup setup, ProcessingEngine engine)
         {
-            return FromXml(setup, XElement.Load(path), true, null);
+            return FromXml(setup, XElement.Load(path), true, setup.mainCircuit);
         }
 
         internal XElement ToXml(bool withData)
@@ -279,7 +279,7 @@ namespace Fenlato.DSP.DotNet
 
         public string IsReady()
         {
-            Component missing = mainCircuit.Components.Concat(referenceCircuit.Components)
+            Component missing = getComponentsOfMainExcludingReference().Concat(getComponentsOfReferenceExcludingMain())
                 .FirstOrDefault(c => !c.isLoaded() && !c.IsS2pNegligible && !c.IsS2pToBeMeasured);
             return missing == null ? "" : "Component " + missing.Name + " has no S-parameters: load a file, mark it negligible or measure it";
         }
