@@ -488,7 +488,6 @@ namespace DSOGen3
                 {
                     Monitor.Pulse(_object);
                 }
-                App.Context.Controls.StatusBarCaptureStatus = CaptureStatus.Ready;
             }
             // captureDone2 runs even when the capture was cancelled or failed. captureDone1 and
             // the measurements run only on success.

@@ -432,6 +432,7 @@ namespace DSOGen3
                     // TaskCanceledException, which the catch below absorbs.
                     await task;
                 }
+                App.Context.Controls.StatusBarCaptureStatus = CaptureStatus.Ready;
                 // StartContinuousCapture also flips _cancel, so a run followed by a pause leaves
                 // it at its earlier value.
                 _cancel = !_cancel;
