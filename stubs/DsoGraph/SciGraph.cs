@@ -193,6 +193,7 @@ namespace DSOGraphManager
             if (resetZoom)
             {
                 ResetVisibleRange();
+                rangeSet = false;
             }
         }
 

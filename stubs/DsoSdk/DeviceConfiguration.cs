@@ -237,7 +237,8 @@ namespace Fenlato.DSO.DotNet.SystemFramework
         public double GetCurrentVrmsGain(int channel) => vrmsGains[(int)GainLevel][channel];
 
         // De-embedding is not rebuilt: S21 is the signal's spectrum up to Nyquist, keyed in Hz, relative to the spectrum of
-        // the S-parameter setup's reference capture when it has as many samples, else to the signal's largest bin.
+        // the S-parameter setup's reference capture when it has as many samples and the bin is not zero, else to the signal's
+        // largest bin. Smoothing averages each bin with its neighbours over a window of a percentage of the bins or of MHz.
         public void CalculateSParam(SignalData signal, ref string message)
         {
             double[] x = signal.xPattern;
@@ -246,7 +247,15 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             Complex[] divisors = reference?.Length == signal.yValues.Length ? Spectrum(reference) : null;
             double largest = spectrum.Max(c => c.Magnitude);
             double binWidth = (x.Length - 1) / ((x[x.Length - 1] - x[0]) * spectrum.Length);
-            signal.s21Data = Enumerable.Range(0, spectrum.Length / 2 + 1).ToDictionary(k => k * binWidth, k => spectrum[k] / (divisors?[k] ?? largest));
+            Complex[] s21 = Enumerable.Range(0, spectrum.Length / 2 + 1)
+                .Select(k => spectrum[k] / (divisors != null && divisors[k] != Complex.Zero ? divisors[k] : largest)).ToArray();
+            double window = IsS21SmoothingEnabled ? s21.Length * S21SmoothingValue / 100 : IsS21SmoothingEnabledMHz ? S21SmoothingValueMHz * 1e6 / binWidth : 0;
+            int half = (int)(window / 2);
+            signal.s21Data = Enumerable.Range(0, s21.Length).ToDictionary(k => k * binWidth, k =>
+            {
+                int from = Math.Max(0, k - half), to = Math.Min(s21.Length - 1, k + half);
+                return s21.Skip(from).Take(to - from + 1).Aggregate(Complex.Zero, (sum, c) => sum + c) / (to - from + 1);
+            });
             signal.ShouldCalculateSParam = false;
         }
 

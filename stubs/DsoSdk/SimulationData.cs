@@ -31,7 +31,7 @@ namespace Fenlato.DSO.DotNet
         public bool isSSPRQ { get; set; }
         public bool isPNQDoubled { get; set; }
         public uint BoardId { get; set; }
-        public SignalCodingEnum SignalCoding { get; set; }
+        public SignalCodingEnum SignalCoding { get; set; } = SignalCodingEnum.NRZ;
         public bool UsePhaseShifter { get; set; }
         public bool IsOptical { get; set; }
         public Gain_Level_Enum TiaGain { get; set; }

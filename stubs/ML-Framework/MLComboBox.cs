@@ -2,6 +2,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace ML
@@ -12,10 +13,8 @@ namespace ML
             new PropertyMetadata("", (d, e) => d.SetCurrentValue(TextProperty, e.NewValue)));
 
         // The selection binds one way unless a binding asks for TwoWay: a pick reaches the source only when the program writes it.
-        static MLComboBox()
-        {
-            SelectedItemProperty.OverrideMetadata(typeof(MLComboBox), new FrameworkPropertyMetadata { BindsTwoWayByDefault = false });
-        }
+        public static new readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(MLComboBox),
+            new PropertyMetadata(null, (d, e) => d.SetCurrentValue(Selector.SelectedItemProperty, e.NewValue)));
 
         public MLComboBox()
         {
@@ -45,6 +44,7 @@ namespace ML
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
+            SetCurrentValue(SelectedItemProperty, base.SelectedItem);
             OnSelectionChange?.Invoke(this, e);
         }
 
