@@ -401,13 +401,25 @@ namespace DSOGen3
         public ObservableCollection<bool> CDRLock
         {
             get { return _cdrLock; }
-            set { _cdrLock = value; NotifyPropertyChanged("CDRLock"); }
+            set
+            {
+                _cdrLock = value;
+                NotifyPropertyChanged("CDRLock");
+                NotifyPropertyChanged("CDRLockedChannelIndex");
+                NotifyPropertyChanged("CDRDisplayedStatus");
+                NotifyPropertyChanged("CDRDisplayedSNRValue");
+            }
         }
         private ObservableCollection<double> _cdrSNRValues;
         public ObservableCollection<double> CDRSNRValues
         {
             get { return _cdrSNRValues; }
-            set { _cdrSNRValues = value; NotifyPropertyChanged("CDRSNRValues"); }
+            set
+            {
+                _cdrSNRValues = value;
+                NotifyPropertyChanged("CDRSNRValues");
+                NotifyPropertyChanged("CDRDisplayedSNRValue");
+            }
         }
         public int CDRLockedChannelIndex
         {
@@ -481,7 +493,7 @@ namespace DSOGen3
             set { _isVerticalSettingsEnabled = value; NotifyPropertyChanged("IsVerticalSettingsEnabled"); }
         }
 
-        public bool IsOtherSettingsEnabled => (!IsPhaseShifterProcessing && !IsCapturing || IsContinuousCaptureProcessing);
+        public bool IsOtherSettingsEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
         public bool IsFilterPanelEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
         public bool IsFiltersTemplateTreeViewEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
         public bool IsMeasurementsPanelEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
@@ -497,7 +509,10 @@ namespace DSOGen3
             {
                 _isSimulatingFromFile = value;
                 NotifyPropertyChanged("IsSimulatingFromFile");
+                NotifyPropertyChanged("IsDeviceSettingsEnabled");
                 NotifyPropertyChanged("IsHorizontalSettingsEnabled");
+                NotifyPropertyChanged("IsUserDefinedInputFreqReadOnly");
+                NotifyPropertyChanged("IsAutoScaleButtonEnabled");
             }
         }
         private bool _isCapturing;
@@ -538,6 +553,15 @@ namespace DSOGen3
             set
             {
                 _isContinuousCaptureProcessing = value;
+                NotifyPropertyChanged("IsContinuousCaptureProcessing");
+                NotifyPropertyChanged("IsDeviceSettingsEnabled");
+                NotifyPropertyChanged("IsHorizontalSettingsEnabled");
+                NotifyPropertyChanged("IsOtherSettingsEnabled");
+                NotifyPropertyChanged("IsFilterPanelEnabled");
+                NotifyPropertyChanged("IsMeasurementsPanelEnabled");
+                NotifyPropertyChanged("IsMeasurementsRecordsEnabled");
+                NotifyPropertyChanged("IsFiltersTemplateTreeViewEnabled");
+                NotifyPropertyChanged("IsPropertiesEnabled");
                 NotifyPropertyChanged("IsSettingsButtonEnabled");
                 NotifyPropertyChanged("IsAutoScaleButtonEnabled");
             }
