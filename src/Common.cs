@@ -190,7 +190,7 @@ namespace DSOGen3
             if (automatic)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Simulations\\");
-                saveFileDailog.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Simulations\\" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + "_" + fileName;
+                saveFileDailog.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Simulations\\" + DateTime.Now.ToString("yyyy-MM-dd-HH-mm") + "_" + saveFileDailog.FileName;
                 string path = saveFileDailog.FileName;
                 // The extension check ignores case. A fileName without .xdsim writes nothing on
                 // this path.
@@ -212,7 +212,7 @@ namespace DSOGen3
                         IsOptical = deviceConfig.IsOptical[channelIndex],
                         TiaGain = deviceConfig.GainLevel,
                         isPNQDoubled = deviceConfig.IsPNQDoubled,
-                        AnalogBandwidth = deviceConfig.AnalogBandwidth[0],
+                        AnalogBandwidth = deviceConfig.AnalogBandwidth[0] / 1e9,
                         HardwareRevision = deviceConfig.HardwareRevision,
                         FirmwareRevision = deviceConfig.FirmwareRevision,
                         FPGAFirmwareRevision = deviceConfig.FPGAFirmwareRevision,
@@ -223,11 +223,12 @@ namespace DSOGen3
                     data.BCalibrationFactor = deviceConfig.BCalibrationFactors[channelIndex];
                     data.VRMS = deviceConfig.GetCurrentVrmsGain(channelIndex);
 
-                    // The loop runs over xPattern, so yValues must be at least as long. This path
-                    // stores yValues and AnalogBandwidth as they are held.
+                    // The loop runs over xPattern, so the native y values must be at least as
+                    // long. Samples and AnalogBandwidth are stored as the dialog path stores them.
+                    double[] y = sd.GetNativeYValues();
                     for (int i = 0; i < sd.xPattern.Length; i++)
                     {
-                        data.Samples.Add(new Fenlato.DSO.DotNet.Sample() { X = sd.xPattern[i], Y = sd.yValues[i] });
+                        data.Samples.Add(new Fenlato.DSO.DotNet.Sample() { X = sd.xPattern[i], Y = y[i] });
                     }
 
                     double[] sircFilter = new double[0];
@@ -315,8 +316,7 @@ namespace DSOGen3
                 if (ext.ToUpper().Equals(".xdsim".ToUpper()))
                 {
                     DeviceConfiguration deviceConfig = App.Context.DSODevice.ConfigurationData;
-                    // This matches the automatic path, except that AnalogBandwidth is divided by
-                    // 1e9 here.
+                    // This matches the automatic path.
                     SimulationData data = new SimulationData()
                     {
                         SamplesPerBit = deviceConfig.samplesPerBit,

@@ -206,6 +206,11 @@ namespace DSOGen3
                             App.Context.SelectedMeasurements[measurement.MeasurementEnum.Value].Remove(item);
                             continue;
                         }
+                        catch (PatternLockFailed)
+                        {
+                            App.Context.SelectedMeasurements[measurement.MeasurementEnum.Value].Remove(item);
+                            continue;
+                        }
 
                         {
                             foreach (var miResult in results[measurement.MeasurementEnum.Value].ItemsValues)
@@ -245,10 +250,10 @@ namespace DSOGen3
                                                         : measurement.MeasurementEnum.Value.AsString() + maskCfg.MaskType.ToString().Replace('_', ' '),
                                     MeasurementEnum = measurement.MeasurementEnum.Value,
                                     MeasurementValueEnum = miResult.Key,
-                                    Min = newMIT.Min,
-                                    Max = newMIT.Max,
-                                    StandardDeviation = newMIT.StandardDeviation.ToString("E3"),
-                                    Average = newMIT.Average.ToString("E3"),
+                                    Min = item.Values[miResult.Key].Min,
+                                    Max = item.Values[miResult.Key].Max,
+                                    StandardDeviation = item.Values[miResult.Key].StandardDeviation.ToString("E3"),
+                                    Average = item.Values[miResult.Key].Average.ToString("E3"),
                                     ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                     Value = Math.Round(miResult.Value.DisplayValue[0], 3),
                                     Color = new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color),

@@ -326,11 +326,7 @@ namespace DSOGen3
                 if (App.Context.DSODevice.ConfigurationData.ActiveChannels[channel])
                 {
                     var index = App.Context.DSODevice.DisplayConfig.ChannelsInfo.ToList().FindIndex(ch => ch.ActualIndex == channel);
-                    if (index == -1)
-                    {
-                        continue;
-                    }
-                    if (!App.Context.DSODevice.ConfigurationData.AmplitudeValid[channel])
+                    if (index != -1 && !App.Context.DSODevice.ConfigurationData.AmplitudeValid[channel])
                     {
                         if (statusBarMessage == "")
                         {
@@ -638,11 +634,10 @@ namespace DSOGen3
             }
             // The closed tab is taken to be the first dictionary graph that no longer has a Grid
             // in the container. Only that one graph and its displayed measurements are removed per
-            // close.
+            // close; when every graph still has its Grid, nothing is removed.
             foreach (var graphItem in MainController.GraphDictObj.Values)
             {
-                targetGraph = availableGraphList.Where(g => g.ID.Equals(graphItem.ID)).FirstOrDefault();
-                if (targetGraph == null)
+                if (availableGraphList.Where(g => g.ID.Equals(graphItem.ID)).FirstOrDefault() == null)
                 {
                     targetGraph = graphItem;
                     break;

@@ -272,7 +272,7 @@ namespace DSOGen3
             markerPopup.PopupProperties = new PopupProperties() { width = 200, height = 200 };
 
 
-            if (!markerPopup.IsOpen)
+            if (!markerPopup.IsOpen || !closePreviousMarker)
             {
                 if (graph.DeviceSignal != null)
                 {
@@ -428,9 +428,9 @@ namespace DSOGen3
 
                 if (task != null)
                 {
-                    // Awaiting a task whose token was cancelled before it began running throws
-                    // TaskCanceledException, which the catch below absorbs.
-                    await task;
+                    // WhenAny waits for the task to end without rethrowing, so a task whose
+                    // token was cancelled before it began running still reaches the steps below.
+                    await Task.WhenAny(task);
                 }
                 App.Context.Controls.StatusBarCaptureStatus = CaptureStatus.Ready;
                 // StartContinuousCapture also flips _cancel, so a run followed by a pause leaves
@@ -658,13 +658,14 @@ namespace DSOGen3
             }, CancellationToken.Token);
             task.Start();
 
-            if (task.IsFaulted)
+            // The loop's errors are logged once the task has ended with a fault.
+            _ = task.ContinueWith(t =>
             {
-                foreach (var ex in task.Exception.InnerExceptions)
+                foreach (var ex in t.Exception.InnerExceptions)
                 {
                     Logger.Log(ex);
                 }
-            }
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         #endregion

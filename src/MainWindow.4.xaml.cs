@@ -76,11 +76,11 @@ namespace DSOGen3
                         break;
                     case Modes.Jit:
                         var points = graph.DeviceSignal.jitterData;
-                        double maxCount = points.Max(h => h.Value);
+                        double maxCount = points.Select(h => h.Value).DefaultIfEmpty(0).Max();
                         xvalues = points.Keys.ToArray();
                         // Counts are scaled to a percentage of the tallest bin, e.g. 50 with a
-                        // maximum of 200 gives 25.
-                        yvalues = points.Select(v => v.Value * 100d / maxCount).ToArray();
+                        // maximum of 200 gives 25; with no count above zero every value is 0.
+                        yvalues = points.Select(v => maxCount == 0 ? 0 : v.Value * 100d / maxCount).ToArray();
                         if (xvalues.Length != 0)
                         {
                             // The first polygon is seeded on the baseline at the first x, so a
@@ -122,10 +122,6 @@ namespace DSOGen3
                             
                         }
                         
-                        // The AddAnnotation loop below advances this counter once per polygon, so
-                        // afterwards it holds how many jitter polygons were drawn. The counter is
-                        // not kept per graph.
-                        s21PolygonCount = 0;
                         break;
                 }
             }
@@ -146,13 +142,12 @@ namespace DSOGen3
             // as it was.
             if (xvalues.Length == 0 || yvalues.Length == 0) return;
 
-            // Exceptions from the graph manager are swallowed, so callers never see a failed draw.
+            // Exceptions from the graph manager are logged, not passed on to callers.
             try
             {
                 graph.GraphManager.SetSeriesVisibility(graph.Name + initialGraphType.ToString() + App.Context.UserSettings.Mode.ToString(), true);
 
-                // Hides the jitter polygons counted by the last jitter render. In jitter mode the
-                // counter was just reset, so this hides nothing.
+                // Hides the jitter polygons counted by the last jitter render.
                 for (int i = 0; i < s21PolygonCount; i++)
                 {
                     graph.GraphManager.SetSeriesVisibility(graph.Name + DSOGraphManager.InitialGraphType.Jitter.ToString() + Modes.Jit.ToString() + i.ToString(), false);
@@ -175,7 +170,10 @@ namespace DSOGen3
                 else
                 {
                     // Polygon names are the jitter series name plus a running index. The colour
-                    // handler relies on the same index range, 0 to s21PolygonCount - 1.
+                    // handler relies on the same index range, 0 to s21PolygonCount - 1. The loop
+                    // advances this counter once per polygon, so afterwards it holds how many
+                    // jitter polygons were drawn. The counter is not kept per graph.
+                    s21PolygonCount = 0;
                     foreach (var polygonPoints in jitterPointsPolygons)
                         graph.GraphManager.AddAnnotation(graph.Name + DSOGraphManager.InitialGraphType.Jitter.ToString() + App.Context.UserSettings.Mode.ToString() + s21PolygonCount++.ToString(),
                                             DSOGraphManager.AnnotationType.FilledPolygon, graph.GraphColor, true, polygonPoints.Key.ToArray(), polygonPoints.Value.ToArray());
@@ -187,7 +185,7 @@ namespace DSOGen3
                     graph.GraphManager.ResetVisibleRange(xvalues.Min(), xvalues.Max(), yvalues.Min(), yvalues.Max());
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { MLFrameWork.Logger.Log(ex); }
         }
 
         private async void PropertyGridObj_OnSignalPropertyValueChanged(ML.MLPropertyGrid sender, Syncfusion.Windows.PropertyGrid.ValueChangedEventArgs args)

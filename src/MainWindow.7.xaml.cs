@@ -146,8 +146,8 @@ namespace DSOGen3
                         var historyValue = new MeasurementItemTypeValue(itemValue);
 
                         // Only Value, DisplayValue, Unit and DisplayName are overwritten on an
-                        // existing entry; its Min, Max, StandardDeviation and Average stay as they
-                        // were, and those are what the table shows.
+                        // existing entry; its Min, Max, StandardDeviation and Average are updated
+                        // by its ValuesHistory handler when the history value is added below.
                         if (!signalMeasurement.Values.ContainsKey(measItemType.Key))
                         {
                             signalMeasurement.Values.Add(measItemType.Key, itemValue);

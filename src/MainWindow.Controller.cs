@@ -266,6 +266,7 @@ namespace DSOGen3
                         }
                     }
                 }
+                bool accumulatedWithPhaseShifter = App.Context.DSODevice.ConfigurationData.UsePhaseShifter && App.Context.DSODevice.ConfigurationData.Accumulate;
                 // Accumulate and UsePhaseShifter are both cleared in one assignment.
                 App.Context.DSODevice.ConfigurationData.Accumulate = App.Context.DSODevice.ConfigurationData.UsePhaseShifter = false;
                 MeasurementsModel.SelectedMeasurements.Clear();
@@ -274,7 +275,7 @@ namespace DSOGen3
                 MainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.IsEnabled = true;
                 MainController.DevicePropertiesPanelObj.ConfigSettings.hlkMode.IsEnabled = true;
 
-                if (App.Context.DSODevice.ConfigurationData.UsePhaseShifter && App.Context.DSODevice.ConfigurationData.Accumulate)
+                if (accumulatedWithPhaseShifter)
                 {
                     App.Context.DSODevice.ProcessingEngine.OnCapturePartitionReceived -= ProcessingEngine_OnCapturePartitionReceived;
                     App.Context.DSODevice.ProcessingEngine.OnPhaseShifterCaptureDone -= ProcessingEngine_OnPhaseShifterCaptureDone;
@@ -535,7 +536,7 @@ namespace DSOGen3
 
         /// <summary>
         /// graph.Parent must be a Grid or the casts throw. A desiredratio of 0 means no fixed ratio
-        /// and sets the parent Grid's size back to auto with NaN.
+        /// and sets the graph's size back to auto with NaN.
         /// </summary>
         public void FitGraphToAspectRatio(Sections.Graph graph, double desiredratio = 0)
         {
@@ -559,8 +560,8 @@ namespace DSOGen3
             }
             else
             {
-                (graph.Parent as Grid).Width = double.NaN;
-                (graph.Parent as Grid).Height = double.NaN;
+                graph.Width = double.NaN;
+                graph.Height = double.NaN;
             }
         }
 

@@ -73,7 +73,7 @@ namespace DSOGen3
 			{
 				// A missing key leaves gr null, so the Dispose call throws and the method returns
 				// false.
-				MainController.GetManager().GraphDictObj.TryRemove(key, out gr);
+				dict.TryRemove(key, out gr);
 				((IDisposable)gr).Dispose();
 				gr = null;
 			}

@@ -54,7 +54,7 @@ namespace DSOGen3
         /// <summary>
         /// Used as AspectRatio while the graph is full screen; otherwise AspectRatio is NaN.
         /// </summary>
-        private const double GoldenAspectRatio = 1.71803398875;
+        private const double GoldenAspectRatio = 1.61803398875;
         private double _aspectRatio = GoldenAspectRatio;
 
         #endregion
