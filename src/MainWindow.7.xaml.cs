@@ -103,7 +103,7 @@ namespace DSOGen3
                 {
                     results = await ApplyMeasurement(filtersTemplate, measurements.ToArray(), App.Context.UserSettings.Mode, App.Context.DSODevice.ConfigurationData, signalData, rootIndex, maskConfig);
                 }
-                catch (MeasurementCalculationFailed ex)
+                catch (Exception ex) when (ex is MeasurementCalculationFailed || ex is PatternLockFailed)
                 {
                     await Dispatcher.InvokeAsync(() => UpdateLayout(), DispatcherPriority.Background);
 
