@@ -55,10 +55,19 @@ namespace DSOGen3.Measurements
 
         /// <summary>
         /// Runs on every collection change and reads only the last item, so Min and Max assume
-        /// items are appended at the end. Removals do not recompute them.
+        /// items are appended at the end. Removals do not recompute them; emptying the collection
+        /// resets every statistic to its starting value.
         /// </summary>
         private void MeasurementItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (_measurementItems.Count == 0)
+            {
+                Min = double.MaxValue;
+                Max = double.MinValue;
+                StDev = 0;
+                Avg = 0;
+                return;
+            }
             Min = _measurementItems.Count == 1 ? (_measurementItems.Last<MeasurementItem>().DisplayValue).Last() : Math.Min(Min, (_measurementItems.Last<MeasurementItem>().DisplayValue).Last());
             Max = _measurementItems.Count == 1 ? (_measurementItems.Last<MeasurementItem>().DisplayValue).Last() : Math.Max(Max, (_measurementItems.Last<MeasurementItem>().DisplayValue).Last());
             // With one item, -1 marks the average and deviation as not yet available.
@@ -92,7 +101,13 @@ namespace DSOGen3.Measurements
         public ObservableCollection<MeasurementItem> MeasurementItems
         {
             get { return _measurementItems; }
-            set { _measurementItems = value; }
+            set
+            {
+                // The change handler moves to the new collection, so its items feed the statistics.
+                _measurementItems.CollectionChanged -= MeasurementItems_CollectionChanged;
+                _measurementItems = value;
+                _measurementItems.CollectionChanged += MeasurementItems_CollectionChanged;
+            }
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using DSOGen3.Measurements;
 using DSOGen3.Sections;
+using Fenlato.DSO.DotNet.SystemFramework;
 using Xunit;
 
 namespace DSOGen3.Tests
@@ -38,6 +40,16 @@ namespace DSOGen3.Tests
             Feed(signalMeasurement, 3);
             Assert.Equal((1.0, 3.0, 2.0), (stored.Min, stored.Max, stored.Average));
             Assert.Equal(Math.Sqrt(2.0 / 3.0), stored.StandardDeviation, 12);
+        }
+
+        [Fact]
+        public void EmptyingTheItemsResetsTheStatistics()
+        {
+            var data = new MeasurementItemData();
+            data.MeasurementItems.Add(new MeasurementItem() { DisplayValue = new[] { 2.0 } });
+            data.MeasurementItems.Add(new MeasurementItem() { DisplayValue = new[] { 4.0 } });
+            data.MeasurementItems.Clear();
+            Assert.Equal((double.MaxValue, double.MinValue), (data.Min, data.Max));
         }
     }
 }
