@@ -224,7 +224,7 @@ namespace DSOGen3
         /// This handler also serves ConnectionSettings. In simulation mode it reconnects instead of
         /// only reconfiguring.
         /// </summary>
-        private void Wnd_OnOkClick(object sender, RoutedEventArgs e)
+        private async void Wnd_OnOkClick(object sender, RoutedEventArgs e)
         {
 
             dynamic wnd = sender;
@@ -237,9 +237,16 @@ namespace DSOGen3
             {
                 if (App.Context.Controls.IsInitiallySimulating)
                 {
-                    // btnConnect_OnClick is async void, so Close and Configure run as soon as it
-                    // reaches its first incomplete await, not after the connection finishes.
-                    btnConnect_OnClick(this, new RoutedEventArgs());
+                    // The connection is awaited, so Close and Configure run on the connected
+                    // device; a failure is shown as btnConnect_OnClick shows it.
+                    try
+                    {
+                        await Connect(txtIP.GetIp());
+                    }
+                    catch (Exception ex)
+                    {
+                        MLMsgBox.Show("DSO", ex.Message, MessageBoxButton.OK);
+                    }
                     wnd.Close();
                     App.Context.DSODevice.Configure();
                     return;
@@ -364,12 +371,12 @@ namespace DSOGen3
         {
             if (lightThemeChecked)
             {
-                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Dark;
+                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Light;
                 btnTheme.ToolTip = "Switch to Dark theme";
             }
             else
             {
-                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Light;
+                App.Context.UserSettings.InitialTheme = MLThemes.Themes.Dark;
                 btnTheme.ToolTip = "Switch to Light theme";
             }
         }

@@ -272,16 +272,24 @@ namespace DSOGen3
 
                 System.Windows.Forms.OpenFileDialog openFile = new System.Windows.Forms.OpenFileDialog();
                 openFile.Filter = "Xml files (*.xml)|*.xml|Bin files (*.bin)|*.bin|All files (*.*)|*.*";
-                // On cancel nothing is loaded. The controls stay disabled and IsSimulatingFromFile
-                // stays true, with whatever path ConnectionContext already held.
+                // On cancel nothing is loaded and the switch goes back to the emulator, whose
+                // handler enables the controls again.
                 if (openFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     lblFileName.LabelContent = System.IO.Path.GetFileName(openFile.FileName);
                     ConnectionContext.SimulationFileName =  System.IO.Path.GetFileName(openFile.FileName);
                     ConnectionContext.SimulationFilePath = openFile.FileName;
                     // XmlSerializer.Deserialize throws InvalidOperationException for a file that
-                    // does not match SimulationModel; nothing here catches it.
-                    App.Context.SimulationConfig = DeserializeToObject<DSOGen3.Wrappers.SimulationModel>(openFile.FileName);
+                    // does not match SimulationModel; it is reported like a missing entry.
+                    try
+                    {
+                        App.Context.SimulationConfig = DeserializeToObject<DSOGen3.Wrappers.SimulationModel>(openFile.FileName);
+                    }
+                    catch (InvalidOperationException ex)
+                    {
+                        MLMsgBox.Show("Error", "Invalid simulation file : " + ex.Message);
+                        return;
+                    }
 
                     // Validation runs after the model is already stored in App.Context and the
                     // file name is shown. On error the method returns with both left in place and
@@ -301,12 +309,16 @@ namespace DSOGen3
                     // Exact, case-sensitive match: any other coding text selects PAM4.
                     ChMode = (App.Context.SimulationConfig.SignalCoding == "NRZ") ? SignalCodingEnum.NRZ : SignalCodingEnum.PAM4;
                 }
+                else
+                    this.tbtn.IsChecked = true;
             }
         }
         private void cmbPattern_OnSelectionChange(object sender, SelectionChangedEventArgs e)
         {
-            // Expects at least one added item whose text is an integer, such as "127"; int.Parse
-            // throws otherwise.
+            // A cleared selection adds no item and changes nothing. An added item's text is an
+            // integer, such as "127".
+            if (e.AddedItems.Count == 0)
+                return;
             App.Context.DefaultPatternLength = int.Parse(e.AddedItems[0].ToString());
             // Tick step and minimum are both set to the pattern length before the length is
             // rounded against it.
@@ -364,15 +376,17 @@ namespace DSOGen3
             LineRateSelectionControl.Sep.SeparatorColor = App.Context.UserSettings.Theme == MLThemes.Themes.Dark ? Brushes.White : Brushes.Black;
             MLPopupManager.getManager().ShowPopup(floatingPopup, sender, false, true);
             floatingPopup.ChangeVisual(App.Context.UserSettings.Theme);
-            // Uses the LineRate current at the click, before any choice is made in the popup.
-            // SimulationSettings_OnLineRateChange only stores LineRate and does not repeat this.
-            // Needs an item selected in cmbInputFreq, which only the device branch of the
-            // constructor sets.
-            App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
+            // Uses the LineRate current at the click; a rate picked in the popup is applied by
+            // SimulationSettings_OnLineRateChange. Only the device branch of the constructor
+            // selects an item in cmbInputFreq, so in simulation nothing is computed.
+            if (cmbInputFreq.SelectedItem != null)
+                App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
         }
         private void SimulationSettings_OnLineRateChange(double linerate)
         {
             LineRate = linerate;
+            if (cmbInputFreq.SelectedItem != null)
+                App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
         }
 
         private void tbtnSSTRQ_Checked(object sender, RoutedEventArgs e)
@@ -479,7 +493,9 @@ namespace DSOGen3
         {
             // The divider is the integer after the '/' in the selected item, so items must keep
             // the "Baud/N" form. Example: LineRate 26.5625 with "Baud/16" gives 26562.5 / 16 =
-            // 1660.15625.
+            // 1660.15625. A cleared selection carries no added item and changes nothing.
+            if (e.AddedItems.Count == 0)
+                return;
             App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(e.AddedItems[0].ToString().Substring(e.AddedItems[0].ToString().IndexOf('/') + 1));
         }
 

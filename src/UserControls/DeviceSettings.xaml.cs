@@ -165,8 +165,9 @@ namespace DSOGen3.UserControls
             LineRate = linerate;
             // Input frequency is the line rate × 1000 divided by the integer after '/' in the
             // divider item. Example: 26.5625 with "Rate/16" gives 1660.15625. A user-defined
-            // frequency is never overwritten here.
-            if (!IsUserDefinedInputFreq)
+            // frequency is never overwritten here, and nothing is computed while no divider is
+            // selected.
+            if (!IsUserDefinedInputFreq && cmbInputFreq.SelectedItem != null)
                 App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
         }
 
@@ -229,11 +230,13 @@ namespace DSOGen3.UserControls
         }
 
         /// <summary>
-        /// Assumes the selection event carries one added item. The pattern length and the SSPRQ
-        /// flag are updated before CalValue reads them.
+        /// A cleared selection carries no added item and changes nothing. The pattern length and
+        /// the SSPRQ flag are updated before CalValue reads them.
         /// </summary>
         private void cmbPattern_OnSelectionChange(object sender, SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count == 0)
+                return;
             // The SSPRQ flag and the 65535 length are always set together.
             App.Context.DefaultPatternLength = e.AddedItems[0].ToString() != "SSPRQ" ? int.Parse(e.AddedItems[0].ToString()) : 65535;
             App.Context.DefaultSSPRQ = (e.AddedItems[0].ToString() == "SSPRQ");
@@ -287,6 +290,9 @@ namespace DSOGen3.UserControls
 
         private void cmbInputFreq_OnSelectionChange(object sender, SelectionChangedEventArgs e)
         {
+            // A cleared selection carries no added item and changes nothing.
+            if (e.AddedItems.Count == 0)
+                return;
             if (e.AddedItems[0].ToString() == "User-Defined")
             {
                 IsUserDefinedInputFreq = true;
@@ -335,8 +341,9 @@ namespace DSOGen3.UserControls
         /// count back. In phase-shifter mode the unit is pattern × slices, and steps become the
         /// nearest power of two of roundValue / unit, capped at the box maximum. Example: pattern
         /// 127 with 8 slices gives a unit of 1016, and a rounded 4064 gives 4 steps. The capture
-        /// length is then rebuilt by CalValue, so it always equals pattern × steps (×
-        /// accumulation). A slice count of 0 makes the integer division throw.
+        /// length is then rebuilt by CalValue, so it equals pattern × steps (× accumulation); with
+        /// the accumulation box empty the typed length is kept. A slice count of 0 makes the
+        /// integer division throw.
         /// </summary>
         private void sml_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -351,13 +358,18 @@ namespace DSOGen3.UserControls
                     roundValue = Common.RoundValue(pattern * slices, sml.Value);
                     int phaseShifterSteps = Common.ToNearestPowerOfTwo(roundValue / (pattern * slices));
                     ntxtPhaseShifterSteps.Value = phaseShifterSteps > ntxtPhaseShifterSteps.MaxValue ? ntxtPhaseShifterSteps.MaxValue : phaseShifterSteps;
-                    sml.Value = CalValue();
+                    int capture = CalValue();
+                    // The -1 from CalValue (accumulation empty) leaves the capture length as it is.
+                    if (capture != -1)
+                        sml.Value = capture;
                 }
                 else
                 {
                     roundValue = Common.RoundValue(pattern, sml.Value);
                     ntxtPhaseShifterSteps.Value = (roundValue / pattern);
-                    sml.Value = CalValue();
+                    int capture = CalValue();
+                    if (capture != -1)
+                        sml.Value = capture;
                 }
                 App.Context.DefaultCaptureDataLength = (int)sml.Value;
             }
@@ -381,13 +393,18 @@ namespace DSOGen3.UserControls
                         roundValue = Common.RoundValue(pattern * slices, sml.Value);
                         int phaseShifterSteps = Common.ToNearestPowerOfTwo(roundValue / (pattern * slices));
                         ntxtPhaseShifterSteps.Value = phaseShifterSteps > ntxtPhaseShifterSteps.MaxValue ? ntxtPhaseShifterSteps.MaxValue : phaseShifterSteps;
-                        sml.Value = CalValue();
+                        int capture = CalValue();
+                        // The -1 from CalValue (accumulation empty) leaves the capture length as it is.
+                        if (capture != -1)
+                            sml.Value = capture;
                     }
                     else
                     {
                         roundValue = Common.RoundValue(pattern, sml.Value);
                         ntxtPhaseShifterSteps.Value = (roundValue / pattern);
-                        sml.Value = CalValue();
+                        int capture = CalValue();
+                        if (capture != -1)
+                            sml.Value = capture;
                     }
                     App.Context.DefaultCaptureDataLength = (int)sml.Value;
                 }
@@ -408,7 +425,10 @@ namespace DSOGen3.UserControls
             PhaseShifterConf.Visibility = Visibility.Hidden;
             App.Context.DSODevice.ConfigurationData.UsePhaseShifter = false;
             ntxtPhaseShifterSteps.MaxValue = double.MaxValue;
-            sml.Value = CalValue();
+            int capture = CalValue();
+            // The -1 from CalValue (accumulation empty) leaves the capture length as it is.
+            if (capture != -1)
+                sml.Value = capture;
         }
 
         private void PhaseShifter_RadioButtonChecked(object sender, RoutedEventArgs e)
@@ -425,7 +445,7 @@ namespace DSOGen3.UserControls
             floatingPopup.ChangeVisual(App.Context.UserSettings.Theme);
             // Recomputed from the line rate current when the popup opens. A rate picked in the
             // popup is applied later by DeviceSettings_OnLineRateChange.
-            if (!IsUserDefinedInputFreq)
+            if (!IsUserDefinedInputFreq && cmbInputFreq.SelectedItem != null)
                 App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
         }
 

@@ -302,16 +302,18 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
 
         /// <summary>
         /// The pattern length becomes both the minimum and the tick step of the capture length. For
-        /// example, 127 gives a minimum of 127 with steps of 127. The rounded value is then stored
-        /// as the capture length.
+        /// example, 127 gives a minimum of 127 with steps of 127, and SSPRQ counts as 65535. The
+        /// rounded value is then stored as the capture length. A cleared selection changes nothing.
         /// </summary>
         private void cmbPattern_OnSelectionChange(object sender, SelectionChangedEventArgs e)
         {
-            App.Context.DefaultPatternLength = int.Parse(e.AddedItems[0].ToString());
-            sml.TickFrequency = Convert.ToDouble(e.AddedItems[0].ToString());
-            sml.MinValue = Convert.ToDouble(e.AddedItems[0].ToString());
+            if (e.AddedItems.Count == 0)
+                return;
+            App.Context.DefaultPatternLength = e.AddedItems[0].ToString() != "SSPRQ" ? int.Parse(e.AddedItems[0].ToString()) : 65535;
+            sml.TickFrequency = Convert.ToDouble(e.AddedItems[0].ToString() == "SSPRQ" ? "65535" : e.AddedItems[0].ToString());
+            sml.MinValue = Convert.ToDouble(e.AddedItems[0].ToString() == "SSPRQ" ? "65535" : e.AddedItems[0].ToString());
 
-            sml.Value = Common.RoundValue(Convert.ToInt32(cmbPattern.SelectedItem.ToString()), sml.Value);
+            sml.Value = Common.RoundValue(Convert.ToInt32(cmbPattern.SelectedItem.ToString() == "SSPRQ" ? "65535" : cmbPattern.SelectedItem.ToString()), sml.Value);
             App.Context.DefaultCaptureDataLength = (int)sml.Value;
         }
 
@@ -359,7 +361,8 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             {
                 if (cmbPattern.SelectedItem != null)
                 {
-                    sml.Value = Common.RoundValue(Convert.ToInt32(cmbPattern.SelectedItem.ToString()), sml.Value);
+                    // SSPRQ is rounded with 65535, as in sml_LostFocus.
+                    sml.Value = Common.RoundValue(cmbPattern.SelectedItem.ToString() == "SSPRQ"? 65535 : Convert.ToInt32(cmbPattern.SelectedItem.ToString()), sml.Value);
                 }
                 else
                 {
