@@ -196,6 +196,9 @@ namespace DSOGen3
             // Puts the main property grid back on the selected template's parameters. It becomes
             // null when no template node is selected.
             MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject = ((MainController.GetManager().FiltersTemplateTreeView.tvFiltersTemplates.SelectedItem as TreeViewNode)?.Content as FiltersTemplate)?.FilterParameters;
+            // The shared checkbox editor outlives this window, so its handler is released here.
+            if (App.Context.CustomEditorCollection.Where(ed => ed.EditorType == typeof(MLCheckboxEditor)).FirstOrDefault()?.Editor is MLCheckboxEditor ee)
+                ee.CheckBoxChecked -= CheckboxEditor_CheckBoxChecked;
         }
     }
 }

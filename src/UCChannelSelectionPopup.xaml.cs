@@ -214,6 +214,11 @@ namespace DSOGen3
 		private ObservableCollection<DependencyProperty> channelsVisibilityPropertiesList;
 
 		/// <summary>
+		/// True while UpdateButtonsState sets the switches from ChannelIdentifier.
+		/// </summary>
+		private bool updatingButtons;
+
+		/// <summary>
 		/// A slot is visible when its index is below the device's ChannelsInfo count. With 4
 		/// entries, channels one to four show and five to eight are hidden.
 		/// </summary>
@@ -247,9 +252,9 @@ namespace DSOGen3
 
 		private void tbtnChannelSelection_Changed(object sender, RoutedEventArgs e)
 		{
-			// Programmatic changes made before load leave ChannelIdentifier and the Apply/Cancel
-			// state untouched.
-			if (IsLoaded)
+			// Programmatic changes made before load, or by UpdateButtonsState, leave
+			// ChannelIdentifier and the Apply/Cancel state untouched.
+			if (IsLoaded && !updatingButtons)
 			{
 				// The eight switches give the first eight characters, and the padding keeps the
 				// length at 16. With channels one and three on, the result is "1010000000000000".
@@ -287,12 +292,12 @@ namespace DSOGen3
 		}
 
 		/// <summary>
-		/// ChannelIdentifier must hold at least eight characters, or indexing throws. After load,
-		/// each assignment raises the switch handler, which rebuilds ChannelIdentifier from the
-		/// switches as they stand at that moment.
+		/// ChannelIdentifier must hold at least eight characters, or indexing throws. The switch
+		/// handler does not run for these assignments, so ChannelIdentifier is read as it was set.
 		/// </summary>
 		public void UpdateButtonsState()
 		{
+			updatingButtons = true;
 			tbtnChannelOne.IsChecked = (ChannelIdentifier[0].ToString() == "1");
 			tbtnChannelTwo.IsChecked = (ChannelIdentifier[1].ToString() == "1");
 			tbtnChannelThree.IsChecked = (ChannelIdentifier[2].ToString() == "1");
@@ -301,7 +306,7 @@ namespace DSOGen3
 			tbtnChannelSix.IsChecked = (ChannelIdentifier[5].ToString() == "1");
 			tbtnChannelSeven.IsChecked = (ChannelIdentifier[6].ToString() == "1");
 			tbtnChannelEight.IsChecked = (ChannelIdentifier[7].ToString() == "1");
-
+			updatingButtons = false;
 		}
 		/// <summary>
 		/// Each append assigns the dependency property, so partial strings pass through it on the

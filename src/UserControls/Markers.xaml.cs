@@ -22,11 +22,11 @@ namespace DSOGen3.UserControls
 
         /// <summary>
         /// Registered under "_X1", the name of the private string property the text box binds to.
-        /// X1 is a numeric view over that text.
+        /// X1 is a numeric view over that text, which is empty until a marker is placed.
         /// </summary>
         public static readonly DependencyProperty X1Property =
             DependencyProperty.Register(
-            "_X1", typeof(string), typeof(Markers));
+            "_X1", typeof(string), typeof(Markers), new PropertyMetadata(""));
 
         public static readonly DependencyProperty Y1Property =
             DependencyProperty.Register(
@@ -34,7 +34,7 @@ namespace DSOGen3.UserControls
 
         public static readonly DependencyProperty X2Property =
             DependencyProperty.Register(
-            "_X2", typeof(string), typeof(Markers));
+            "_X2", typeof(string), typeof(Markers), new PropertyMetadata(""));
 
         public static readonly DependencyProperty Y2Property =
             DependencyProperty.Register(
@@ -112,8 +112,8 @@ namespace DSOGen3.UserControls
             {
                 // Mantissa and exponent are parsed apart so partial entries still give a number.
                 // "1.5E-05" gives 1.5 × 10^-5, a trailing "2E" gives 2, and "2E-" takes the
-                // exponent as -1, giving 0.2. Only an uppercase E is recognised, and empty or null
-                // text throws.
+                // exponent as -1, giving 0.2. Only an uppercase E is recognised, and empty text or
+                // a partial mantissa such as "." throws a FormatException.
                 double xExp = 0;
                 if (_X1.IndexOf('E') != -1 && _X1.IndexOf('E') < _X1.Length -1)
                 {
@@ -237,12 +237,22 @@ namespace DSOGen3.UserControls
         }
         #endregion
 
+        /// <summary>
+        /// While a box is empty or holds a partial entry that does not parse, the deltas keep
+        /// their last values.
+        /// </summary>
         public void DrawMarkers()
         {
             if (Graph!=null)
             {
-                DeltaX = X2 - X1;
-                DeltaY = Y2 - Y1;
+                try
+                {
+                    DeltaX = X2 - X1;
+                    DeltaY = Y2 - Y1;
+                }
+                catch (FormatException)
+                {
+                }
             }
         }
 

@@ -85,7 +85,8 @@ namespace DSOGen3.UserControls
                 this.TapsPropertyGrid.fill((MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject as FFEParams).Taps);
 
             // The grid raises this one event for both OK and Cancel, so either button closes the
-            // window.
+            // window. The grid is reused, so the handler is removed first to keep exactly one.
+            TapsPropertyGrid.Ok_Cancel_clicked -= TapsPropertyGrid_onOk;
             TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_onOk;
 
 

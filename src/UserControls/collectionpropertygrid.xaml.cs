@@ -131,7 +131,7 @@ namespace DSOGen3.UserControls
         /// </summary>
         private void btn_ok_OnClick(object sender, RoutedEventArgs e)
         {
-            var tree = ((MainController.GetManager().FiltersTemplateTreeView.tvFiltersTemplates.SelectedItem as TreeViewNode).Content);
+            var tree = ((MainController.GetManager().FiltersTemplateTreeView.tvFiltersTemplates.SelectedItem as TreeViewNode)?.Content);
             if (MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject is DFEParams)
             {
                 DFEParams dfe = MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject as DFEParams;

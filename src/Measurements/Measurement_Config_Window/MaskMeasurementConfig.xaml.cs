@@ -74,7 +74,15 @@ namespace DSOGen3.Measurements.Measurement_Config_Window
 			switch (textBox.LabelContent.ToString())
 			{
 				case "Mask Margin (%)":
-					maskConfig.marginPercent = Convert.ToDouble(textBox.TextBoxContent);
+					// On text that is not a number focus goes back and marginPercent keeps its old
+					// value.
+					if (!double.TryParse(textBox.TextBoxContent, out double marginPercent))
+					{
+						MLMsgBox.Show("Invalid Input");
+						textBox.Focus();
+						break;
+					}
+					maskConfig.marginPercent = marginPercent;
 					break;
 				case "Target Hit Ratio:":
 					// Accepts unsigned forms such as "0.5" or "1e-3"; on a mismatch focus goes

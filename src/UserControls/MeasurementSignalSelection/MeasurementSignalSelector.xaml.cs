@@ -169,6 +169,9 @@ namespace DSOGen3.UserControls.MeasurementSignalSelection
             Grid Grid = (checkBox.Parent as Grid);
             MeasurementSignalSelectionModel nodeContent = Grid.DataContext as MeasurementSignalSelectionModel;
             BindingOperations.SetBinding(checkBox, ToggleButton.IsCheckedProperty, new Binding("Selected") { Source = nodeContent, Mode = BindingMode.TwoWay });
+            // Loaded fires again when a node is re-expanded, so the handler is removed first to
+            // keep exactly one.
+            checkBox.Click -= Checkbox_Click;
             checkBox.Click += Checkbox_Click;
         }
         /// <summary>
