@@ -243,6 +243,12 @@ namespace DSOGen3
                     {
                         await Connect(txtIP.GetIp());
                     }
+                    catch (Fenlato.DSO.DotNet.SystemFramework.FileNotLoadedException ex)
+                    {
+                        if (MLMsgBox.Show("Fatal Error",
+                            ex.Message + ". Quiting...") == MessageBoxResult.OK)
+                            Application.Current.Shutdown();
+                    }
                     catch (Exception ex)
                     {
                         MLMsgBox.Show("DSO", ex.Message, MessageBoxButton.OK);
