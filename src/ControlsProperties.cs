@@ -493,7 +493,9 @@ namespace DSOGen3
             set { _isVerticalSettingsEnabled = value; NotifyPropertyChanged("IsVerticalSettingsEnabled"); }
         }
 
-        public bool IsOtherSettingsEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
+        // Unlike the panels below, stays enabled through continuous capture, whose loop draws each
+        // capture in the mode chosen at that moment.
+        public bool IsOtherSettingsEnabled => (!IsPhaseShifterProcessing && !IsCapturing || IsContinuousCaptureProcessing);
         public bool IsFilterPanelEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
         public bool IsFiltersTemplateTreeViewEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
         public bool IsMeasurementsPanelEnabled => !IsPhaseShifterProcessing && !IsCapturing && !IsContinuousCaptureProcessing;
