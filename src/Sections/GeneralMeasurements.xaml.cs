@@ -106,15 +106,16 @@ namespace DSOGen3.Sections
 
         /// <summary>
         /// Runs on every collection change and folds in only the last entry. With one entry, that
-        /// entry's values are taken as they stand and earlier running Min/Max are dropped. Standard
-        /// deviation is -1 in that case, since one reading has no spread.
+        /// entry's values are taken as they stand and earlier running Min/Max are dropped, and the
+        /// average is its DisplayValue, as CalculateAverage uses for more. Standard deviation is -1
+        /// in that case, since one reading has no spread.
         /// </summary>
         private void ValuesHistory_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             this.Min = ValuesHistory.Count == 1 ? ValuesHistory.Last().Min : Math.Min(this.Min, ValuesHistory.Last().Min);
             this.Max = ValuesHistory.Count == 1 ? ValuesHistory.Last().Max : Math.Max(this.Max, ValuesHistory.Last().Max);
             this.StandardDeviation = ValuesHistory.Count == 1 ? -1 : CalculateStandardDeviation();
-            this.Average  = ValuesHistory.Count == 1 ? ValuesHistory.Last().Value : CalculateAverage();
+            this.Average  = ValuesHistory.Count == 1 ? ValuesHistory.Last().DisplayValue : CalculateAverage();
         }
 
         /// <summary>

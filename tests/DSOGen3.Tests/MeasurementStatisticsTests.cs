@@ -39,5 +39,13 @@ namespace DSOGen3.Tests
             Assert.Equal((1.0, 3.0, 2.0), (stored.Min, stored.Max, stored.Average));
             Assert.Equal(Math.Sqrt(2.0 / 3.0), stored.StandardDeviation, 12);
         }
+
+        [Fact]
+        public void AverageOfOneReadingIsItsDisplayValue()
+        {
+            var itemValue = new MeasurementItemTypeValue() { Value = 0.002, DisplayValue = 2 };
+            itemValue.ValuesHistory.Add(new MeasurementItemTypeValue(itemValue));
+            Assert.Equal(2.0, itemValue.Average);
+        }
     }
 }
