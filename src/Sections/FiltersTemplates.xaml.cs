@@ -89,7 +89,10 @@ namespace DSOGen3.Sections
                         signalData = App.Context.LatestSignal.FindById(parent.Id);
                         if (signalData == null)
                         {
-                            MLMsgBox.Show("Please make sure to the correct Signal!");
+                            this.Dispatcher.Invoke(new Action(delegate ()
+                            {
+                                MLMsgBox.Show("Please make sure to the correct Signal!");
+                            }));
                             return;
                         }
                     }
@@ -215,9 +218,10 @@ namespace DSOGen3.Sections
             FiltersTemplate filtersTemplate ;
             if (tvFiltersTemplates.SelectedItem == null)
             {
-                // With no selection, the filter goes under the first root. With an empty tree,
-                // nothing is added.
+                // With no selection, the filter goes under the first root, which becomes the
+                // selection that Apply and OK add under. With an empty tree, nothing is added.
                 if (tvFiltersTemplates.Nodes.Count == 0) { MLMsgBox.Show("Failed to add requested filter."); return; }
+                tvFiltersTemplates.SelectedItem = tvFiltersTemplates.Nodes[0];
                 filtersTemplate = (tvFiltersTemplates.Nodes[0] as TreeViewNode).Content as FiltersTemplate;
             }
             else
@@ -431,11 +435,18 @@ namespace DSOGen3.Sections
             // Edits are committed on the UI thread before Prepare runs on the worker. UpdateTaps
             // runs after the await, back on the UI thread.
             filterTemplateToBeAdded.FilterParameters.ApplyChanges();
-            await Task.Run(() =>
+            try
             {
-                filterTemplateToBeAdded.Prepare(parentSignal);
-            });
-            filterTemplateToBeAdded.UpdateTaps();
+                await Task.Run(() =>
+                {
+                    filterTemplateToBeAdded.Prepare(parentSignal);
+                });
+                filterTemplateToBeAdded.UpdateTaps();
+            }
+            catch (Exception ex)
+            {
+                MLMsgBox.Show("Filter Failed", ex.Message);
+            }
 
             LoadingPanel.HideLoadingPanel((sender as FilterProperties).MainContextGrid);
         }
@@ -466,9 +477,9 @@ namespace DSOGen3.Sections
             await AddFilter(filterTemplateToBeAdded.FilterType, filterTemplateToBeAdded.FilterParameters);
 
             MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject = (sender as FilterProperties).Properties.filterParams;
-            // The selection is set to the template object, not a TreeViewNode, because FillTree
-            // replaced the nodes. PrepareFilters accepts either kind.
-            MainController.GetManager().FiltersTemplateTreeView.tvFiltersTemplates.SelectedItem = (sender as FilterProperties).filterTemplate;
+            // FillTree replaced the nodes, so the selection is the new node that holds the added
+            // template; it is null when the filter was not added.
+            MainController.GetManager().FiltersTemplateTreeView.tvFiltersTemplates.SelectedItem = tvFiltersTemplates.FindByFilterTemplateID((sender as FilterProperties).filterTemplate.Id);
             this.Dispatcher.Invoke(new Action(delegate ()
             {
              
@@ -607,7 +618,7 @@ namespace DSOGen3.Sections
             {
                 var signal = App.Context.LatestSignal.FindById(ft.Id);
                 // S-parameters are offered only when this node's signal carries S21 data.
-                miSaveS21.Visibility = signal.s21Data != null ? Visibility.Visible : Visibility.Collapsed;
+                miSaveS21.Visibility = signal?.s21Data != null ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
