@@ -428,6 +428,7 @@ namespace DSOGen3.Sections
                     };
                 }
                 ushort intEnabledChannels = App.Context.DSODevice.ConfigurationData.EnabledChannels;
+                ocEnabledChannels.Clear();
                 for (int i = 0; i < App.Context.DSODevice.ConfigurationData.ChannelCount; i++)
                 {
                     // Bit i of the EnabledChannels mask enables channel i. For example, mask 5
@@ -963,7 +964,9 @@ namespace DSOGen3.Sections
                 App.Context.DSODevice.ConfigurationData.phaseShifterSlices = (int)mainController.HorizontalSettingsPanelObj.ntbAccumulatedWaveform.Value;
                 App.Context.DSODevice.ConfigurationData.HardwareAverages = (int)mainController.HorizontalSettingsPanelObj.ntbNbOfHWAverages.Value;
                 App.Context.DSODevice.ConfigurationData.PTBEnabled = (bool)mainController.HorizontalSettingsPanelObj.chkbxPTB.IsChecked;
-                App.Context.DSODevice.ConfigurationData.PTBFrequency = Double.Parse(mainController.HorizontalSettingsPanelObj.tbPTBFrequency.TextBoxContent);
+                // An empty box, allowed while PTB is unchecked, keeps the configured frequency.
+                if (!string.IsNullOrEmpty(mainController.HorizontalSettingsPanelObj.tbPTBFrequency.TextBoxContent))
+                    App.Context.DSODevice.ConfigurationData.PTBFrequency = Double.Parse(mainController.HorizontalSettingsPanelObj.tbPTBFrequency.TextBoxContent);
                 App.Context.DSODevice.ConfigurationData.IsPNQDoubled = (bool)chkbxPNQDoubled.IsChecked;
 
                 // With the phase shifter, the sampling frequency follows the input frequency. The
