@@ -26,6 +26,15 @@ namespace DSOGen3.Sections
                     // per side.
                     var halfValue = (value / 2);
 
+                    // A new count replaces the buttons and layout of the previous one.
+                    LeftChannelsGrid.Children.Clear();
+                    RightChannelsGrid.Children.Clear();
+                    LeftChannelsGrid.RowDefinitions.Clear();
+                    LeftChannelsGrid.ColumnDefinitions.Clear();
+                    RightChannelsGrid.RowDefinitions.Clear();
+                    RightChannelsGrid.ColumnDefinitions.Clear();
+                    AddedChannels.Clear();
+
                     // With buttons present, the image keeps only the middle column between the two
                     // groups.
                     ImgChannel.SetValue(Grid.ColumnSpanProperty, 1);
@@ -186,6 +195,8 @@ namespace DSOGen3.Sections
             InitializeComponent();
             // Bindings in the XAML resolve against this control's own properties.
             this.DataContext = this;
+            // Each control gets its own list; the property's default is one list shared by all.
+            AddedChannels = new List<UCChannel>();
 
             // This must run after InitializeComponent, because the setter uses the named grids and
             // the image. The default of 4 gives two stacked buttons on each side.
