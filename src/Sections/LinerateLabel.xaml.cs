@@ -10,8 +10,8 @@ namespace DSOGen3.Sections
     public partial class LinerateLabel : UserControl, IMLVisual
     {
         /// <summary>
-        /// The change callback fires only when the value differs from the current one. The 0.0
-        /// default is never written to lbl_value, which stays blank until a different rate is set.
+        /// The change callback fires only when the value differs from the current one, so the
+        /// constructor writes the 0.0 default to lbl_value.
         /// </summary>
         public static readonly DependencyProperty LinerateProperty =
            DependencyProperty.Register("Linerate", typeof(double), typeof(LinerateLabel), //Registers a dependency property with the specified 
@@ -24,7 +24,7 @@ namespace DSOGen3.Sections
         }
 
         /// <summary>
-        /// By the same rule, lbl_unit stays blank while Unit remains at its "Gbps" default.
+        /// By the same rule, the constructor writes the "Gbps" default to lbl_unit.
         /// </summary>
         public static readonly DependencyProperty UnitProperty =
            DependencyProperty.Register("Unit", typeof(string), typeof(LinerateLabel),
@@ -39,6 +39,8 @@ namespace DSOGen3.Sections
         public LinerateLabel()
         {
             InitializeComponent();
+            this.lbl_value.Text = Linerate.ToString();
+            this.lbl_unit.Text = Unit;
             // Applies the saved theme at construction. ChangeVisual reapplies it when the theme
             // changes.
             MLThemes.MLThemeManager.SetTheme(this.grdLineRateTbx, App.Context.UserSettings.Theme);
