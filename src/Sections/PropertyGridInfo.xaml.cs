@@ -116,9 +116,9 @@ namespace DSOGen3.Sections
 
         private void PropertyInfoGrid_ValueChanged(object sender, Syncfusion.Windows.PropertyGrid.ValueChangedEventArgs args)
         {
-            // Compares text forms, with a null old value read as empty, so re-entering the same
+            // Compares text forms, with a null value read as empty, so re-entering the same
             // value raises no event.
-            if (args.NewValue.ToString().Equals(args.OldValue == null ? "" : args.OldValue.ToString()))
+            if ((args.NewValue == null ? "" : args.NewValue.ToString()).Equals(args.OldValue == null ? "" : args.OldValue.ToString()))
                 return;
 
             if (args.Property.SelectedObject != null)
