@@ -20,7 +20,8 @@ namespace DSOGen3.Sections
         #region "Constants"
         private const string MESSAGEBINDING = "Message";
         /// <summary>
-        /// Raised with the parsed frequency text as entered, with no unit conversion applied.
+        /// Raised with the parsed frequency text as entered, or in "Rate /" mode the frequency worked
+        /// out from the divisor, with no unit conversion applied.
         /// </summary>
         public delegate void ClockModeChangedEventHandler(double clockFrequency);
         public event ClockModeChangedEventHandler OnClockModeChanged;
@@ -135,9 +136,10 @@ namespace DSOGen3.Sections
         }
 
         /// <summary>
-        /// Checked toggle sends ClockFrequency, the external reference; unchecked sends
-        /// ClockBypassFrequency. Text that fails to parse is ignored: no event is raised and no
-        /// message is shown.
+        /// Checked toggle sends ClockFrequency, the external reference, or with "Rate /" selected
+        /// the frequency worked out from ClockRateOver as a mode change does; unchecked sends
+        /// ClockBypassFrequency. Text that fails to parse, or a zero divisor, is ignored: no event
+        /// is raised and no message is shown.
         /// </summary>
         private void ApplyLinerate()
         {
@@ -146,7 +148,12 @@ namespace DSOGen3.Sections
                 double value = 0;
                 if (tbtnExtBypass.IsChecked.Value)
                 {
-                    if (double.TryParse(ClockFrequency, out value))
+                    if (SelectedClockReference == "Rate /")
+                    {
+                        if (double.TryParse(ClockRateOver, out value) && value != 0)
+                            OnClockModeChanged?.Invoke((LineRate * 1000) / value);
+                    }
+                    else if (double.TryParse(ClockFrequency, out value))
                         OnClockModeChanged?.Invoke(value);
                 }
                 else
