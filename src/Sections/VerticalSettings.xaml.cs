@@ -111,6 +111,7 @@ namespace DSOGen3.Sections
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             cmbWavelength.ItemsSource = lstWavelength;
+            cmbAOPOffset.ItemsSource = lstAOPOffset;
             cmbOpticalBW.ItemsSource = lstOpticalBW;
         }
 
@@ -178,14 +179,14 @@ namespace DSOGen3.Sections
         }
 
         /// <summary>
-        /// Return commits typed text that is not one of the presets. Empty text sets the bandwidth
-        /// to null.
+        /// Return commits typed text that is not one of the presets, read with a dot as the decimal
+        /// separator whatever the regional setting. Empty text sets the bandwidth to null.
         /// </summary>
         private void cmbOpticalBW_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
-                SelectedBWValue = string.IsNullOrEmpty(cmbOpticalBW.ComboboxText) ? null : (double?)Convert.ToDouble(cmbOpticalBW.ComboboxText);
+                SelectedBWValue = string.IsNullOrEmpty(cmbOpticalBW.ComboboxText) ? null : (double?)Convert.ToDouble(cmbOpticalBW.ComboboxText, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
