@@ -38,8 +38,9 @@ namespace DSOGen3.Sections
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // The relative file name resolves against the process working directory.
-            txtbxReleaseNotes.Text = File.ReadAllText("Release Notes.txt");
+            // The file is copied beside the program, so it is read from there, whatever the
+            // working directory.
+            txtbxReleaseNotes.Text = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Release Notes.txt"));
         }
 
         private void btnLogs_OnClick(object sender, RoutedEventArgs e)
