@@ -309,7 +309,7 @@ namespace DSOGen3.Sections
 
         private void ntbSamplesPerSymbol_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (ntbSamplesPerSymbol.Value != App.Context.DSODevice.ConfigurationData.samplesPerBit)
+            if (ntbSamplesPerSymbol.Value != (App.Context.DSODevice.ConfigurationData.UsePhaseShifter ? App.Context.DSODevice.ConfigurationData.PhaseShifterSteps : App.Context.DSODevice.ConfigurationData.samplesPerBit))
             {
                 UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
 

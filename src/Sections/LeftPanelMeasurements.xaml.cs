@@ -453,6 +453,28 @@ namespace DSOGen3.Sections
                     popOut.Children.Add(new ScaleTransform());
                     amplitudeMeasurements_Dark.Value.Last().RenderTransform = popOut;
                     amplitudeMeasurements_Dark.Value.Last().RenderTransformOrigin = new Point(0.5, 0.5);
+
+                    amplitudeMeasurements_Light.Value.Add(new UCMeasurement()
+                    {
+                        MeasurementContent = "TDEC",
+                        ToggleEnabledImage = "/Images/Light/Measurements/TDEC_Enabled.png",
+                        ToggleDisabledImage = "/Images/Light/Measurements/TDEC_Disabled.png",
+                        ToggleHoverImage = "/Images/Light/Measurements/TDEC_Hover.png",
+                        CodingAvailability = UCMeasurement.Mode.NRZ,
+                        MeasurementEnum = MeasurementItemUI.MeasurementItemUI_TransmitterDispersiveEyeClosure,
+                        SelectedMode = Modes.Eye
+                    });
+
+                    amplitudeMeasurements_Light.Value.Last().OnAddMeasurementClick += Filt_OnAddMeasurementClick;
+                    amplitudeMeasurements_Light.Value.Last().OnRemoveMeasurementClick += Filt_OnRemoveMeasurementClick;
+                    amplitudeMeasurements_Light.Value.Last().OnMouseClicked += Filt_OnMouseClicked;
+                    amplitudeMeasurements_Light.Value.Last().MouseEnter += new MouseEventHandler(Filt_MouseEnter);
+                    amplitudeMeasurements_Light.Value.Last().MouseLeave += new MouseEventHandler(Filt_MouseLeave);
+
+                    var popOut1 = new TransformGroup();
+                    popOut1.Children.Add(new ScaleTransform());
+                    amplitudeMeasurements_Light.Value.Last().RenderTransform = popOut1;
+                    amplitudeMeasurements_Light.Value.Last().RenderTransformOrigin = new Point(0.5, 0.5);
                 }
 
                 // Added is set only when a device exists. Rebinds before a device connects show
@@ -1053,9 +1075,9 @@ namespace DSOGen3.Sections
                         new UCMeasurement()
                         {
                             MeasurementContent = "Eye Height(V) BER",
-                            ToggleEnabledImage = "/Images/Light/Measurements/Eye_Height_V_Enabled.png",
-                            ToggleDisabledImage = "/Images/Light/Measurements/Eye_Height_V_Disabled.png",
-                            ToggleHoverImage = "/Images/Light/Measurements/Eye_Height_V_Hover.png",
+                            ToggleEnabledImage = "/Images/Light/Measurements/Eye_Height_V_BER_Enabled.png",
+                            ToggleDisabledImage = "/Images/Light/Measurements/Eye_Height_V_BER_Disabled.png",
+                            ToggleHoverImage = "/Images/Light/Measurements/Eye_Height_V_BER_Hover.png",
                             CodingAvailability = UCMeasurement.Mode.Pam4,
                             MeasurementEnum = MeasurementItemUI.MeasurementItemUI_PAM4_EyeVertical_BER,
                             SelectedMode = Modes.Eye
