@@ -606,8 +606,8 @@ namespace DSOGen3.Sections
             if (ft.Parent == null) App.Context.Controls.FTRemoveOptionVisible = false;
             else App.Context.Controls.FTRemoveOptionVisible = true;
 
-            //MenuItem save data button
-            miSaveData.Visibility = (App.Context.LatestSignal != null && !App.Context.DSODevice.ConfigurationData.IsSimulating) ? Visibility.Visible : Visibility.Collapsed;
+            //MenuItem save data button, offered only when this node has signal data to save
+            miSaveData.Visibility = (App.Context.LatestSignal?.FindById(ft.Id) != null && !App.Context.DSODevice.ConfigurationData.IsSimulating) ? Visibility.Visible : Visibility.Collapsed;
 
             //MenuItem save S21 button
             if (App.Context.LatestSignal == null)
