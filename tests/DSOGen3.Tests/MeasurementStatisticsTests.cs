@@ -51,5 +51,13 @@ namespace DSOGen3.Tests
             data.MeasurementItems.Clear();
             Assert.Equal((double.MaxValue, double.MinValue), (data.Min, data.Max));
         }
+
+        [Fact]
+        public void AverageOfOneReadingIsItsDisplayValue()
+        {
+            var itemValue = new MeasurementItemTypeValue() { Value = 0.002, DisplayValue = 2 };
+            itemValue.ValuesHistory.Add(new MeasurementItemTypeValue(itemValue));
+            Assert.Equal(2.0, itemValue.Average);
+        }
     }
 }
