@@ -231,12 +231,12 @@ namespace DSOGen3
                                 if (App.Context.DSODevice.ConfigurationData.Gain_thresholdCounter < 10)
                                     break;
 
-                                // When the count reaches 10 the counter restarts and the second
-                                // gain is taken.
+                                // When the count reaches 10 the counter restarts and the unchanged
+                                // condition is tested again. The next pass counts 1 and breaks
+                                // with useFirstGain set.
                                 App.Context.DSODevice.ConfigurationData.Gain_thresholdCounter = 0;
                                 App.Context.Controls.AOPLevel = true;
                                 useFirstGain = false;
-                                break;
                             }
 
                             // The hardware resolution and both level flags are written here.
