@@ -461,10 +461,10 @@ namespace DSOGen3
                     App.Context.Controls.IsPhaseShifterProcessing = false;
                     App.Context.Controls.IsVerticalSettingsEnabled = true;
                 }
-                base.Dispatcher.Invoke(captureDone1, DispatcherPriority.Background);
+                base.Dispatcher.Invoke(UpdateModeGraphs, DispatcherPriority.Background);
                 if (App.Context.LatestSignal != null && !App.Context.Controls.PhaseShifterErrorOccured)
                 {
-                    base.Dispatcher.Invoke(generateMeasurements);
+                    base.Dispatcher.Invoke(GenerateMeasurements);
                 }
 
                 if (App.Context.Controls.PhaseShifterErrorOccured)
@@ -485,9 +485,9 @@ namespace DSOGen3
                     Monitor.Pulse(_object);
                 }
             }
-            // captureDone2 runs even when the capture was cancelled or failed. captureDone1 and
+            // ResetCaptureDisplay runs even when the capture was cancelled or failed. UpdateModeGraphs and
             // the measurements run only on success.
-            base.Dispatcher.Invoke(captureDone2);
+            base.Dispatcher.Invoke(ResetCaptureDisplay);
         }
         private void ProcessingEngine_OnCapturePartitionReceived(object sender, CapturePartitionEventArgs args)
         {

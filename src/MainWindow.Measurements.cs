@@ -55,13 +55,10 @@ namespace DSOGen3
 
         /// <summary>
         /// This is a static monitor shared by all instances. It serialises the Measurements.Apply
-        /// calls made through the FiltersTemplate overload, and eo pulses it.
+        /// calls made through the FiltersTemplate overload, and GenerateMeasurements pulses it.
         /// </summary>
         private static readonly object _object = new object();
         public static int s21PolygonCount = 0;
-        private Action captureDone1 => en;
-        private Func<Task> generateMeasurements => eo;
-        private Action captureDone2 => ep;
         
         #endregion
 
@@ -312,7 +309,7 @@ namespace DSOGen3
             }
         }
 
-        private async Task eo()
+        private async Task GenerateMeasurements()
         {
             foreach (List<SignalMeasurement> items in App.Context.SelectedMeasurements.Values)
             {
@@ -353,13 +350,13 @@ namespace DSOGen3
         #endregion
 
         #region Some Shit
-        private void ek()
+        private void DisconnectOnConnectionDown()
         {
             MLMsgBox.Show("Connection Failure", "Connection is down!", MessageBoxType.Error);
             Disconnect();
         }
 
-        private void el()
+        private void DisconnectOnProbeFailures()
         {
             Disconnect();
             MLMsgBox.Show("Too many failures while probing device. Disconnected");
@@ -369,7 +366,7 @@ namespace DSOGen3
         /// Only S21 and Jit modes change the graphs; any other mode leaves them untouched. In each
         /// mode, annotations for measurements belonging to other modes are hidden.
         /// </summary>
-        private void en()
+        private void UpdateModeGraphs()
         {
             if (App.Context.UserSettings.Mode == Modes.S21)
             {
@@ -440,7 +437,7 @@ namespace DSOGen3
         }
         #endregion
 
-        private void ep()
+        private void ResetCaptureDisplay()
         {
             foreach (var g in MainController.GraphDictObj.Values)
             {
@@ -451,7 +448,7 @@ namespace DSOGen3
             App.Context.Controls.PlayPauseImage = "/Images/Dark/PlayIconGray.png";
         }
 
-        private void er()
+        private void ShowMainLoadingPanel()
         {
             LoadingPanel.LoadingText = "";
             LoadingPanelProperties loadingPanelProps = new LoadingPanelProperties();
@@ -466,9 +463,9 @@ namespace DSOGen3
             LoadingPanel.ShowLoadingPanel(this.MainContext, loadingPanelProps);
         }
 
-        private void es()
+        private void HideMainLoadingPanel()
         {
-            // This hides the overlay that er shows on MainContext.
+            // This hides the overlay that ShowMainLoadingPanel shows on MainContext.
             LoadingPanel.HideLoadingPanel(this.MainContext);
         }
     }
