@@ -56,9 +56,9 @@ namespace DSOGen3
         private void ConfigSettings_OnGaussianValueChanged(double value)
         {
             // The lock is held across the whole redraw, so the new filter value and every graph's
-            // render are applied together with respect to other code locking _object. Graphs with
+            // render are applied together with respect to other code locking _captureLock. Graphs with
             // no signal are skipped.
-            lock (_object)
+            lock (_captureLock)
             {
                 GaussianFilterValue = value;
                 foreach (Graph g in MainController.GraphDictObj.Values)

@@ -412,7 +412,7 @@ namespace DSOGen3
         /// </summary>
         private void ProcessingEngine_OnPhaseShifterPartitionError(object sender, CaptureErrorEventArgs args)
         {
-            lock (_object)
+            lock (_captureLock)
             {
                 var result = MessageBoxResult.Yes;
                 base.Dispatcher.Invoke(new Action(() =>
@@ -479,10 +479,10 @@ namespace DSOGen3
             }
             else if (CancellationToken.IsCancellationRequested)
             {
-                // A pause during a pass releases the continuous loop waiting on _object.
-                lock (_object)
+                // A pause during a pass releases the continuous loop waiting on _captureLock.
+                lock (_captureLock)
                 {
-                    Monitor.Pulse(_object);
+                    Monitor.Pulse(_captureLock);
                 }
             }
             // ResetCaptureDisplay runs even when the capture was cancelled or failed. UpdateModeGraphs and
@@ -503,7 +503,7 @@ namespace DSOGen3
             {
                 // Graph signals are swapped under the same lock the error handler takes, so a swap
                 // never interleaves with the error prompt.
-                lock (_object)
+                lock (_captureLock)
                 {
                     graph.DeviceSignal = args.Signal.FindById(graph.ID);
                 }

@@ -188,7 +188,7 @@ namespace DSOGen3
         {
             // This takes the same lock as the capture code, so resizing never runs during a locked
             // capture step.
-            lock (_object)
+            lock (_captureLock)
             {
                 var sci = (sender as System.Windows.Controls.Grid).Children[0] as Sections.Graph;
                 // The new size is applied before auto-scaling, so the fit uses the current
@@ -211,7 +211,7 @@ namespace DSOGen3
 
         public void G_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            lock (_object)
+            lock (_captureLock)
             {
                 var g = sender as Sections.Graph;
                 // Graphs with no signal are skipped. Min and Max would throw on an empty
@@ -551,7 +551,7 @@ namespace DSOGen3
                 var accumulate = App.Context.DSODevice.ConfigurationData.Accumulate;
                 var phaseshifter = App.Context.DSODevice.ConfigurationData.UsePhaseShifter;
 
-                lock (_object)
+                lock (_captureLock)
                 {
                     // A second run request while the phase shifter is processing acts as a stop.
                     // It cancels the work, re-enables vertical settings and hides the loading
@@ -572,7 +572,7 @@ namespace DSOGen3
                 App.Context.Controls.IsVerticalSettingsEnabled = false;
                 App.Context.Controls.IsPhaseShifterProcessing = true;
                     CancellationToken = new CancellationTokenSource();
-                    // GetSignal runs while _object is held, so resize handlers that take the same
+                    // GetSignal runs while _captureLock is held, so resize handlers that take the same
                     // lock wait until the capture returns.
                     GetSignal();
                 Dispatcher.Invoke(() =>
@@ -647,12 +647,12 @@ namespace DSOGen3
                     });
 
                     GetSignal();
-                    lock (_object)
+                    lock (_captureLock)
                     {
-                        // Each pass blocks here until another thread pulses _object, so the loop
+                        // Each pass blocks here until another thread pulses _captureLock, so the loop
                         // fetches one signal per pulse. Because the wait holds no token,
                         // cancelling alone does not wake it.
-                        Monitor.Wait(_object);
+                        Monitor.Wait(_captureLock);
                     }
                 }
             }, CancellationToken.Token);

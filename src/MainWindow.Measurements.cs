@@ -57,7 +57,7 @@ namespace DSOGen3
         /// This is a static monitor shared by all instances. It serialises the Measurements.Apply
         /// calls made through the FiltersTemplate overload, and GenerateMeasurements pulses it.
         /// </summary>
-        private static readonly object _object = new object();
+        private static readonly object _captureLock = new object();
         public static int s21PolygonCount = 0;
         
         #endregion
@@ -158,7 +158,7 @@ namespace DSOGen3
                     }
                     return await Task.Run(() =>
                     {
-                        lock (_object)
+                        lock (_captureLock)
                         {
                             return Fenlato.DSO.DotNet.SystemFramework.Measurements.Apply(measurements, mode,
                                 config, signalData, channel, mask);
@@ -338,12 +338,12 @@ namespace DSOGen3
                 }
             }
 
-            lock (_object)
+            lock (_captureLock)
             {
-                // Monitor.Pulse must be called while holding the lock on _object, or it throws
-                // SynchronizationLockException. It wakes one thread waiting on _object, and only
+                // Monitor.Pulse must be called while holding the lock on _captureLock, or it throws
+                // SynchronizationLockException. It wakes one thread waiting on _captureLock, and only
                 // after every matching measurement has been re-measured.
-                Monitor.Pulse(_object);
+                Monitor.Pulse(_captureLock);
             }
 
         }
