@@ -201,7 +201,7 @@ namespace DSOGen3
                 {
                     var filterParams = args.Property.SelectedObject as BaseFilterParams;
                     DSOGen3.Sections.Graph graph;
-                    int s21PolygonCountn;
+                    int polygonIndex;
 
                     if (filterParams != null)
                     { 
@@ -241,9 +241,9 @@ namespace DSOGen3
                             if (App.Context.UserSettings.Mode == Modes.Jit) {
                                 // Recolours each jitter polygon by the mode-plus-index suffix it
                                 // was given when added in RenderSciChart.
-                                for (s21PolygonCountn = 0; s21PolygonCountn < s21PolygonCount; s21PolygonCountn++) {
+                                for (polygonIndex = 0; polygonIndex < s21PolygonCount; polygonIndex++) {
                                     graph.GraphManager.RefreshGraphCurveColor(graph.Name, DSOGraphManager.InitialGraphType.Jitter, graph.GraphColor, graph.DeviceSignal.ParentSignal.Data[graph.ChannelIndex].xPattern, graph.DeviceSignal.yValuesDoubled,
-                                    graph.DeviceSignal.heatMapPattern, null, App.Context.UserSettings.Mode.ToString() + s21PolygonCountn.ToString());
+                                    graph.DeviceSignal.heatMapPattern, null, App.Context.UserSettings.Mode.ToString() + polygonIndex.ToString());
                                 }
                             }
 
