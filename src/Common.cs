@@ -112,13 +112,13 @@ namespace DSOGen3
             List<double> values2 = new List<double>();
 
             // The tail from j onward moves to the front and the elements before j follow it.
-            int j = NbOfSteps < 0 ? (int)Math.Abs(NbOfSteps) : inputValues.Count - NbOfSteps;
+            int j = NbOfSteps < 0 ? Math.Abs(NbOfSteps) : inputValues.Count - NbOfSteps;
             for (; j < inputValues.Count; j++)
             {
                 values1.Add(inputValues[j]);
             }
             int j1 = 0;
-            for (; j1 < (NbOfSteps < 0 ? (int)Math.Abs(NbOfSteps) : inputValues.Count - NbOfSteps); j1++)
+            for (; j1 < (NbOfSteps < 0 ? Math.Abs(NbOfSteps) : inputValues.Count - NbOfSteps); j1++)
             {
                 values2.Add(inputValues[j1]);
             }
