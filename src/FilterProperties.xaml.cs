@@ -129,9 +129,8 @@ namespace DSOGen3
 
         void FilterProperties_Loaded(object sender, RoutedEventArgs e)
         {
-            var fp = this.filterTemplate;
             // The grid edits the template's parameter object itself.
-            Properties.PropertyInfoGrid.SelectedObject = fp.FilterParameters;
+            Properties.PropertyInfoGrid.SelectedObject = this.filterTemplate.FilterParameters;
         }
 
 
