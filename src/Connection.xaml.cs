@@ -66,21 +66,21 @@ namespace DSOGen3
             {
                 Margin = new Thickness(0)
             };
-            ListBox t = ppIpList.Child as ListBox;
+            ListBox ipList = ppIpList.Child as ListBox;
             // The list follows IpAddressHistory on the context instead of keeping its own copy.
-            t.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding()
+            ipList.SetBinding(ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding()
             {
                 Source = App.Context,
                 Path = new PropertyPath("IpAddressHistory")
             });
-            t.PreviewMouseUp += T_PreviewMouseUp;
+            ipList.PreviewMouseUp += IpList_PreviewMouseUp;
         }
 
         /// <summary>
         /// The ListBox selects on mouse down, so by mouse up SelectedItem holds the clicked entry.
         /// -1 means nothing is selected yet.
         /// </summary>
-        private void T_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void IpList_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             if ((sender as ListBox).SelectedIndex == -1)
                 return;
