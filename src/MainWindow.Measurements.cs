@@ -349,7 +349,7 @@ namespace DSOGen3
         }
         #endregion
 
-        #region Some Shit
+        #region Helpers
         private void DisconnectOnConnectionDown()
         {
             MLMsgBox.Show("Connection Failure", "Connection is down!", MessageBoxType.Error);
