@@ -47,7 +47,7 @@ namespace DSOGen3
             // out of the grid.
             if (selectedType == typeof(CtleParams))
             {
-                var CtleType = ((sender as MLPropertyGrid).SelectedObject as CtleParams).Type;
+                var ctleType = ((sender as MLPropertyGrid).SelectedObject as CtleParams).Type;
                 switch (property.Name)
                 {
                     case "CtleGain2":
@@ -57,7 +57,7 @@ namespace DSOGen3
                     case "CtlePole2":
                     case "Amplifier":
                         {
-                            e.Cancel = CtleType != CtleType.Custom;
+                            e.Cancel = ctleType != CtleType.Custom;
                             break;
                         }
                 }
