@@ -35,7 +35,7 @@ namespace DSOGen3
             {
                 enabledChannels[i] = App.Context.DSODevice.DisplayConfig.ChannelsInfo[i].Enabled;
             }
-            ChannelSelectionControl.UpdateChannelIdentifer(enabledChannels);
+            ChannelSelectionControl.UpdateChannelIdentifier(enabledChannels);
             ChannelSelectionControl.EnabledChannels = App.Context.DSODevice.ConfigurationData.EnabledChannels;
         }
         private void PropertyGridObj_OnAutoGeneratingPropertyGridItem(object sender, AutoGeneratingPropertyGridItemEventArgs e)
@@ -370,7 +370,7 @@ namespace DSOGen3
                 {
                     enabledChannels[i] = App.Context.DSODevice.DisplayConfig.ChannelsInfo[i].Enabled;
                 }
-                ChannelSelectionControl.UpdateChannelIdentifer(enabledChannels);
+                ChannelSelectionControl.UpdateChannelIdentifier(enabledChannels);
                 ChannelSelectionControl.EnabledChannels = App.Context.DSODevice.ConfigurationData.EnabledChannels;
             }
 

@@ -313,16 +313,16 @@ namespace DSOGen3
 		/// way. The result is padded with '0' to 16 characters, and longer arrays are kept at full
 		/// length. A null array throws. For example, {true, false, true} gives "1010000000000000".
 		/// </summary>
-		public void UpdateChannelIdentifer(bool[] enabledChannelIndex)
+		public void UpdateChannelIdentifier(bool[] enabledChannels)
 		{
 			ChannelIdentifier = "";
-			for (int i = 0; i < enabledChannelIndex.Length; i++)
+			for (int i = 0; i < enabledChannels.Length; i++)
 			{
-				ChannelIdentifier += enabledChannelIndex[i] ? "1" : "0";
+				ChannelIdentifier += enabledChannels[i] ? "1" : "0";
 			}
-			if (enabledChannelIndex.Length < 16)
+			if (enabledChannels.Length < 16)
 			{
-				for (int i = enabledChannelIndex.Length; i < 16; i++)
+				for (int i = enabledChannels.Length; i < 16; i++)
 				{
 					ChannelIdentifier += "0";
 				}
