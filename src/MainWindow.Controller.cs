@@ -100,8 +100,8 @@ namespace DSOGen3
                 {
                     // Each graph's chart is found by the child name "graph"; any theme other than
                     // Dark gets the White chart theme.
-                    var obj = ML.Helpers.FindChildByName<DSOGraphManager.SciGraph>(g, "graph");
-                    obj.SetGraphTheme(App.Context.UserSettings.Theme == MLThemes.Themes.Dark ? DSOGraphManager.GraphTheme.Dark : DSOGraphManager.GraphTheme.Light);
+                    var sciGraph = ML.Helpers.FindChildByName<DSOGraphManager.SciGraph>(g, "graph");
+                    sciGraph.SetGraphTheme(App.Context.UserSettings.Theme == MLThemes.Themes.Dark ? DSOGraphManager.GraphTheme.Dark : DSOGraphManager.GraphTheme.Light);
                 }
 
                 this.MainController.PropertyGridObj.PropertyInfoGrid.ChangeVisual(App.Context.UserSettings.Theme);
@@ -111,7 +111,7 @@ namespace DSOGen3
             }, System.Windows.Threading.DispatcherPriority.ContextIdle);
         }
 
-        private void DevicePropeptiesPanelObj_OnChannelSelectionClick(object sender, EventArgs e)
+        private void DevicePropertiesPanelObj_OnChannelSelectionClick(object sender, EventArgs e)
         {
             // The channel count and button state are refreshed before the size is read from the
             // visibility flags.

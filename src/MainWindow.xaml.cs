@@ -470,7 +470,7 @@ namespace DSOGen3
                 MainController.DevicePropertiesPanelObj.OnClockFrequencyPreviewMouseUp += DevicePropertiesPanelObj_OnClockFrequencyPreviewMouseUp;
 
                 MainController.DevicePropertiesPanelObj.OnEyeModeClick += HeaderPanelObj_OnEyeModeClick;
-                MainController.DevicePropertiesPanelObj.OnChannelSelectionClick += DevicePropeptiesPanelObj_OnChannelSelectionClick;
+                MainController.DevicePropertiesPanelObj.OnChannelSelectionClick += DevicePropertiesPanelObj_OnChannelSelectionClick;
               
                 MainController.DevicePropertiesPanelObj.ConfigSettings.OnConfigSettingMenuItemClick += OnMeasurementMenuItemSelected;
                 MainController.DevicePropertiesPanelObj.ConfigSettings.OnRun += ConfigSettings_OnRun;
