@@ -64,12 +64,12 @@ namespace DSOGen3
                         #region Marker Implementation
                         // Marker-----------------------------------------
                         // Find max and min value of X and Y of signal
-                        var xMinMax = graph.DeviceSignal.xEyeDoubled.Min();
+                        var signalXMin = graph.DeviceSignal.xEyeDoubled.Min();
                         // Min and Max throw InvalidOperationException on an empty sequence, so a
                         // signal reaching here needs at least one x and one y value.
-                        var xMaxMin = graph.DeviceSignal.xEyeDoubled.Max();
-                        var yMinMax = graph.DeviceSignal.yValues.Min();
-                        var yMaxMin = graph.DeviceSignal.yValues.Max();
+                        var signalXMax = graph.DeviceSignal.xEyeDoubled.Max();
+                        var signalYMin = graph.DeviceSignal.yValues.Min();
+                        var signalYMax = graph.DeviceSignal.yValues.Max();
 
                         // Without stored zoom bounds, both markers stay at (0, 0).
                         Point oldMarker1 = new Point();
