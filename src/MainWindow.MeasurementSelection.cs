@@ -132,7 +132,7 @@ namespace DSOGen3
 
             // Only this one measurement is requested, and every results lookup below uses the same
             // key.
-            MeasurementItemUI[] d = new MeasurementItemUI[] { measurement.MeasurementEnum.Value };
+            MeasurementItemUI[] requestedMeasurements = new MeasurementItemUI[] { measurement.MeasurementEnum.Value };
 
             List<SignalMeasurement> displayedMeasurements = new List<SignalMeasurement>();
             ObservableCollection<MeasurementDetailModel> displayedMeasurementsToDisplay = new ObservableCollection<MeasurementDetailModel>();
@@ -144,7 +144,7 @@ namespace DSOGen3
             // True when the phase shifter is off, or when the number of waveforms equals the
             // configured slice count. When false, the selection is stored but nothing is computed,
             // and the user is told at the end that a complete capture is needed.
-            bool TX3OtherSliceCheck = App.Context.DSODevice.ConfigurationData.UsePhaseShifter == false || App.Context.Controls.NumberOfWaveforms == App.Context.DSODevice.ConfigurationData.phaseShifterSlices;
+            bool isCaptureComplete = App.Context.DSODevice.ConfigurationData.UsePhaseShifter == false || App.Context.Controls.NumberOfWaveforms == App.Context.DSODevice.ConfigurationData.phaseShifterSlices;
             // Removed signals are handled first, so they are out of the selection before the
             // existing-items pass runs and are not refreshed. Only the first SignalMeasurement
             // with that ID is taken out of the selection.
@@ -163,15 +163,15 @@ namespace DSOGen3
             }
 
             // This runs over a copy because items are removed inside the loop.
-            if (App.Context.LatestSignal != null && TX3OtherSliceCheck)
+            if (App.Context.LatestSignal != null && isCaptureComplete)
                 foreach (var item in App.Context.SelectedMeasurements[measurement.MeasurementEnum.Value].ToList())
                 {
                     string signalId = item.SignalId;
 
-                    var filterTemplateDeleteWelCloseGroup = MainController.FiltersTemplateTreeView.tvFiltersTemplates.FindByFilterTemplateID(signalId).Content as FiltersTemplate;
+                    var filterTemplate = MainController.FiltersTemplateTreeView.tvFiltersTemplates.FindByFilterTemplateID(signalId).Content as FiltersTemplate;
                     // This is the index of the root template in FiltersTemplates, or -1 when the
                     // root is not in that list. ApplyMeasurement receives it.
-                    int index = App.Context.FiltersTemplates.ToList().IndexOf(filterTemplateDeleteWelCloseGroup.FindRootTemplate());
+                    int index = App.Context.FiltersTemplates.ToList().IndexOf(filterTemplate.FindRootTemplate());
 
                     // Items with no stored values, or whose signal is absent from the latest
                     // capture, leave the selection here and join AddedMeasurements. The
@@ -194,7 +194,7 @@ namespace DSOGen3
 
                         try
                         {
-                            results = await ApplyMeasurement(filterTemplateDeleteWelCloseGroup, d,
+                            results = await ApplyMeasurement(filterTemplate, requestedMeasurements,
                                                              App.Context.UserSettings.Mode,
                                                              App.Context.DSODevice.ConfigurationData,
                                                              signal, index, maskCfg);
@@ -243,8 +243,8 @@ namespace DSOGen3
                                 // measurement needs a UCMeasurement whose mC is set.
                                 var measurementDetails = new MeasurementDetailModel()
                                 {
-                                    SignalName = filterTemplateDeleteWelCloseGroup.FullPathName,
-                                    ID = filterTemplateDeleteWelCloseGroup.Id,
+                                    SignalName = filterTemplate.FullPathName,
+                                    ID = filterTemplate.Id,
                                     MeasurementName = (measurement.MeasurementEnum.Value != MeasurementItemUI.DestructiveMask)
                                                         ? measurement.MeasurementEnum.Value.AsString()
                                                         : measurement.MeasurementEnum.Value.AsString() + maskCfg.MaskType.ToString().Replace('_', ' '),
@@ -256,8 +256,8 @@ namespace DSOGen3
                                     Average = item.Values[miResult.Key].Average.ToString("E3"),
                                     ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                     Value = Math.Round(miResult.Value.DisplayValue[0], 3),
-                                    Color = new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color),
-                                    BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(System.Windows.Media.Color.FromRgb(57, 60, 64))),
+                                    Color = new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplate.FilterParameters.Color).Color),
+                                    BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplate.FilterParameters.Color).Color), new SolidColorBrush(System.Windows.Media.Color.FromRgb(57, 60, 64))),
                                     Graphics = new Dictionary<Dictionary<MeasurementItemType, MeasurementItemUI>, List<MeasurementGraphicItem>>()
                                     {
                                         { new Dictionary<MeasurementItemType, MeasurementItemUI>() { { miResult.Key, measurement.MeasurementEnum.Value } }, results[measurement.MeasurementEnum.Value].Graphics.ToList() }
@@ -302,8 +302,8 @@ namespace DSOGen3
                         {
                             var measurementDetails = new MeasurementDetailModel()
                             {
-                                SignalName = filterTemplateDeleteWelCloseGroup.FullPathName,
-                                ID = filterTemplateDeleteWelCloseGroup.Id,
+                                SignalName = filterTemplate.FullPathName,
+                                ID = filterTemplate.Id,
                                 MeasurementName = (measurement.MeasurementEnum.Value != MeasurementItemUI.DestructiveMask)
                                                     ? measurement.MeasurementEnum.Value.AsString()
                                                     : measurement.MeasurementEnum.Value.AsString() + maskCfg.MaskType.ToString().Replace('_', ' '),
@@ -315,8 +315,8 @@ namespace DSOGen3
                                 Average = miResult.Value.Average.ToString("E3"),
                                 ValueName = (miResult.Value.Unit.Trim() == string.Empty ? miResult.Value.DisplayName : miResult.Value.DisplayName + " (" + miResult.Value.Unit + ")"),
                                 Value = Math.Round(miResult.Value.DisplayValue, 3),
-                                Color = new SolidColorBrush(((SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color),
-                                BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplateDeleteWelCloseGroup.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
+                                Color = new SolidColorBrush(((SolidColorBrush)filterTemplate.FilterParameters.Color).Color),
+                                BackColor = Common.GetCellBackgroundColor(new SolidColorBrush(((System.Windows.Media.SolidColorBrush)filterTemplate.FilterParameters.Color).Color), new SolidColorBrush(Color.FromRgb(57, 60, 64))),
                                 Graphics = new Dictionary<Dictionary<MeasurementItemType, MeasurementItemUI>, List<MeasurementGraphicItem>>()
                                 {
                                     {
@@ -363,7 +363,7 @@ namespace DSOGen3
                 signalMeasurement.Mode = App.Context.UserSettings.Mode;
                 Graph graph = MainController.GraphDictObj.Values.Where(g => g.ID == signalId).FirstOrDefault();
 
-                if (App.Context.LatestSignal != null && TX3OtherSliceCheck)
+                if (App.Context.LatestSignal != null && isCaptureComplete)
                 {
                     var signal = App.Context.LatestSignal.FindById(signalId);
 
@@ -375,7 +375,7 @@ namespace DSOGen3
 
                         try
                         {
-                            results = await ApplyMeasurement(filterTemplate, d,
+                            results = await ApplyMeasurement(filterTemplate, requestedMeasurements,
                                                              App.Context.UserSettings.Mode,
                                                              App.Context.DSODevice.ConfigurationData,
                                                              signal, index, maskCfg);
@@ -512,7 +512,7 @@ namespace DSOGen3
                 ExpandGridGroups();
 
             // This message is shown only when a capture exists but is incomplete.
-            if (App.Context.LatestSignal != null && TX3OtherSliceCheck == false)
+            if (App.Context.LatestSignal != null && isCaptureComplete == false)
                 MLMsgBox.Show("Measurement selected but not applied until you take a complete capture!");
 
             // The overlay is hidden at Background priority, so pending higher-priority work such
