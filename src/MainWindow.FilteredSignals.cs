@@ -94,11 +94,11 @@ namespace DSOGen3
 
             // Either early return leaves the tab open and the graph registered, but with no mode
             // processing, rendering or measurements.
-            var AllsignalGraphs = App.Context.LatestSignal;
-            if (AllsignalGraphs == null)
+            var latestSignal = App.Context.LatestSignal;
+            if (latestSignal == null)
                 return;
 
-            g.DeviceSignal = AllsignalGraphs.FindById(filtersTemplate.Id);
+            g.DeviceSignal = latestSignal.FindById(filtersTemplate.Id);
             if (g.DeviceSignal == null)
                 return;
             string customError = "";

@@ -523,11 +523,11 @@ namespace DSOGen3
                 DC = MainController.DockingManagerObj.DocContainer as DocumentContainer;
                 DC.TabClosed += DC_TabClosed;
                 MainController.DockingManagerObj.ActiveWindowChanged += DockingManagerObj_ActiveWindowChanged;
-                var d = new System.Windows.Media.ImageBrush
+                var backgroundBrush = new System.Windows.Media.ImageBrush
                 {
                     ImageSource = new BitmapImage(new Uri("pack://application:,,,/Images/GraphContainerBackground.jpg"))
                 };
-                DC.Background = d;
+                DC.Background = backgroundBrush;
                 DC.Background.Opacity = 0.15;
 
                 # region Online
