@@ -452,12 +452,12 @@ namespace DSOGen3
             // temp1Signals * temp equals (PatternLength / gcd) * gcd, so this is true exactly when
             // ConfigurationData.PatternLength is odd. With pattern 127 and nhz 8 the LCM is 1016,
             // so 1016/8 = 127 and 127*8/1016 = 1, and 127 is odd.
-            bool isPTBEnaabled = (temp1Signals * temp) % 2 != 0;
+            bool isPatternLengthOdd = (temp1Signals * temp) % 2 != 0;
 
             // The divisor is pattern length, doubled when the flag is set, times channels, times
             // 2, times hardware averages. With 1048576 samples, pattern 127 (flag set), 4 channels
             // and 8 averages: 1048576 / (127*2*4*2*8) = 1048576 / 16256 = 64.5, floored to 64.
-            int maxSamplesPerSymbolCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPTBEnaabled ? 2 : 1) * DSODevice.ConfigurationData.ChannelCount * 2 * nbOfHardwareAverages));
+            int maxSamplesPerSymbolCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPatternLengthOdd ? 2 : 1) * DSODevice.ConfigurationData.ChannelCount * 2 * nbOfHardwareAverages));
             // Zero means not even one sample per symbol fits with the requested averages. The
             // panel's averages are pushed back to 1 and the count is recomputed. It can still be 0
             // if the pattern alone is too long for the memory.
@@ -471,7 +471,7 @@ namespace DSOGen3
 
                 // recalculate the count with the hardware average adjusted
 
-                maxSamplesPerSymbolCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPTBEnaabled ? 2 : 1) * DSODevice.ConfigurationData.ChannelCount * 2 * nbOfHardwareAverages));
+                maxSamplesPerSymbolCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPatternLengthOdd ? 2 : 1) * DSODevice.ConfigurationData.ChannelCount * 2 * nbOfHardwareAverages));
             }
 
             // With the phase shifter in use the limit is capped at 4095. Without it the
@@ -486,12 +486,12 @@ namespace DSOGen3
 
             int temp1Signals = (int)(ilcm / nhz);
             int temp = (int)((App.Context.DSODevice.ConfigurationData.PatternLength * nhz) / ilcm);
-            bool isPTBEnaabled = (temp1Signals * temp) % 2 != 0;
+            bool isPatternLengthOdd = (temp1Signals * temp) % 2 != 0;
 
 
             // Same memory budget as the samples-per-symbol limit, but solved for the number of
             // averages at the given samples per symbol.
-            int maxHardwareAveragesCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPTBEnaabled ? 2 : 1) * sps * DSODevice.ConfigurationData.ChannelCount * 2));
+            int maxHardwareAveragesCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPatternLengthOdd ? 2 : 1) * sps * DSODevice.ConfigurationData.ChannelCount * 2));
             // Zero means the current samples per symbol leave no room for one average. Samples per
             // symbol are forced to 1 in the panel and the count is recomputed.
             if (maxHardwareAveragesCount == 0)
@@ -505,7 +505,7 @@ namespace DSOGen3
 
 
                 // Adjust the smaples per symbol based on the new maxHardwareAveragesCount
-                maxHardwareAveragesCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPTBEnaabled ? 2 : 1) * sps * DSODevice.ConfigurationData.ChannelCount * 2));
+                maxHardwareAveragesCount = (int)Math.Floor((double)DSODevice.ConfigurationData.MaxNumberOfSamples / (patternLength * (isPatternLengthOdd ? 2 : 1) * sps * DSODevice.ConfigurationData.ChannelCount * 2));
             }
 
 
