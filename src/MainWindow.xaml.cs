@@ -63,7 +63,7 @@ namespace DSOGen3
         private Sections.UCDSOClockSelectionPopup UCDSOClockSelectionControl = new Sections.UCDSOClockSelectionPopup(); // DSO clock selection popup
         #endregion
 
-        #region MailMembers
+        #region INotifyPropertyChanged Members
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void OnPropertyChanged(string propName)
