@@ -426,11 +426,11 @@ namespace DSOGen3
                     App.Context.Controls.PlayPauseImage = "/Images/Dark/PlayIconGray.png";
                 }, System.Windows.Threading.DispatcherPriority.Background);
 
-                if (task != null)
+                if (continuousCaptureTask != null)
                 {
                     // WhenAny waits for the task to end without rethrowing, so a task whose
                     // token was cancelled before it began running still reaches the steps below.
-                    await Task.WhenAny(task);
+                    await Task.WhenAny(continuousCaptureTask);
                 }
                 App.Context.Controls.StatusBarCaptureStatus = CaptureStatus.Ready;
                 // StartContinuousCapture also flips _cancel, so a run followed by a pause leaves
@@ -631,7 +631,7 @@ namespace DSOGen3
             _cancel = !_cancel;
             App.Context.Controls.IsVerticalSettingsEnabled = false;
             App.Context.Controls.IsContinuousCaptureProcessing = true;
-            task = new Task(() =>
+            continuousCaptureTask = new Task(() =>
             {
                 tlst.Clear();
                 lstg.Clear();
@@ -656,10 +656,10 @@ namespace DSOGen3
                     }
                 }
             }, CancellationToken.Token);
-            task.Start();
+            continuousCaptureTask.Start();
 
             // The loop's errors are logged once the task has ended with a fault.
-            _ = task.ContinueWith(t =>
+            _ = continuousCaptureTask.ContinueWith(t =>
             {
                 foreach (var ex in t.Exception.InnerExceptions)
                 {

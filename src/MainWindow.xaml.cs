@@ -72,7 +72,7 @@ namespace DSOGen3
         }
         #endregion
         Markers markersControl;
-        Task task;
+        Task continuousCaptureTask;
         private bool _cancel = true;
         private List<MeasurementItemUI> MarkersRemovedOnPhaseShifterDone = new List<MeasurementItemUI> { MeasurementItemUI.EYE_POSITIONS };
         private Random r = new Random();
