@@ -516,7 +516,7 @@ namespace DSOGen3.Sections
         }
 
         public event RoutedEventHandler OnClkInputClick;
-        public event MouseButtonEventHandler OnlineratePreviewMouseUp;
+        public event MouseButtonEventHandler OnLineratePreviewMouseUp;
         public event MouseButtonEventHandler OnClockFrequencyPreviewMouseUp;
         public event EventHandler OnModeChanged;
         public event EventHandler OnChannelSelectionChanged;
@@ -1257,10 +1257,10 @@ namespace DSOGen3.Sections
             }
         }
 
-        public Action<double> GaussianFilterVaueChanged;
+        public Action<double> GaussianFilterValueChanged;
         private void nmGaussianWeight_OnValueChanged(object sender, double value)
         {
-            GaussianFilterVaueChanged?.Invoke(value);
+            GaussianFilterValueChanged?.Invoke(value);
         }
 
         private void txtbxADCRate_OnTextChange(object sender, TextChangedEventArgs e)

@@ -109,7 +109,7 @@ namespace DSOGen3.Sections
         public event EventHandler OnChannelSelectionClick;
         public event EventHandler OnEyeModeClick;
         public event RoutedEventHandler OnClkInputClick;
-        public event MouseButtonEventHandler OnlineratePreviewMouseUp;
+        public event MouseButtonEventHandler OnLineratePreviewMouseUp;
         public event MouseButtonEventHandler OnClockFrequencyPreviewMouseUp;
 
         /// <summary>
@@ -121,11 +121,11 @@ namespace DSOGen3.Sections
             OnClkInputClick?.Invoke(sender, e);
         }
 
-        private void ConfigSettings_OnlineratePreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void ConfigSettings_OnLineratePreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             // Handled is set only after subscribers have run, so they still see the mouse-up
             // before it is marked handled for the rest of the route.
-            OnlineratePreviewMouseUp?.Invoke(sender, e);
+            OnLineratePreviewMouseUp?.Invoke(sender, e);
             e.Handled = true;
         }
 

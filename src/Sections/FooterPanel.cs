@@ -119,11 +119,11 @@ namespace DSOGen3.Sections
 
         /// <summary>
         /// </summary>
-        public delegate void OnOnMeasurementRemovedEventHandler(object sender, MeasurementDetailModel mesInfo);
+        public delegate void OnMeasurementRemovedEventHandler(object sender, MeasurementDetailModel mesInfo);
 
         /// <summary>
         /// </summary>
-        public event OnOnMeasurementRemovedEventHandler OnMeasurementRemoved;
+        public event OnMeasurementRemovedEventHandler OnMeasurementRemoved;
 
         /// <summary>
         /// </summary>

@@ -1816,12 +1816,12 @@ namespace DSOGen3.Sections
                 OnSimClick(sender, e);
         }
 
-        public event RoutedEventHandler OnChanelCLick;
+        public event RoutedEventHandler OnChannelClick;
 
         private void ChannelTabView_OnChannelClick(object sender, RoutedEventArgs e)
         {
-            if (OnChanelCLick != null)
-                OnChanelCLick(sender, e);
+            if (OnChannelClick != null)
+                OnChannelClick(sender, e);
         }
 
         public event EventHandler OnSignalSettingClick;
