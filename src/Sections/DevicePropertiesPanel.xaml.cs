@@ -145,8 +145,8 @@ namespace DSOGen3.Sections
 
         #region SplitGraph Event
 
-        public delegate void OnGeneratePointsEventHandler();
-        public event OnGeneratePointsEventHandler OnSplitGraphClick;
+        public delegate void OnSplitGraphClickEventHandler();
+        public event OnSplitGraphClickEventHandler OnSplitGraphClick;
 
         private void btnSplitGraph_OnClick(object sender, RoutedEventArgs e)
         {
