@@ -427,13 +427,13 @@ namespace DSOGen3.Sections
                         cmbPattern.ComboboxText = "SSPRQ";
                     };
                 }
-                ushort intEnabledChannels = App.Context.DSODevice.ConfigurationData.EnabledChannels;
+                ushort enabledChannelsMask = App.Context.DSODevice.ConfigurationData.EnabledChannels;
                 ocEnabledChannels.Clear();
                 for (int i = 0; i < App.Context.DSODevice.ConfigurationData.ChannelCount; i++)
                 {
                     // Bit i of the EnabledChannels mask enables channel i. For example, mask 5
                     // (binary 101) enables channels 0 and 2 and leaves channel 1 off.
-                    bool isEnabled = ((ushort)Math.Pow(2, i) & intEnabledChannels) == 0 ? false : true;
+                    bool isEnabled = ((ushort)Math.Pow(2, i) & enabledChannelsMask) == 0 ? false : true;
                     ocEnabledChannels.Add(new ChannelSelectorItem() { Enabled = isEnabled, Name = $"Channel {i}" });
                 }
             }
@@ -754,7 +754,7 @@ namespace DSOGen3.Sections
                 e.Cancel = true;
         }
 
-        private void Ptb_OnToggleButtonChanged(object arg1, bool isChecked)
+        private void Ptb_OnToggleButtonChanged(object sender, bool isChecked)
         {
             if (isChecked)
             {
@@ -1124,9 +1124,9 @@ namespace DSOGen3.Sections
                 // The selected object is set to null and then back again. Reassigning the same
                 // object alone would not register as a property change, so the grid would not
                 // rebuild its items.
-                var t = (mainController.PropertyGridObj.PropertyInfoGrid as Syncfusion.Windows.PropertyGrid.PropertyGrid).SelectedObject;
+                var selectedObject = (mainController.PropertyGridObj.PropertyInfoGrid as Syncfusion.Windows.PropertyGrid.PropertyGrid).SelectedObject;
                 (mainController.PropertyGridObj.PropertyInfoGrid as Syncfusion.Windows.PropertyGrid.PropertyGrid).SelectedObject = null;
-                (mainController.PropertyGridObj.PropertyInfoGrid as Syncfusion.Windows.PropertyGrid.PropertyGrid).SelectedObject = t;
+                (mainController.PropertyGridObj.PropertyInfoGrid as Syncfusion.Windows.PropertyGrid.PropertyGrid).SelectedObject = selectedObject;
             }
             catch (FileNotLoadedException exc)
             {
@@ -1227,10 +1227,10 @@ namespace DSOGen3.Sections
                 return;
             }
 
-            SelectionChangedEventArgs e1 = new SelectionChangedEventArgs(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent,
+            SelectionChangedEventArgs selectionArgs = new SelectionChangedEventArgs(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent,
                 aobjRemovedItems, aobjAddedItems);
 
-            cmbLineRate_OnSelectionChange(sender, e1);
+            cmbLineRate_OnSelectionChange(sender, selectionArgs);
         }
 
         private void cmbLineRate_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
