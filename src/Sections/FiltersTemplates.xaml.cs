@@ -72,8 +72,8 @@ namespace DSOGen3.Sections
             {
                 var parent = content as FiltersTemplate;
                 int rootIndex = App.Context.FiltersTemplates.ToList().IndexOf(parent.FindRootTemplate());
-                var pr = filterParams == null ? BaseFilterParams.CreateInstance(f, App.Context.DSODevice.ConfigurationData, rootIndex) : filterParams;
-                var newFT = filterTemplateToBeAdded == null ? new FiltersTemplate(f, pr, Guid.NewGuid().ToString()) : filterTemplateToBeAdded;
+                var newParams = filterParams == null ? BaseFilterParams.CreateInstance(f, App.Context.DSODevice.ConfigurationData, rootIndex) : filterParams;
+                var newFT = filterTemplateToBeAdded == null ? new FiltersTemplate(f, newParams, Guid.NewGuid().ToString()) : filterTemplateToBeAdded;
                 // ApplyChanges runs on the UI thread even though the rest of the work runs on a
                 // worker.
                 Application.Current.Dispatcher.Invoke(new Action(delegate ()
@@ -150,54 +150,54 @@ namespace DSOGen3.Sections
                     FillTree(templates[i]);
             }
         }
-        public void FillTree(FiltersTemplate tmp, TreeViewNode parent = null)
+        public void FillTree(FiltersTemplate template, TreeViewNode parent = null)
         {
             TreeViewNode node;
             if (parent == null)
             {
-                node = new TreeViewNode { Content = tmp };
+                node = new TreeViewNode { Content = template };
                 tvFiltersTemplates.Nodes.Add(node);
             }
             else
             {
-                node = new TreeViewNode { Content = tmp };
+                node = new TreeViewNode { Content = template };
                 parent.ChildNodes.Add(node);
             }
-            foreach (var child in tmp.Children)
+            foreach (var child in template.Children)
                 FillTree(child as FiltersTemplate, node);
 
         }
 
         public void PrepareFilters()
         {
-            FiltersTemplate FirstNode = null;
+            FiltersTemplate selectedTemplate = null;
             if (tvFiltersTemplates.SelectedItem is TreeViewNode)
-                FirstNode = (tvFiltersTemplates.SelectedItem as TreeViewNode).Content as FiltersTemplate;
+                selectedTemplate = (tvFiltersTemplates.SelectedItem as TreeViewNode).Content as FiltersTemplate;
             else if (tvFiltersTemplates.SelectedItem is FiltersTemplate)
-                FirstNode = tvFiltersTemplates.SelectedItem as FiltersTemplate;
+                selectedTemplate = tvFiltersTemplates.SelectedItem as FiltersTemplate;
 
 
             // The selected filter is prepared against the input it receives, which is the parent
             // of the signal found under its Id. With no captured signal, null is passed and only
             // this node is prepared.
-            PrepareFilterTree(FirstNode, App.Context.LatestSignal == null ? null : App.Context.LatestSignal.FindById(FirstNode.Id).ParentSignalData);
+            PrepareFilterTree(selectedTemplate, App.Context.LatestSignal == null ? null : App.Context.LatestSignal.FindById(selectedTemplate.Id).ParentSignalData);
         }
 
         /// <summary>
         /// Each child is prepared and applied to its parent's filtered output, so a change at one
-        /// node flows down the whole subtree. When sd is null, only this node is prepared and the
+        /// node flows down the whole subtree. When signalData is null, only this node is prepared and the
         /// children are left untouched.
         /// </summary>
-        public void PrepareFilterTree(FiltersTemplate tmp, SignalData sd, bool forceIsDirty = false)
+        public void PrepareFilterTree(FiltersTemplate template, SignalData signalData, bool forceIsDirty = false)
         {
-            if (forceIsDirty) tmp.FilterParameters.SetDirty();
-            tmp.Prepare(sd);
-            tmp.SetIsAligned(false);
-            if (sd != null)
+            if (forceIsDirty) template.FilterParameters.SetDirty();
+            template.Prepare(signalData);
+            template.SetIsAligned(false);
+            if (signalData != null)
             {
-                var filterdSignal = App.Context.DSODevice.ProcessingEngine.ApplySingleFilter(tmp, sd);
+                var filteredSignal = App.Context.DSODevice.ProcessingEngine.ApplySingleFilter(template, signalData);
 
-                if (!tmp.FilterParameters.preserveNoiseSuccessful())
+                if (!template.FilterParameters.preserveNoiseSuccessful())
                 {
                     this.Dispatcher.Invoke(new Action(delegate ()
                     {
@@ -205,9 +205,9 @@ namespace DSOGen3.Sections
                     }));
                 }
                 // Listeners get this node's own output, once per node in the subtree.
-                OnParamsChanged?.Invoke(tmp, filterdSignal);
-                foreach (var child in tmp.Children)
-                    PrepareFilterTree(child as FiltersTemplate, filterdSignal, forceIsDirty);
+                OnParamsChanged?.Invoke(template, filteredSignal);
+                foreach (var child in template.Children)
+                    PrepareFilterTree(child as FiltersTemplate, filteredSignal, forceIsDirty);
             }
         }
 
@@ -301,7 +301,7 @@ namespace DSOGen3.Sections
             // Manual73GBd.
             if ((type == typeof(CtleParams)))
             {
-                var ctle = (((sender as MLPropertyGrid).SelectedObject) as CtleParams).Type;
+                var ctleType = (((sender as MLPropertyGrid).SelectedObject) as CtleParams).Type;
                 switch (origin.Name)
                 {
                     case "CtleGain2":
@@ -310,7 +310,7 @@ namespace DSOGen3.Sections
                     case "CtleZero2":
                     case "CtlePole2":
                     case "Amplifier":
-                        e.Cancel = !(ctle == CtleType.Manual73GBd);
+                        e.Cancel = !(ctleType == CtleType.Manual73GBd);
                         break;
                 }
             }
@@ -540,8 +540,8 @@ namespace DSOGen3.Sections
 
         private void tvFiltersTemplates_ItemDoubleTapped(object sender, ItemDoubleTappedEventArgs e)
         {
-            FiltersTemplate nd = e.Node.Content as FiltersTemplate;
-            onRequestOpenNode?.Invoke(nd);
+            FiltersTemplate filtersTemplate = e.Node.Content as FiltersTemplate;
+            onRequestOpenNode?.Invoke(filtersTemplate);
 
         }
 
@@ -598,9 +598,9 @@ namespace DSOGen3.Sections
         private void tvFiltersTemplates_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             Point pos = e.GetPosition(tvFiltersTemplates);
-            TreeViewNode nd = tvFiltersTemplates.GetNodeAt(pos);
-            if (nd == null) return;
-            FiltersTemplate ft = nd.Content as FiltersTemplate;
+            TreeViewNode node = tvFiltersTemplates.GetNodeAt(pos);
+            if (node == null) return;
+            FiltersTemplate ft = node.Content as FiltersTemplate;
             // The menu items are set here, before the context menu opens, for the node under the
             // cursor.
             if (ft.Parent == null) App.Context.Controls.FTRemoveOptionVisible = false;
