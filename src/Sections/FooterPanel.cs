@@ -211,12 +211,12 @@ namespace DSOGen3.Sections
                     // too.
                     foreach (Group grp in measurementsGrid.View.Groups)
                     {
-                        foreach (Group grp2 in grp.Groups)
+                        foreach (Group subGroup in grp.Groups)
                         {
-                            if (((GroupRecordEntry)grp2.Details).UnfilteredRecords.Count == 1 &&
-                                ((MeasurementDetailModel)((GroupRecordEntry)grp2.Details).UnfilteredRecords[0]).Equals(mesInfo))
+                            if (((GroupRecordEntry)subGroup.Details).UnfilteredRecords.Count == 1 &&
+                                ((MeasurementDetailModel)((GroupRecordEntry)subGroup.Details).UnfilteredRecords[0]).Equals(mesInfo))
                             {
-                                ExpandedGroups.Remove(grp.Key.ToString() + grp2.Key.ToString());
+                                ExpandedGroups.Remove(grp.Key.ToString() + subGroup.Key.ToString());
                                 if (grp.Groups.Count == 1)
                                 {
                                     ExpandedGroups.Remove(grp.Key.ToString());
@@ -279,9 +279,9 @@ namespace DSOGen3.Sections
                 {
                     grp.IsExpanded = ExpandedGroups.Contains(grp.Key);
 
-                    foreach (Group grp2 in grp.Groups)
+                    foreach (Group subGroup in grp.Groups)
                     {
-                        grp2.IsExpanded = ExpandedGroups.Contains(grp.Key.ToString() + grp2.Key.ToString());
+                        subGroup.IsExpanded = ExpandedGroups.Contains(grp.Key.ToString() + subGroup.Key.ToString());
                     }
                 }
                 measurementsGrid.View.EndInit();
@@ -340,9 +340,9 @@ namespace DSOGen3.Sections
             Dispatcher.Invoke(() =>
             {
 
-                foreach (var args in App.Context.SelectedMeasurements)
+                foreach (var selectedMeasurement in App.Context.SelectedMeasurements)
                 {
-                    foreach (var dataItem in args.Value)
+                    foreach (var dataItem in selectedMeasurement.Value)
                     {
 
                         // Each item is redrawn only on the graph whose ID equals its SignalId.
@@ -350,7 +350,7 @@ namespace DSOGen3.Sections
                         var graph = MainController.GetManager().GraphDictObj.Values.Where(g => g.ID == dataItem.SignalId).FirstOrDefault();
                         if (graph is not null  && dataItem.Graphics != null)
                         {
-                            MeasurementsFactory.Draw(args.Key, dataItem.Graphics, graph);
+                            MeasurementsFactory.Draw(selectedMeasurement.Key, dataItem.Graphics, graph);
                         }
                     }
                 }
