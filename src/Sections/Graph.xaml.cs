@@ -51,8 +51,8 @@ namespace DSOGen3.Sections
         /// </summary>
         public List<UCMeasurement> LstSelectedMeasurements
         {
-            get { return this.stSelectedMeasurements; }
-            set { this.stSelectedMeasurements = value; }
+            get { return this.lstSelectedMeasurements; }
+            set { this.lstSelectedMeasurements = value; }
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace DSOGen3.Sections
             set { this._measurementsData = value; }
         }
 
-        private List<UCMeasurement> stSelectedMeasurements = new List<UCMeasurement>();
+        private List<UCMeasurement> lstSelectedMeasurements = new List<UCMeasurement>();
         private Dictionary<MeasurementItemUI, MeasurementData> _measurementsData = new Dictionary<MeasurementItemUI, MeasurementData>();
 
         /// <summary>
@@ -308,9 +308,9 @@ namespace DSOGen3.Sections
         {
             get
             {
-                // g is always the SciGraph created in the constructor, so this cast does not yield
+                // graphManager is always the SciGraph created in the constructor, so this cast does not yield
                 // null.
-                return g as SciGraph;
+                return graphManager as SciGraph;
             }
         }
 
@@ -360,7 +360,7 @@ namespace DSOGen3.Sections
             graph.sciChart.IsHitTestVisible = true;
         }
 
-        private readonly IDSOGraph g;
+        private readonly IDSOGraph graphManager;
         private SciGraph graph;
         public Graph(bool isOptical = false)
         {
@@ -389,8 +389,8 @@ namespace DSOGen3.Sections
             // this constructor.
             graph.SetGraphTheme(App.Context.UserSettings.Theme == MLThemes.Themes.Light ? GraphTheme.Light : GraphTheme.Dark);
             graph.VisibleRangeUpdated += VisibleRangeUpdated;
-            // g and graph refer to the same instance. g is readonly and is not cleared by Dispose.
-            g = graph;
+            // graphManager and graph refer to the same instance. graphManager is readonly and is not cleared by Dispose.
+            graphManager = graph;
             graph.SnapsToDevicePixels = true;
             graph.Padding = new Thickness(2);
 
@@ -481,7 +481,7 @@ namespace DSOGen3.Sections
         /// </summary>
         public void RemoveGraph()
         {
-            (g as SciGraph).ClearGraph();
+            (graphManager as SciGraph).ClearGraph();
         }
 
         /// <summary>
@@ -554,8 +554,8 @@ namespace DSOGen3.Sections
             {
                 MainController.GetManager().FooterPanelObj.FilterPopupInAction = false;
                 e.Handled = true;
-                if (g is SciGraph)
-                    (g as SciGraph).ResetCharModifers();
+                if (graphManager is SciGraph)
+                    (graphManager as SciGraph).ResetCharModifers();
             }
         }
         private void GraphControls_MouseEnter(object sender, MouseEventArgs e)
