@@ -254,7 +254,7 @@ namespace DSOGen3.Sections
         {
         }
 
-        private void btnMarkers_OnToggleButtonChanged(object sender, bool arg2)
+        private void btnMarkers_OnToggleButtonChanged(object sender, bool isChecked)
         {
             if (App.Context.UserSettings.Theme == MLThemes.Themes.Dark)
             {

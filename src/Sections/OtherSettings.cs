@@ -132,7 +132,7 @@ namespace DSOGen3.Sections
             btnJitterMode.ToggleHoverImage = App.Context.Controls.ImagePrefix + "Operations/Jit_Icon_" + App.Context.Controls.ImageSuffix + ".png";
         }
 
-        private void GridLinesSwitch(bool b)
+        private void GridLinesSwitch(bool drawLines)
         {
             if (MainController.GetManager() == null)
                 return;
@@ -140,7 +140,7 @@ namespace DSOGen3.Sections
             // Applies only to graphs present now; graphs added later keep their own DrawLines
             // setting.
             foreach (var g in MainController.GetManager().GraphDictObj.Values)
-                (g.GraphManager as SciGraph).DrawLines = b;
+                (g.GraphManager as SciGraph).DrawLines = drawLines;
         }
 
         private void chkbxGridLines_OnCheck(object sender, RoutedEventArgs e)
