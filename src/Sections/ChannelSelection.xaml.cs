@@ -210,7 +210,7 @@ namespace DSOGen3.Sections
             {
                 // Array index i maps to channel number i + 1. Entries with no matching button are
                 // ignored.
-                UCChannel? channel = AddedChannels.Where(c => c.ChannelNumber == (int)(i + 1)).FirstOrDefault();
+                UCChannel? channel = AddedChannels.Where(c => c.ChannelNumber == i + 1).FirstOrDefault();
                 if(channel != null)
                     channel.IsSelected = channelsIndex[i];
             }

@@ -173,8 +173,6 @@ namespace DSOGen3.Sections
                 Source = this,
             });
 
-            List<string> chls = new List<string> { "Channel 0", "Channel 1", "Channel 2" };
-
             lstEnabledChannels.DataContext = ocEnabledChannels;
 
             App.Context.Controls.PropertyChanged += Controls_PropertyChanged;

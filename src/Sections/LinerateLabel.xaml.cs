@@ -57,9 +57,8 @@ namespace DSOGen3.Sections
 
         private void OnDependencyChanged(DependencyPropertyChangedEventArgs e)
         {
-            string s = e.Property.Name;
             // The case labels must match the names passed to Register.
-            switch (s)
+            switch (e.Property.Name)
             {
                 case "Linerate":
                     // Formats with the current culture, e.g. 25.78125 shows as "25,78125" where
