@@ -13,7 +13,7 @@ namespace DSOGen3.Sections
     public partial class HorizontalSettings : UserControl
     {
         ControlsProperties controls = App.Context.Controls;
-        MainController mc;
+        MainController mainController;
         UserSettings userSettingsData = App.Context.UserSettings;
 
         public HorizontalSettings()
@@ -75,9 +75,9 @@ namespace DSOGen3.Sections
                 // VisibilityToHiddenConverter.
                 this.tbPTBFrequency.SetBinding(ML.MLTextBox.VisibilityProperty, new Binding("IsChecked") { Source = this.chkbxPTB, Mode = BindingMode.OneWay, Converter = App.Context.VisibilityToHiddenConverter });
                 this.tbPTBFrequency.SetBinding(ML.MLTextBox.TextBoxContentProperty, new Binding("PTBFrequency") { Source = App.Context.DSODevice.ConfigurationData, Mode = BindingMode.OneWay });
-                // mc stays null until the first connection, and UpdateNumberOfSamples falls back
+                // mainController stays null until the first connection, and UpdateNumberOfSamples falls back
                 // to ConfigurationData.PatternLength while it is.
-                mc = MainController.GetManager();
+                mainController = MainController.GetManager();
             }
             else
             {
@@ -129,12 +129,12 @@ namespace DSOGen3.Sections
             double nbOfSamples;
             int patternLength;
 
-            if (mc != null)
+            if (mainController != null)
             {
-                if (mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText == "")
+                if (mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText == "")
                     return;
 
-                var valueStr = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText;
+                var valueStr = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText;
                 patternLength = valueStr == "SSPRQ" ? 65535 : int.Parse(valueStr);
             }
             else
@@ -264,9 +264,9 @@ namespace DSOGen3.Sections
             {
                 UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
 
-                int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+                int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
                 App.Context.UpdateHardwareAveragesLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (Int64)ntbSamplesPerSymbol.Value);
-                mc.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
+                mainController.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
             }
         }
 
@@ -289,9 +289,9 @@ namespace DSOGen3.Sections
             {
                 UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
 
-                int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+                int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
                 App.Context.UpdateSamplesPerSymbolLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (int)ntbNbOfHWAverages.Value);
-                mc.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
+                mainController.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
             }
         }
 
@@ -313,9 +313,9 @@ namespace DSOGen3.Sections
             {
                 UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
 
-                int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+                int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
                 App.Context.UpdateHardwareAveragesLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (Int64)ntbSamplesPerSymbol.Value);
-                mc.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
+                mainController.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
             }
         }
 
@@ -334,9 +334,9 @@ namespace DSOGen3.Sections
             {
                 UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
 
-                int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+                int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
                 App.Context.UpdateSamplesPerSymbolLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (int)ntbNbOfHWAverages.Value);
-                mc.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
+                mainController.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
             }
         }
 
@@ -391,16 +391,16 @@ namespace DSOGen3.Sections
         /// </summary>
         private void ntbSamplesPerSymbol_OnArrowDownClicked(object sender, double value)
         {
-            int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+            int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
             App.Context.UpdateHardwareAveragesLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (Int64)ntbSamplesPerSymbol.Value);
-            mc.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
+            mainController.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
         }
 
         private void ntbSamplesPerSymbol_OnArrowUpClicked(object sender, double value)
         {
-            int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+            int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
             App.Context.UpdateHardwareAveragesLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (Int64)ntbSamplesPerSymbol.Value);
-            mc.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
+            mainController.HorizontalSettingsPanelObj.UpdateNumberOfHardwareAverages(ntbNbOfHWAverages, (int)ntbNbOfHWAverages.Value);
         }
 
         /// <summary>
@@ -409,16 +409,16 @@ namespace DSOGen3.Sections
         /// </summary>
         private void ntbNbOfHWAverages_OnArrowDownClicked(object sender, double value)
         {
-            int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+            int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
             App.Context.UpdateSamplesPerSymbolLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (int)ntbNbOfHWAverages.Value);
-            mc.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
+            mainController.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
         }
 
         private void ntbNbOfHWAverages_OnArrowUpClicked(object sender, double value)
         {
-            int patternLength = mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mc.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
+            int patternLength = mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText != "SSPRQ" ? int.Parse(mainController.DevicePropertiesPanelObj.ConfigSettings.cmbPattern.ComboboxText) : 65535;
             App.Context.UpdateSamplesPerSymbolLimit(App.Context.DSODevice.ConfigurationData.UsePhaseShifter, patternLength, (int)ntbNbOfHWAverages.Value);
-            mc.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
+            mainController.HorizontalSettingsPanelObj.UpdateNumberOfSteps(ntbSamplesPerSymbol, (Int64)ntbSamplesPerSymbol.Value);
         }
         #endregion
 
