@@ -19,7 +19,7 @@ namespace DSOGen3.Sections
     /// </summary>
     public partial class LeftPanelMeasurements : UserControl
     {
-        private UserSettings _data;
+        private UserSettings userSettingsData;
         private MainController mainController;
 
         private Grid FilterGrid;
@@ -62,7 +62,7 @@ namespace DSOGen3.Sections
             // amplitude pairs carry that key. The swap into Filters[0] therefore keeps this lookup
             // working. Dark and light tiles are separate instances, so a theme change rebinds from
             // the other list.
-            List<UCMeasurement> measurements = _data.Theme == ML.MLThemes.Themes.Dark ?
+            List<UCMeasurement> measurements = userSettingsData.Theme == ML.MLThemes.Themes.Dark ?
                 Filters_Dark.Where(f => f.Key == Modes.Eye).Select(f => f.Value).FirstOrDefault() :
                 Filters_Light.Where(f => f.Key == Modes.Eye).Select(f => f.Value).FirstOrDefault();
 
@@ -75,7 +75,7 @@ namespace DSOGen3.Sections
                 // passes. For example, with NRZ coding the time list yields Eye Width (NRZ),
                 // Jitter, Rise Time and Fall Time; with Pam4 it yields Eye Width (Pam4), Eye
                 // Width(H) BER, ESMW and Eye Skews.
-                measurements = measurements.Where(f => f.CodingAvailability == UCMeasurement.Mode.Both || (int)f.CodingAvailability == (int)_data.SignalCoding).ToList();
+                measurements = measurements.Where(f => f.CodingAvailability == UCMeasurement.Mode.Both || (int)f.CodingAvailability == (int)userSettingsData.SignalCoding).ToList();
 
                 if (measurements != null)
                 {
@@ -86,12 +86,12 @@ namespace DSOGen3.Sections
 
                     foreach (var measurement in measurements)
                     {
-                        (_data.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid).RowDefinitions.Add(
+                        (userSettingsData.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid).RowDefinitions.Add(
                         new RowDefinition() { Height = new GridLength(0, GridUnitType.Star) });
 
                         Grid.SetRow(measurement, rIndex);
 
-                        (_data.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid).Children.Add(measurement);
+                        (userSettingsData.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid).Children.Add(measurement);
 
                         rIndex++;
                     }
@@ -485,7 +485,7 @@ namespace DSOGen3.Sections
             }
 
             //display appropriate measurements based on current state of app
-            if (_data.Mode == Modes.Eye)
+            if (userSettingsData.Mode == Modes.Eye)
             {
                 ReBindEyeMeasurementGrids();
             }
@@ -498,13 +498,13 @@ namespace DSOGen3.Sections
                 // The lookup is by the current Mode key. If a mode has no entry, measurements is
                 // null and the grid stays empty. An entry with an empty list also leaves the grid
                 // empty.
-                List<UCMeasurement> measurements = _data.Theme == ML.MLThemes.Themes.Dark ?
-                    Filters_Dark.Where(f => f.Key == _data.Mode).Select(f => f.Value).FirstOrDefault() :
-                    Filters_Light.Where(f => f.Key == _data.Mode).Select(f => f.Value).FirstOrDefault();
+                List<UCMeasurement> measurements = userSettingsData.Theme == ML.MLThemes.Themes.Dark ?
+                    Filters_Dark.Where(f => f.Key == userSettingsData.Mode).Select(f => f.Value).FirstOrDefault() :
+                    Filters_Light.Where(f => f.Key == userSettingsData.Mode).Select(f => f.Value).FirstOrDefault();
 
                 if (measurements != null)
                 {
-                    measurements = measurements.Where(f => f.CodingAvailability == UCMeasurement.Mode.Both || (int)f.CodingAvailability == (int)_data.SignalCoding).ToList();
+                    measurements = measurements.Where(f => f.CodingAvailability == UCMeasurement.Mode.Both || (int)f.CodingAvailability == (int)userSettingsData.SignalCoding).ToList();
 
                     if (measurements != null)
                     {
@@ -538,12 +538,12 @@ namespace DSOGen3.Sections
         /// <summary>
         /// Builds every themed tile list up front. Each list is a Modes-keyed pair, and the eye
         /// time and amplitude lists are kept outside Filters until they are swapped into index 0.
-        /// _data must be assigned before anything subscribes to it. The tab control is touched only
+        /// userSettingsData must be assigned before anything subscribes to it. The tab control is touched only
         /// after InitializeComponent has created it.
         /// </summary>
         public LeftPanelMeasurements()
         {
-            _data = App.Context.UserSettings;
+            userSettingsData = App.Context.UserSettings;
 
             FilterGrid = new Grid();
             EyeTimeMeasurementsGrid = new Grid();
@@ -1516,7 +1516,7 @@ namespace DSOGen3.Sections
             #region Events Subscription
             // UserSettings drives every rebind. Mode, SignalCoding, IsEyeTimeMeasurementsDisplayed
             // and Theme each lead to ReBindGrid.
-            _data.PropertyChanged += _data_PropertyChanged;
+            userSettingsData.PropertyChanged += UserSettingsData_PropertyChanged;
 
             svMeasurements.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
             svMeasurements.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
@@ -1645,11 +1645,11 @@ namespace DSOGen3.Sections
                 switch ((e.AddedItems[0] as TabItem).Header as string)
                 {
                     case "Time":
-                        _data.IsEyeTimeMeasurementsDisplayed = true;
+                        userSettingsData.IsEyeTimeMeasurementsDisplayed = true;
                         break;
 
                     case "Amplitude":
-                        _data.IsEyeTimeMeasurementsDisplayed = false;
+                        userSettingsData.IsEyeTimeMeasurementsDisplayed = false;
                         break;
 
                     default:
@@ -1661,7 +1661,7 @@ namespace DSOGen3.Sections
         /// Reacts to shared UserSettings changes. Every handled property ends in ReBindGrid,
         /// because the visible tiles depend on mode, coding, eye tab and theme.
         /// </summary>
-        private void _data_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void UserSettingsData_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
@@ -1671,12 +1671,12 @@ namespace DSOGen3.Sections
                         // matches the current eye list. This assumes SelectedTabIndex is a valid
                         // index and that each tab's Content is a ScrollViewer. Otherwise the cast
                         // yields null and the assignment throws.
-                        if (_data.Mode == Modes.Eye)
+                        if (userSettingsData.Mode == Modes.Eye)
                         {
                             foreach (TabItem item in tabControl.Items)
                                 item.Visibility = Visibility.Visible;
 
-                            ((tabControl.Items[tabControl.SelectedTabIndex] as TabItem).Content as ScrollViewer).Content = _data.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid;
+                            ((tabControl.Items[tabControl.SelectedTabIndex] as TabItem).Content as ScrollViewer).Content = userSettingsData.IsEyeTimeMeasurementsDisplayed ? EyeTimeMeasurementsGrid : EyeAmplitudeMeasurementsGrid;
                         }
                         else
                         {
@@ -1708,7 +1708,7 @@ namespace DSOGen3.Sections
                         // reads the Eye entry from Filters[0], but it picks the target grid from
                         // this same flag. Rebinding first would put the previous list into the
                         // newly chosen grid.
-                        if (_data.IsEyeTimeMeasurementsDisplayed)
+                        if (userSettingsData.IsEyeTimeMeasurementsDisplayed)
                         {
                             Filters_Dark[0] = timeMeasurements_Dark;
                             Filters_Light[0] = timeMeasurements_Light;

@@ -19,7 +19,7 @@ namespace DSOGen3.Sections
         /// Captured once at construction; if App.Context.UserSettings is later replaced, mode
         /// changes made here still go to the old object.
         /// </summary>
-        private readonly UserSettings _data = App.Context.UserSettings;
+        private readonly UserSettings userSettingsData = App.Context.UserSettings;
 
         #endregion
 
@@ -107,7 +107,7 @@ namespace DSOGen3.Sections
             // cannot overwrite the mode chosen by the one gaining it. Tag must hold a Modes value
             // or the cast throws.
             if (button.RadioButtonIsChecked)
-                _data.Mode = (Modes)button.Tag;
+                userSettingsData.Mode = (Modes)button.Tag;
         }
 
         public void ChangeVisual(MLThemes.Themes visualStyle)
