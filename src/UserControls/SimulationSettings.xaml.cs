@@ -142,7 +142,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             // The XAML bindings resolve against this window's own dependency properties.
             DataContext = this;
             SetValue(FontSizeProperty, 12.0d);
-            tbtnSSTRQ.ToolTipIsEnabled = false;
+            tbtnSSPRQ.ToolTipIsEnabled = false;
             floatingPopup.PopupAlignment = PopupAlignment.Bottom;
             floatingPopup.IsMovable = true;
             floatingPopup.PopupProperties = new PopupProperties() { width = 130, height = 200 };
@@ -202,7 +202,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             lbl_linerate.IsEnabled = true;
             sml.IsEnabled = true;
             hlkMode.IsEnabled = true;
-            tbtnSSTRQ.IsEnabled = true;
+            tbtnSSPRQ.IsEnabled = true;
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             lbl_linerate.IsEnabled = false;
             sml.IsEnabled = false;
             hlkMode.IsEnabled = false;
-            tbtnSSTRQ.IsEnabled = false;
+            tbtnSSPRQ.IsEnabled = false;
 
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog
             {
@@ -281,7 +281,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
         /// SSPRQ fixes the pattern length at 65535 and locks the pattern box. If cmbPattern is not
         /// yet assigned, only the length is stored and DefaultSSPRQ is left unchanged.
         /// </summary>
-        private void tbtnSSTRQ_Checked(object sender, RoutedEventArgs e)
+        private void tbtnSSPRQ_Checked(object sender, RoutedEventArgs e)
         {
             App.Context.DefaultPatternLength = 65535;
 
@@ -294,7 +294,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             }
         }
 
-        private void tbtnSSTRQ_Unchecked(object sender, RoutedEventArgs e)
+        private void tbtnSSPRQ_Unchecked(object sender, RoutedEventArgs e)
         {
             cmbPattern.IsEnabled = true;
             App.Context.DefaultSSPRQ = false;
@@ -376,7 +376,7 @@ nameof(EnableLineRate), typeof(bool), typeof(SimulationSettings), new PropertyMe
             if (cmbPattern.SelectedItem != null)
             {
                 // The SSPRQ item has no numeric text, so it is rounded with 65535, the same length
-                // tbtnSSTRQ_Checked sets.
+                // tbtnSSPRQ_Checked sets.
                 sml.Value = Common.RoundValue(cmbPattern.SelectedItem.ToString() == "SSPRQ"? 65535 : Convert.ToInt32(cmbPattern.SelectedItem.ToString()), sml.Value);
                 App.Context.DefaultCaptureDataLength = (int)sml.Value;
             }
