@@ -30,7 +30,7 @@ namespace DSOGen3.SParameters
         MainController MC = MainController.GetManager();
         Graph eyeGraph;
         Graph patternGraph;
-        SParamSetupWindow parentWinow = MainController.GetManager().SParamParentWindow;
+        SParamSetupWindow parentWindow = MainController.GetManager().SParamParentWindow;
         FiltersTemplate filtersTemplate;
         int channelIndex;
         /// <summary>
@@ -96,7 +96,7 @@ namespace DSOGen3.SParameters
             {
                 App.Context.Controls.NumberOfWaveforms = 0;
                 // A null capture leaves the graphs and buttons as they were.
-                s = parentWinow.SParamSetup.referenceCircuit.getCapture(channelIndex);
+                s = parentWindow.SParamSetup.referenceCircuit.getCapture(channelIndex);
 
                 if (s != null)
                 {
@@ -130,7 +130,7 @@ namespace DSOGen3.SParameters
                     // accept() runs before Serialize. If Serialize throws, the capture is already
                     // applied and the window stays open.
                     accept();
-                    parentWinow.SParamSetup.referenceCircuit.Serialize(saveFileDialog1.FileName, true);
+                    parentWindow.SParamSetup.referenceCircuit.Serialize(saveFileDialog1.FileName, true);
                     Close();
 
                 }
@@ -213,11 +213,11 @@ namespace DSOGen3.SParameters
         /// </summary>
         private void accept()
         {
-            parentWinow.SParamSetup.AcceptCapture(s.FindById(filtersTemplate.Id), true, channelIndex);
-            parentWinow.SParamSetup.PrepareComponentsCombinedFilter();
-            parentWinow.userAction = StateMachineUserAction.DUTSignalAccepted;
-            parentWinow.StateMachine.Triggered(parentWinow.userAction, parentWinow.SParamSetup);
-            parentWinow.updateStateView(false);
+            parentWindow.SParamSetup.AcceptCapture(s.FindById(filtersTemplate.Id), true, channelIndex);
+            parentWindow.SParamSetup.PrepareComponentsCombinedFilter();
+            parentWindow.userAction = StateMachineUserAction.DUTSignalAccepted;
+            parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
+            parentWindow.updateStateView(false);
         }
         /// <summary>
         /// The eye and pattern graphs take rows 0 and 1 of mainGrid, and row 2 holds the buttons.
