@@ -26,7 +26,7 @@ namespace DSOGen3.SParameters
         /// Latest captured signal, set either by the capture event or by the Capture button. draw
         /// and accept read it.
         /// </summary>
-        private Signal s;
+        private Signal capturedSignal;
         MainController MC = MainController.GetManager();
         Graph eyeGraph;
         Graph patternGraph;
@@ -51,9 +51,9 @@ namespace DSOGen3.SParameters
         {
             try
             {
-                // s is replaced outside the dispatcher call, so a later partition changes the
+                // capturedSignal is replaced outside the dispatcher call, so a later partition changes the
                 // signal that Accept will use.
-                s = args.Signal;
+                capturedSignal = args.Signal;
 
                 // UI elements may only be touched on their own thread, so drawing and enabling
                 // buttons go through the dispatcher whichever thread raised the event.
@@ -62,7 +62,7 @@ namespace DSOGen3.SParameters
                     draw(eyeGraph, Modes.Eye);
                     draw(patternGraph, Modes.Pat);
                     // Accept and save stay disabled until a signal exists, because accept()
-                    // dereferences s.
+                    // dereferences capturedSignal.
                     btn_Accept.IsEnabled=true;
                     btn_save.IsEnabled = true;
                 }, DispatcherPriority.Background);
@@ -96,9 +96,9 @@ namespace DSOGen3.SParameters
             {
                 App.Context.Controls.NumberOfWaveforms = 0;
                 // A null capture leaves the graphs and buttons as they were.
-                s = parentWindow.SParamSetup.referenceCircuit.getCapture(channelIndex);
+                capturedSignal = parentWindow.SParamSetup.referenceCircuit.getCapture(channelIndex);
 
-                if (s != null)
+                if (capturedSignal != null)
                 {
                     Dispatcher.Invoke(() =>
                     {
@@ -175,14 +175,14 @@ namespace DSOGen3.SParameters
         }
 
         /// <summary>
-        /// Draws the part of s that belongs to this window's template, found by Id. In eye mode the
+        /// Draws the part of capturedSignal that belongs to this window's template, found by Id. In eye mode the
         /// smoothed arrays are used when present.
         /// </summary>
         private void draw(Graph g, Modes mode)
         {
-            if (s != null)
+            if (capturedSignal != null)
             {
-                g.DeviceSignal = s.FindById(filtersTemplate.Id);
+                g.DeviceSignal = capturedSignal.FindById(filtersTemplate.Id);
                 Point PointTop = new Point(g.DeviceSignal.xEyeDoubled.Min(), g.DeviceSignal.yValues.Max());
                 Point PointBottom = new Point(g.DeviceSignal.xEyeDoubled.Max(), g.DeviceSignal.yValues.Min());
                 if (mode == Modes.Eye)
@@ -213,7 +213,7 @@ namespace DSOGen3.SParameters
         /// </summary>
         private void accept()
         {
-            parentWindow.SParamSetup.AcceptCapture(s.FindById(filtersTemplate.Id), true, channelIndex);
+            parentWindow.SParamSetup.AcceptCapture(capturedSignal.FindById(filtersTemplate.Id), true, channelIndex);
             parentWindow.SParamSetup.PrepareComponentsCombinedFilter();
             parentWindow.userAction = StateMachineUserAction.DUTSignalAccepted;
             parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
