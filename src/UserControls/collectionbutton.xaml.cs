@@ -41,7 +41,7 @@ namespace DSOGen3.UserControls
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public MLChromelessWindow w;
+        public MLChromelessWindow tapsWindow;
         public Syncfusion.Windows.PropertyGrid.PropertyGrid propertyGrid;
         MLPopup popup = new MLPopup();
 
@@ -70,15 +70,15 @@ namespace DSOGen3.UserControls
         {
 
 
-            w = new MLChromelessWindow();
+            tapsWindow = new MLChromelessWindow();
 
-            w.ChangeVisual(App.Context.UserSettings.Theme);
+            tapsWindow.ChangeVisual(App.Context.UserSettings.Theme);
 
-            w.ResizeMode = ResizeMode.NoResize;
-            w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            w.ShowInTaskbar = false;
+            tapsWindow.ResizeMode = ResizeMode.NoResize;
+            tapsWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            tapsWindow.ShowInTaskbar = false;
 
-            w.Content = this.TapsPropertyGrid;
+            tapsWindow.Content = this.TapsPropertyGrid;
             if(MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject is DFEParams)
             this.TapsPropertyGrid.fill((MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject as DFEParams).Taps);
             else
@@ -90,10 +90,10 @@ namespace DSOGen3.UserControls
             TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_onOk;
 
 
-            w.Width = 260;
-            w.Height = 260;
+            tapsWindow.Width = 260;
+            tapsWindow.Height = 260;
 
-            w.Show();
+            tapsWindow.Show();
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace DSOGen3.UserControls
 
           
 
-            w.Close();
+            tapsWindow.Close();
         }
 
 
