@@ -86,8 +86,8 @@ namespace DSOGen3.UserControls
 
             // The grid raises this one event for both OK and Cancel, so either button closes the
             // window. The grid is reused, so the handler is removed first to keep exactly one.
-            TapsPropertyGrid.Ok_Cancel_clicked -= TapsPropertyGrid_onOk;
-            TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_onOk;
+            TapsPropertyGrid.Ok_Cancel_clicked -= TapsPropertyGrid_Ok_Cancel_clicked;
+            TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_Ok_Cancel_clicked;
 
 
             tapsWindow.Width = 260;
@@ -100,7 +100,7 @@ namespace DSOGen3.UserControls
         /// Any write-back has already happened in the grid's OK handler, which raises the event
         /// only after copying the values.
         /// </summary>
-        private void TapsPropertyGrid_onOk()
+        private void TapsPropertyGrid_Ok_Cancel_clicked()
         {
 
           

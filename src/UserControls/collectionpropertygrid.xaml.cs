@@ -111,13 +111,13 @@ namespace DSOGen3.UserControls
             // control.
             this.DataContext = this;
             this.TapsCollection = new ObservableCollection<CollectionDataObject>();
-            this.TapsCollection.CollectionChanged += TapsCollection_CollectionChanged1;
+            this.TapsCollection.CollectionChanged += TapsCollection_CollectionChanged;
 
             ChangeVisual(App.Context.UserSettings.Theme);
 
         }
 
-        private void TapsCollection_CollectionChanged1(object sender, NotifyCollectionChangedEventArgs e)
+        private void TapsCollection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
 
         }
