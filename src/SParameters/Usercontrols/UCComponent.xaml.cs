@@ -18,13 +18,13 @@ namespace DSOGen3.SParameters.Usercontrols
         /// utilised in state-2 and state-3, where each c++ component is represented as ml-style component (stackpanel)
         /// contains an instance of the component
         /// parent is constructors used to ascertain state of which component is being represented
-        /// toBeMeausuredVisibility takes value of Visible or collapsed
+        /// toBeMeasuredVisibility takes value of Visible or collapsed
         /// </summary>
         public Component Comp
         {
-            // Comp and compon share the same storage.
-            get { return compon; }
-            set { compon = value; }
+            // Comp and component share the same storage.
+            get { return component; }
+            set { component = value; }
         }
 
         public string ComponentName { get; set; }
@@ -53,20 +53,20 @@ namespace DSOGen3.SParameters.Usercontrols
 
         public Action UpdateColour;
 
-        public Component compon;
+        public Component component;
 
         /// <summary>
         /// source must not be null. When showCheckbox is true, parent.SParamSetup must already
         /// exist, because its reference circuit is read.
         /// </summary>
-        public UCComponent(Component source, SParamSetupWindow parent, bool showCheckbox = false, Visibility toBeMeausuredVisibility = Visibility.Collapsed)
+        public UCComponent(Component source, SParamSetupWindow parent, bool showCheckbox = false, Visibility toBeMeasuredVisibility = Visibility.Collapsed)
         {
             InitializeComponent();
             this.DataContext = this;
             Comp = source;
             ComponentName = source.Name;
             State = parent.StateMachineState;
-            ToBeMeasured.Visibility = toBeMeausuredVisibility;
+            ToBeMeasured.Visibility = toBeMeasuredVisibility;
             // The menu tick starts as the inverse of the component's negligible flag.
             ToBeMeasured.IsChecked = !source.IsS2pNegligible;
 
