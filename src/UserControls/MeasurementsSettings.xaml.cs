@@ -84,9 +84,9 @@ namespace DSOGen3.UserControls
 
             // Replaces the bound text, since the raw double would show as "1E-06" and match no
             // entry.
-            string tbs = GetTargetBERInCorrectFormat();
-            cmbTargetBER.SelectedItem = tbs;
-            cmbTargetBER.ComboboxText = tbs;
+            string targetBERText = GetTargetBERInCorrectFormat();
+            cmbTargetBER.SelectedItem = targetBERText;
+            cmbTargetBER.ComboboxText = targetBERText;
 
             currentSelectedIndex = cmbTargetBER.SelectedIndex;
         }
@@ -98,7 +98,7 @@ namespace DSOGen3.UserControls
         private void btnApply_OnClick(object sender, RoutedEventArgs e)
         {
             double targetBER, targetSER;
-            int percetUIEye;
+            int percentUIEye;
             if (double.TryParse(cmbTargetBER.ComboboxText, out targetBER))
             {
                 App.Context.DSODevice.ConfigurationData.TargetBER = targetBER;
@@ -109,9 +109,9 @@ namespace DSOGen3.UserControls
                 App.Context.DSODevice.ConfigurationData.TargetSER = targetSER;
             }
 
-            if (int.TryParse(tbPercentageAroundEye.TextBoxContent, out percetUIEye))
+            if (int.TryParse(tbPercentageAroundEye.TextBoxContent, out percentUIEye))
             {
-                App.Context.DSODevice.ConfigurationData.MeasConfiguration.PercentUIForLevels = percetUIEye;
+                App.Context.DSODevice.ConfigurationData.MeasConfiguration.PercentUIForLevels = percentUIEye;
             }
 
             ApplyClicked = true;
@@ -125,9 +125,9 @@ namespace DSOGen3.UserControls
         /// </summary>
         private void btnCancel_OnClick(object sender, RoutedEventArgs e)
         {
-            string tbs = GetTargetBERInCorrectFormat();
-            cmbTargetBER.SelectedItem = tbs;
-            cmbTargetBER.ComboboxText = tbs;
+            string targetBERText = GetTargetBERInCorrectFormat();
+            cmbTargetBER.SelectedItem = targetBERText;
+            cmbTargetBER.ComboboxText = targetBERText;
             tbTargetSER.TextBoxContent =
                 App.Context.DSODevice.ConfigurationData.TargetSER.ToString();
             tbPercentageAroundEye.TextBoxContent =
