@@ -62,12 +62,12 @@ namespace DSOGen3.UserControls
         /// This default list is likewise shared by all instances. Entries other than "User-Defined"
         /// must keep the "Rate/N" form, because the divider is read from the text after '/'.
         /// </summary>
-        public static readonly DependencyProperty InpuFreqProperty =
+        public static readonly DependencyProperty InputFreqProperty =
             DependencyProperty.Register("InputFreq", typeof(ObservableCollection<string>), typeof(DeviceSettings), new PropertyMetadata(new ObservableCollection<string> { "Rate/8", "Rate/16", "Rate/32", "Rate/64", "Rate/128", "Rate/256", "Rate/512", "Rate/1024", "User-Defined" }));
         private ObservableCollection<string> InputFreq
         {
-            get { return (ObservableCollection<string>)GetValue(InpuFreqProperty); }
-            set { SetValue(InpuFreqProperty, value); }
+            get { return (ObservableCollection<string>)GetValue(InputFreqProperty); }
+            set { SetValue(InputFreqProperty, value); }
         }
 
         public static readonly DependencyProperty ChModeProperty =

@@ -111,8 +111,8 @@ namespace DSOGen3.UserControls.MeasurementSignalSelection
             }
             foreach (FiltersTemplate child in nodeContent.FiltersTemplate.Children)
             {
-                bool selcted = App.Context.SelectedMeasurements[selectedMeasurement].Where(s => s.SignalId == child.Id).FirstOrDefault() != null;
-                MeasurementSignalSelectionModel ms = new MeasurementSignalSelectionModel(child, selcted);
+                bool selected = App.Context.SelectedMeasurements[selectedMeasurement].Where(s => s.SignalId == child.Id).FirstOrDefault() != null;
+                MeasurementSignalSelectionModel ms = new MeasurementSignalSelectionModel(child, selected);
                 FillTree(ms, node);
             }
         }
