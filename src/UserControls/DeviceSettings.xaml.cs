@@ -240,13 +240,13 @@ namespace DSOGen3.UserControls
             // The SSPRQ flag and the 65535 length are always set together.
             App.Context.DefaultPatternLength = e.AddedItems[0].ToString() != "SSPRQ" ? int.Parse(e.AddedItems[0].ToString()) : 65535;
             App.Context.DefaultSSPRQ = (e.AddedItems[0].ToString() == "SSPRQ");
-            int val = CalValue();
+            int capture = CalValue();
             if (App.Context.DSODevice.ConfigurationData.UsePhaseShifter)
             {
                 // The -1 from CalValue leaves the previous capture length untouched.
-                if (val != -1)
+                if (capture != -1)
                 {
-                    sml.Value = val;
+                    sml.Value = capture;
                     App.Context.DefaultCaptureDataLength = (int)sml.Value;
                 }
             }
