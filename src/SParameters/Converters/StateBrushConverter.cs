@@ -11,15 +11,15 @@ namespace DSOGen3.SParameters.Converters
         /// The value is the current step number and the parameter is this indicator's step as text.
         /// Both must be integers, or the cast or the parse throws.
         /// </summary>
-        public object Convert(object values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if ((int)values == int.Parse(parameter.ToString()))
+            if ((int)value == int.Parse(parameter.ToString()))
                 return Sys_Brushes.Aqua;
             else
                 return Sys_Brushes.White;
         }
 
-        public object ConvertBack(object value, Type targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();
         }

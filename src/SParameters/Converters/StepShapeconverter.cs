@@ -9,10 +9,10 @@ namespace DSOGen3.SParameters.Converters
         /// The current step is compared with the indicator's step: equal means current, greater
         /// means the step is passed, and less means it is still ahead.
         /// </summary>
-        public object Convert(object values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             int paramInt = int.Parse(parameter.ToString());
-            int stateint = (int)values;
+            int stateint = (int)value;
             // The result depends on the bound property's type: Geometry gets path data, Brush gets
             // a colour, and anything else gets a size of 10 for the current step and 7 otherwise.
             if (targetType == typeof(System.Windows.Media.Geometry))
