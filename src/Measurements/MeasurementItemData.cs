@@ -49,8 +49,7 @@ namespace DSOGen3.Measurements
                 sumOfSquaresOfDifferences += Math.Pow((mean - val.DisplayValue[0]), 2);
             }
 
-            var deviationMean = Math.Sqrt((sumOfSquaresOfDifferences / _measurementItems.Count));
-            return deviationMean;
+            return Math.Sqrt((sumOfSquaresOfDifferences / _measurementItems.Count));
         }
 
         /// <summary>

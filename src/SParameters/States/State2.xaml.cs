@@ -124,19 +124,18 @@ namespace DSOGen3.SParameters.States
                 ML.MLMsgBox.Show("Can't shift the component to the right");
                 return;
             }
-            // shifted is the same object as componentToShift, so Remove followed by Insert moves
-            // the tile. From index 1 to the right it lands at 2, swapping with its neighbour.
-            UCComponent shifted = componentToShift;
+            // Remove followed by Insert moves the tile. From index 1 to the right it lands at 2,
+            // swapping with its neighbour.
             if (ShouldShiftRight)
             {
                 ComponentPanel.Children.Remove(componentToShift);
-                ComponentPanel.Children.Insert(index + 1, shifted);
+                ComponentPanel.Children.Insert(index + 1, componentToShift);
                 // The circuit is shifted after the panel, using the index from before the move.
                 parentWindow.SParamSetup.mainCircuit.shiftPositions(index, true);
                 return;
             }
             ComponentPanel.Children.Remove(componentToShift);
-            ComponentPanel.Children.Insert(index - 1, shifted);
+            ComponentPanel.Children.Insert(index - 1, componentToShift);
             parentWindow.SParamSetup.mainCircuit.shiftPositions(index, false);
 
         }

@@ -108,14 +108,13 @@ namespace DSOGen3.SParameters.States
                 MLMsgBox.Show("Can't shift the component to the right");
                 return;
             }
-            var componentUI1 = componentToShift;
             if (ShouldShiftRight)
             {
                 // Example with A,B,C, shifting B (index 1) right: removing B gives A,C, and
                 // inserting at index 2 gives A,C,B.
                 ComponentPanel.Children.Remove(componentToShift);
                 var temp = (UCComponent)ComponentPanel.Children[indxToShift];
-                ComponentPanel.Children.Insert(indxToShift + 1, componentUI1);
+                ComponentPanel.Children.Insert(indxToShift + 1, componentToShift);
                 parentWindow.SParamSetup.referenceCircuit.shiftPositions(indxToShift, true);
                 return;
             }
@@ -123,7 +122,7 @@ namespace DSOGen3.SParameters.States
             // at index 0 gives B,A,C.
             ComponentPanel.Children.Remove(componentToShift);
             var componentUI2 = (UCComponent)ComponentPanel.Children[indxToShift - 1];
-            ComponentPanel.Children.Insert(indxToShift - 1, componentUI1);
+            ComponentPanel.Children.Insert(indxToShift - 1, componentToShift);
             parentWindow.SParamSetup.referenceCircuit.shiftPositions(indxToShift, false);
         }
     }
