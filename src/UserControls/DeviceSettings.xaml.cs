@@ -219,11 +219,11 @@ namespace DSOGen3.UserControls
             {
                 if (App.Context.DSODevice.ConfigurationData.UsePhaseShifter == true)
                 {
-                    return (Convert.ToInt32(App.Context.DefaultPatternLength) * Convert.ToInt32(ntxtPhaseShifterSteps.Value) * Convert.ToInt32(txt_acc.TextBoxContent));
+                    return (App.Context.DefaultPatternLength * Convert.ToInt32(ntxtPhaseShifterSteps.Value) * Convert.ToInt32(txt_acc.TextBoxContent));
                 }
                 else
                 {
-                    return (Convert.ToInt32(App.Context.DefaultPatternLength) * Convert.ToInt32(ntxtPhaseShifterSteps.Value));
+                    return (App.Context.DefaultPatternLength * Convert.ToInt32(ntxtPhaseShifterSteps.Value));
                 }
             }
             return -1;

@@ -91,7 +91,7 @@ namespace DSOGen3.SParameters.States
             rdbtnAssumeIdeal.RadioButtonIsChecked = true;
             // The bandwidth field must hold a value. Reading .Value on an empty nullable throws
             // InvalidOperationException.
-            parentWindow.SParamSetup.AssumeIdeal((double)numLpfBw.Value.Value, channelIndex);
+            parentWindow.SParamSetup.AssumeIdeal(numLpfBw.Value.Value, channelIndex);
             // An empty pattern after building the ideal reference is the cue to warn about the DSO
             // connection.
             if (parentWindow.SParamSetup.referenceCircuit.sParamDataSource.PatternPointsY.Length == 0)
