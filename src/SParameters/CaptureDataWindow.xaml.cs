@@ -158,13 +158,13 @@ namespace DSOGen3.SParameters
 
                 g.GraphManager.SetSeriesVisibility(g.Name + graphType.ToString() + mode.ToString(), true);
                 for (int i = 0; i < MainWindow.s21PolygonCount; i++) g.GraphManager.SetSeriesVisibility(g.Name + InitialGraphType.S21.ToString() + App.Context.UserSettings.Mode.ToString() + i.ToString(), false); //to remove the label of the s-parameters graphs when switching between Graph and section
-                foreach (var graphType0 in Enum.GetValues(typeof(InitialGraphType)).Cast<InitialGraphType>().ToList())
+                foreach (var graphSignalType in Enum.GetValues(typeof(InitialGraphType)).Cast<InitialGraphType>().ToList())
                 {
-                    foreach (var mode0 in Enum.GetValues(typeof(Modes)).Cast<Modes>().ToList())
+                    foreach (var modeType in Enum.GetValues(typeof(Modes)).Cast<Modes>().ToList())
                     {
-                        if ((mode0 != mode) || (graphType0 != graphType))
+                        if ((modeType != mode) || (graphSignalType != graphType))
                         {
-                            g.GraphManager.SetSeriesVisibility(g.Name + graphType0.ToString() + mode0.ToString(), false);
+                            g.GraphManager.SetSeriesVisibility(g.Name + graphSignalType.ToString() + modeType.ToString(), false);
                         }
                     }
                 }
