@@ -88,11 +88,11 @@ namespace DSOGen3.SParameters.Usercontrols
         ///<summary>
         /// overloaded constructor that only sets the displayed component name
         ///</summary>
-        public UCComponent(string ComptName)
+        public UCComponent(string componentName)
         {
             InitializeComponent();
             this.DataContext = this;
-            ComponentName = ComptName;
+            ComponentName = componentName;
         }
 
         private void DeleteComponent_Click(object sender, RoutedEventArgs e)
