@@ -22,7 +22,7 @@ namespace DSOGen3.SParameters.States
         private void btn_New_Click(object sender, RoutedEventArgs e)
         {
             // Only an exactly empty name is refused; whitespace passes.
-            if (lbl_MainCircuitName.TextBoxContent == "")
+            if (txt_MainCircuitName.TextBoxContent == "")
             {
                 ML.MLMsgBox.Show("Please enter a Name.");
             }
@@ -33,7 +33,7 @@ namespace DSOGen3.SParameters.States
                 // The machine is given the new setup before the Next trigger, and the same object
                 // is also passed to Triggered.
                 parentWindow.StateMachine.SetSparam(parentWindow.SParamSetup);
-                parentWindow.SParamSetup.mainCircuit.Name = lbl_MainCircuitName.TextBoxContent;
+                parentWindow.SParamSetup.mainCircuit.Name = txt_MainCircuitName.TextBoxContent;
                 parentWindow.userAction = StateMachineUserAction.Next;
                 parentWindow.StateMachine.Triggered(parentWindow.userAction, parentWindow.SParamSetup);
                 parentWindow.updateStateView(loaded: false);

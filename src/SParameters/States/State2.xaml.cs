@@ -58,7 +58,7 @@ namespace DSOGen3.SParameters.States
         private void btn_AddComponent_Click(object sender, RoutedEventArgs e)
         {
             // user can add a component to the setup
-            if (lbl_ComponentToAdd.TextBoxContent == "")
+            if (txt_ComponentToAdd.TextBoxContent == "")
             {
                 //no name entered, prompt the user
                 ML.MLMsgBox.Show("Please enter the name of the component");
@@ -67,10 +67,10 @@ namespace DSOGen3.SParameters.States
             {
                 // addComponent returns false when the name is already present. On success the new
                 // component is taken to be the last in the list.
-                if (parentWindow.SParamSetup.mainCircuit.addComponent(lbl_ComponentToAdd.TextBoxContent))
+                if (parentWindow.SParamSetup.mainCircuit.addComponent(txt_ComponentToAdd.TextBoxContent))
                 {
                     AddComponentOnScreen(parentWindow.SParamSetup.mainCircuit.Components[parentWindow.SParamSetup.mainCircuit.Components.Count - 1]);
-                    lbl_ComponentToAdd.TextBoxContent = "";
+                    txt_ComponentToAdd.TextBoxContent = "";
                 }
                 else
                 {

@@ -54,17 +54,17 @@ namespace DSOGen3.SParameters.States
         }
         private void btn_AddComponent_Click(object sender, RoutedEventArgs e)
         {
-            if (lbl_ComponentToAdd.TextBoxContent == "")
+            if (txt_ComponentToAdd.TextBoxContent == "")
             {
                 MLMsgBox.Show("Please enter the name of the component");
                 return;
             }
             // A false result is reported as a duplicate. On success the new component is read as
             // the last list entry, so addComponent must append.
-            if (parentWindow.SParamSetup.referenceCircuit.addComponent(lbl_ComponentToAdd.TextBoxContent))
+            if (parentWindow.SParamSetup.referenceCircuit.addComponent(txt_ComponentToAdd.TextBoxContent))
             {
                 AddComponentOnScreen(parentWindow.SParamSetup.referenceCircuit.Components[parentWindow.SParamSetup.referenceCircuit.Components.Count - 1]);
-                lbl_ComponentToAdd.TextBoxContent = "";
+                txt_ComponentToAdd.TextBoxContent = "";
                 return;
             }
             MLMsgBox.Show("Component is already in the circuit");
