@@ -28,8 +28,8 @@ namespace DSOGen3.UserControls.MeasurementSignalSelection
         public List<string> MeasurementsSignals = App.Context.SelectedSignalsForMeasurements; //List of signals that measurements depend on
         public List<string> AddedMeasurements = new List<string>();
         public List<string> RemovedMeasurements = new List<string>();
-        private Visibility _isEmptyTreeview = Visibility.Hidden;
-        public Visibility IsEmptyTreeView { get { return _isEmptyTreeview; } set { _isEmptyTreeview = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsEmptyTreeView))); } }
+        private Visibility _emptyTreeViewMessageVisibility = Visibility.Hidden;
+        public Visibility EmptyTreeViewMessageVisibility { get { return _emptyTreeViewMessageVisibility; } set { _emptyTreeViewMessageVisibility = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(EmptyTreeViewMessageVisibility))); } }
 
         enum MeasurementType
         {
@@ -88,7 +88,7 @@ namespace DSOGen3.UserControls.MeasurementSignalSelection
             // The old selection refers to nodes cleared above, so a fresh collection is set and
             // HighlightSelectedSignals fills it again.
             tvFiltersTemplates.SelectedItems = new ObservableCollection<object>();
-            if (tvFiltersTemplates.Nodes.Count == 0) { IsEmptyTreeView = Visibility.Visible; } else { IsEmptyTreeView = Visibility.Hidden; }
+            if (tvFiltersTemplates.Nodes.Count == 0) { EmptyTreeViewMessageVisibility = Visibility.Visible; } else { EmptyTreeViewMessageVisibility = Visibility.Hidden; }
         }
         /// <summary>
         /// Adds the node at the root or under parent, then recurses into the template's children.
