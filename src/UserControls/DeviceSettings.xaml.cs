@@ -62,12 +62,12 @@ namespace DSOGen3.UserControls
         /// This default list is likewise shared by all instances. Entries other than "User-Defined"
         /// must keep the "Rate/N" form, because the divider is read from the text after '/'.
         /// </summary>
-        public static readonly DependencyProperty InpuFreqProperty =
+        public static readonly DependencyProperty InputFreqProperty =
             DependencyProperty.Register("InputFreq", typeof(ObservableCollection<string>), typeof(DeviceSettings), new PropertyMetadata(new ObservableCollection<string> { "Rate/8", "Rate/16", "Rate/32", "Rate/64", "Rate/128", "Rate/256", "Rate/512", "Rate/1024", "User-Defined" }));
         private ObservableCollection<string> InputFreq
         {
-            get { return (ObservableCollection<string>)GetValue(InpuFreqProperty); }
-            set { SetValue(InpuFreqProperty, value); }
+            get { return (ObservableCollection<string>)GetValue(InputFreqProperty); }
+            set { SetValue(InputFreqProperty, value); }
         }
 
         public static readonly DependencyProperty ChModeProperty =
@@ -219,11 +219,11 @@ namespace DSOGen3.UserControls
             {
                 if (App.Context.DSODevice.ConfigurationData.UsePhaseShifter == true)
                 {
-                    return (Convert.ToInt32(App.Context.DefaultPatternLength) * Convert.ToInt32(ntxtPhaseShifterSteps.Value) * Convert.ToInt32(txt_acc.TextBoxContent));
+                    return (App.Context.DefaultPatternLength * Convert.ToInt32(ntxtPhaseShifterSteps.Value) * Convert.ToInt32(txt_acc.TextBoxContent));
                 }
                 else
                 {
-                    return (Convert.ToInt32(App.Context.DefaultPatternLength) * Convert.ToInt32(ntxtPhaseShifterSteps.Value));
+                    return (App.Context.DefaultPatternLength * Convert.ToInt32(ntxtPhaseShifterSteps.Value));
                 }
             }
             return -1;
@@ -240,13 +240,13 @@ namespace DSOGen3.UserControls
             // The SSPRQ flag and the 65535 length are always set together.
             App.Context.DefaultPatternLength = e.AddedItems[0].ToString() != "SSPRQ" ? int.Parse(e.AddedItems[0].ToString()) : 65535;
             App.Context.DefaultSSPRQ = (e.AddedItems[0].ToString() == "SSPRQ");
-            int val = CalValue();
+            int capture = CalValue();
             if (App.Context.DSODevice.ConfigurationData.UsePhaseShifter)
             {
                 // The -1 from CalValue leaves the previous capture length untouched.
-                if (val != -1)
+                if (capture != -1)
                 {
-                    sml.Value = val;
+                    sml.Value = capture;
                     App.Context.DefaultCaptureDataLength = (int)sml.Value;
                 }
             }

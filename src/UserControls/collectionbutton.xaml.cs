@@ -41,7 +41,7 @@ namespace DSOGen3.UserControls
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public MLChromelessWindow w;
+        public MLChromelessWindow tapsWindow;
         public Syncfusion.Windows.PropertyGrid.PropertyGrid propertyGrid;
         MLPopup popup = new MLPopup();
 
@@ -70,15 +70,15 @@ namespace DSOGen3.UserControls
         {
 
 
-            w = new MLChromelessWindow();
+            tapsWindow = new MLChromelessWindow();
 
-            w.ChangeVisual(App.Context.UserSettings.Theme);
+            tapsWindow.ChangeVisual(App.Context.UserSettings.Theme);
 
-            w.ResizeMode = ResizeMode.NoResize;
-            w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            w.ShowInTaskbar = false;
+            tapsWindow.ResizeMode = ResizeMode.NoResize;
+            tapsWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            tapsWindow.ShowInTaskbar = false;
 
-            w.Content = this.TapsPropertyGrid;
+            tapsWindow.Content = this.TapsPropertyGrid;
             if(MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject is DFEParams)
             this.TapsPropertyGrid.fill((MainController.GetManager().PropertyGridObj.PropertyInfoGrid.SelectedObject as DFEParams).Taps);
             else
@@ -86,26 +86,26 @@ namespace DSOGen3.UserControls
 
             // The grid raises this one event for both OK and Cancel, so either button closes the
             // window. The grid is reused, so the handler is removed first to keep exactly one.
-            TapsPropertyGrid.Ok_Cancel_clicked -= TapsPropertyGrid_onOk;
-            TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_onOk;
+            TapsPropertyGrid.Ok_Cancel_clicked -= TapsPropertyGrid_Ok_Cancel_clicked;
+            TapsPropertyGrid.Ok_Cancel_clicked += TapsPropertyGrid_Ok_Cancel_clicked;
 
 
-            w.Width = 260;
-            w.Height = 260;
+            tapsWindow.Width = 260;
+            tapsWindow.Height = 260;
 
-            w.Show();
+            tapsWindow.Show();
         }
 
         /// <summary>
         /// Any write-back has already happened in the grid's OK handler, which raises the event
         /// only after copying the values.
         /// </summary>
-        private void TapsPropertyGrid_onOk()
+        private void TapsPropertyGrid_Ok_Cancel_clicked()
         {
 
           
 
-            w.Close();
+            tapsWindow.Close();
         }
 
 

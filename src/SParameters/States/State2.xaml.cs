@@ -58,7 +58,7 @@ namespace DSOGen3.SParameters.States
         private void btn_AddComponent_Click(object sender, RoutedEventArgs e)
         {
             // user can add a component to the setup
-            if (lbl_ComponentToAdd.TextBoxContent == "")
+            if (txt_ComponentToAdd.TextBoxContent == "")
             {
                 //no name entered, prompt the user
                 ML.MLMsgBox.Show("Please enter the name of the component");
@@ -67,10 +67,10 @@ namespace DSOGen3.SParameters.States
             {
                 // addComponent returns false when the name is already present. On success the new
                 // component is taken to be the last in the list.
-                if (parentWindow.SParamSetup.mainCircuit.addComponent(lbl_ComponentToAdd.TextBoxContent))
+                if (parentWindow.SParamSetup.mainCircuit.addComponent(txt_ComponentToAdd.TextBoxContent))
                 {
                     AddComponentOnScreen(parentWindow.SParamSetup.mainCircuit.Components[parentWindow.SParamSetup.mainCircuit.Components.Count - 1]);
-                    lbl_ComponentToAdd.TextBoxContent = "";
+                    txt_ComponentToAdd.TextBoxContent = "";
                 }
                 else
                 {
@@ -124,19 +124,18 @@ namespace DSOGen3.SParameters.States
                 ML.MLMsgBox.Show("Can't shift the component to the right");
                 return;
             }
-            // shifted is the same object as componentToShift, so Remove followed by Insert moves
-            // the tile. From index 1 to the right it lands at 2, swapping with its neighbour.
-            UCComponent shifted = componentToShift;
+            // Remove followed by Insert moves the tile. From index 1 to the right it lands at 2,
+            // swapping with its neighbour.
             if (ShouldShiftRight)
             {
                 ComponentPanel.Children.Remove(componentToShift);
-                ComponentPanel.Children.Insert(index + 1, shifted);
+                ComponentPanel.Children.Insert(index + 1, componentToShift);
                 // The circuit is shifted after the panel, using the index from before the move.
                 parentWindow.SParamSetup.mainCircuit.shiftPositions(index, true);
                 return;
             }
             ComponentPanel.Children.Remove(componentToShift);
-            ComponentPanel.Children.Insert(index - 1, shifted);
+            ComponentPanel.Children.Insert(index - 1, componentToShift);
             parentWindow.SParamSetup.mainCircuit.shiftPositions(index, false);
 
         }
