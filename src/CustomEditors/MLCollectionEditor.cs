@@ -15,14 +15,14 @@ namespace DSOGen3.CustomEditors
 
 		public void Attach(PropertyViewItem property, PropertyItem info)
 		{
-			Binding p = new Binding("Value")
+			Binding binding = new Binding("Value")
 			{
 				Source = info,
 				ValidatesOnExceptions = true,
 				ValidatesOnDataErrors = true
 			};
 
-			System.Windows.Data.BindingOperations.SetBinding(CollectionButtonControl, CollectionButton.TapsCollectionProperty, p);
+			System.Windows.Data.BindingOperations.SetBinding(CollectionButtonControl, CollectionButton.TapsCollectionProperty, binding);
 			
 			// The button is given the grid that owns the edited item.
 			CollectionButtonControl.propertyGrid = info.PropertyGrid;
