@@ -15,7 +15,7 @@ namespace DSOGen3.Factory
         /// Shared by all graphs and calls and never reset, so each drawn element gets a fresh
         /// suffix for the life of the process.
         /// </summary>
-        private static int i = 1;
+        private static int elementNumber = 1;
 
         public static void Draw(MeasurementItemUI measurementItemUI, MeasurementGraphicItem[] measurementGraphics, Graph g)
         {
@@ -38,8 +38,8 @@ namespace DSOGen3.Factory
                         // drawn.
                         if (!pointMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            LineMeasurementFactory.Draw($"{graphName}_{i}", pointMeasurement.points.Select((p) => p.x).ToArray(), pointMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.LINE, true);
-                            i++;
+                            LineMeasurementFactory.Draw($"{graphName}_{elementNumber}", pointMeasurement.points.Select((p) => p.x).ToArray(), pointMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.LINE, true);
+                            elementNumber++;
                         }
                     }
                 }
@@ -50,8 +50,8 @@ namespace DSOGen3.Factory
                     {
                         if (!gateMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            LineMeasurementFactory.Draw($"{graphName}_{i}", gateMeasurement.points.Select((p) => p.x).ToArray(), gateMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.MASK, true);
-                            i++;
+                            LineMeasurementFactory.Draw($"{graphName}_{elementNumber}", gateMeasurement.points.Select((p) => p.x).ToArray(), gateMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.MASK, true);
+                            elementNumber++;
                         }
                     }
                 }
@@ -61,7 +61,7 @@ namespace DSOGen3.Factory
                     // Areas use xValues and yValues instead of points; an empty area is skipped.
                     if (areaMeasurement.xValues.Length > 0 && !areaMeasurement.xValues.Any((x) => Double.IsNaN(x)) && !areaMeasurement.yValues.Any((y) => Double.IsNaN(y)))
                     {
-                        string areaMeasurementName = $"{graphName}_{i}";
+                        string areaMeasurementName = $"{graphName}_{elementNumber}";
                         // Eye-mask areas are always orange; other areas take the colour assigned
                         // to this measurement.
                         if (areaMeasurement.name == "OpenEyeMask" || areaMeasurement.name == "MaskMeasurement")
@@ -72,7 +72,7 @@ namespace DSOGen3.Factory
                         {
                             LineMeasurementFactory.Draw(areaMeasurementName, areaMeasurement.xValues, areaMeasurement.yValues, Common.MeasurementColor[measurementItemUI], g, AnnotationType.AREA, true);
                         }
-                        i++;
+                        elementNumber++;
                     }
                 }
 
@@ -82,7 +82,7 @@ namespace DSOGen3.Factory
                     {
                         if (!lineMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            string lineMeasurementName = $"{graphName}_{i}";
+                            string lineMeasurementName = $"{graphName}_{elementNumber}";
                             // Margin lines are about 30% opaque (alpha 77 of 255): "with_margin"
                             // uses slate grey, and every other line uses pale violet red.
                             if (lineMeasurement.name == "with_margin")
@@ -93,7 +93,7 @@ namespace DSOGen3.Factory
                             {
                                 LineMeasurementFactory.Draw(lineMeasurementName, lineMeasurement.points.Select((p) => p.x).ToArray(), lineMeasurement.points.Select((p) => p.y).ToArray(), Color.FromArgb(77, 219, 112, 147), g, AnnotationType.MARGIN, true);
                             }
-                            i++;
+                            elementNumber++;
                         }
                     }
                 }
