@@ -26,7 +26,7 @@ namespace DSOGen3.Factory
 
                 // Base name for every element of this measurement on this graph; for example,
                 // graph "G1" and item "X" give names like "G1X_5".
-                string graphName = g.Name + measurementItemUI.ToString();
+                string baseName = g.Name + measurementItemUI.ToString();
 
                 // Kinds are drawn in a fixed order: points, masks, areas, lines. The counter
                 // advances once per element that passes its checks.
@@ -38,7 +38,7 @@ namespace DSOGen3.Factory
                         // drawn.
                         if (!pointMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            LineMeasurementFactory.Draw($"{graphName}_{elementNumber}", pointMeasurement.points.Select((p) => p.x).ToArray(), pointMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.LINE, true);
+                            LineMeasurementFactory.Draw($"{baseName}_{elementNumber}", pointMeasurement.points.Select((p) => p.x).ToArray(), pointMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.LINE, true);
                             elementNumber++;
                         }
                     }
@@ -50,7 +50,7 @@ namespace DSOGen3.Factory
                     {
                         if (!gateMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            LineMeasurementFactory.Draw($"{graphName}_{elementNumber}", gateMeasurement.points.Select((p) => p.x).ToArray(), gateMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.MASK, true);
+                            LineMeasurementFactory.Draw($"{baseName}_{elementNumber}", gateMeasurement.points.Select((p) => p.x).ToArray(), gateMeasurement.points.Select((p) => p.y).ToArray(), Color.FromRgb(255, 0, 0), g, AnnotationType.MASK, true);
                             elementNumber++;
                         }
                     }
@@ -61,7 +61,7 @@ namespace DSOGen3.Factory
                     // Areas use xValues and yValues instead of points; an empty area is skipped.
                     if (areaMeasurement.xValues.Length > 0 && !areaMeasurement.xValues.Any((x) => Double.IsNaN(x)) && !areaMeasurement.yValues.Any((y) => Double.IsNaN(y)))
                     {
-                        string areaMeasurementName = $"{graphName}_{elementNumber}";
+                        string areaMeasurementName = $"{baseName}_{elementNumber}";
                         // Eye-mask areas are always orange; other areas take the colour assigned
                         // to this measurement.
                         if (areaMeasurement.name == "OpenEyeMask" || areaMeasurement.name == "MaskMeasurement")
@@ -82,7 +82,7 @@ namespace DSOGen3.Factory
                     {
                         if (!lineMeasurement.points.Any((p) => Double.IsNaN(p.x) || Double.IsNaN(p.y)))
                         {
-                            string lineMeasurementName = $"{graphName}_{elementNumber}";
+                            string lineMeasurementName = $"{baseName}_{elementNumber}";
                             // Margin lines are about 30% opaque (alpha 77 of 255): "with_margin"
                             // uses slate grey, and every other line uses pale violet red.
                             if (lineMeasurement.name == "with_margin")
