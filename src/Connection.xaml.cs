@@ -193,7 +193,7 @@ namespace DSOGen3
             var control = sender as MLTextBox;
             // A true result marks the input as handled, which stops the character from reaching
             // the box.
-            e.Handled = IPValition.ValidIPInput(e.Text, control.TextBoxContent);
+            e.Handled = IPValition.IsInvalidIPInput(e.Text, control.TextBoxContent);
         }
         /// <summary>
         /// A pattern is required. SamplingFrequency is set before Configure so that the device

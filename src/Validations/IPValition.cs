@@ -15,7 +15,7 @@ namespace DSOGen3.Validations
         /// <summary>
         /// True refuses the typed text: anything but digits and dots, or a fourth dot.
         /// </summary>
-        public static bool ValidIPInput(string text, string currentText)
+        public static bool IsInvalidIPInput(string text, string currentText)
         {
             if (!Regex.IsMatch(text, @"^[\d.]+$"))
                 return true;

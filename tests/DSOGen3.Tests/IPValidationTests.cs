@@ -18,9 +18,9 @@ namespace DSOGen3.Tests
         [Fact]
         public void TypingRefusesLettersAndAFourthDot()
         {
-            Assert.False(IPValition.ValidIPInput("7", "192.168.1."));
-            Assert.True(IPValition.ValidIPInput("x", "192"));
-            Assert.True(IPValition.ValidIPInput(".", "192.168.1.1"));
+            Assert.False(IPValition.IsInvalidIPInput("7", "192.168.1."));
+            Assert.True(IPValition.IsInvalidIPInput("x", "192"));
+            Assert.True(IPValition.IsInvalidIPInput(".", "192.168.1.1"));
         }
 
         [Fact]
