@@ -20,7 +20,7 @@ namespace DSOGen3.Converters
             int index = (int)value;
             if (index < 0)
                 return Binding.DoNothing;
-            return (maskType)Enum.GetValues(typeof(maskType)).GetValue(index);
+            return Enum.GetValues(typeof(maskType)).GetValue(index);
         }
     }
 }
