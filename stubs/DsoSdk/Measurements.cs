@@ -121,24 +121,24 @@ namespace Fenlato.DSO.DotNet.SystemFramework
             double level20 = low + 0.2 * (high - low);
             double level80 = low + 0.8 * (high - low);
             Func<double, int> band = v => v < level20 ? 0 : v > level80 ? 2 : 1;
-            Func<int, int, double> cross = (i, b) => x[i - 1] + ((b == 0 ? level20 : level80) - y[i - 1]) / (y[i] - y[i - 1]) * (x[i] - x[i - 1]);
+            Func<int, int, double> cross = (i, outerBand) => x[i - 1] + ((outerBand == 0 ? level20 : level80) - y[i - 1]) / (y[i] - y[i - 1]) * (x[i] - x[i - 1]);
             List<double> times = new List<double>();
             double start = double.NaN;
             int from = 1;
             for (int i = 1; i < y.Length; i++)
             {
-                int a = band(y[i - 1]);
-                int b = band(y[i]);
-                if (a != b && a != 1)
+                int before = band(y[i - 1]);
+                int after = band(y[i]);
+                if (before != after && before != 1)
                 {
-                    start = cross(i, a);
-                    from = a;
+                    start = cross(i, before);
+                    from = before;
                 }
-                if (a != b && b != 1)
+                if (before != after && after != 1)
                 {
-                    if (b != from && !double.IsNaN(start))
+                    if (after != from && !double.IsNaN(start))
                     {
-                        times.Add(cross(i, b) - start);
+                        times.Add(cross(i, after) - start);
                     }
                     start = double.NaN;
                 }
