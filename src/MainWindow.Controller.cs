@@ -150,7 +150,7 @@ namespace DSOGen3
             MLPopupManager.getManager().ShowPopup(floatingPopup, sender, false, false);
         }
 
-        private void HeaderMain_OnlineratePreviewMouseUp(object sender, MouseButtonEventArgs e)
+        private void HeaderMain_OnLineratePreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             LineRateSelectionControl.SelectedLineRate = App.Context.DSODevice.ConfigurationData.LineRate;
             floatingPopup.PopupAlignment = ML.PopupAlignment.TopCenter;

@@ -466,7 +466,7 @@ namespace DSOGen3
                 MainController.DevicePropertiesPanelObj.AllowDrop = false; // To avoid corruption of the docking manager when drag the slider's handle and drop it exactly in the docksite
                 MainController.DevicePropertiesPanelObj.OnClkInputClick += HeaderMain_OnClkInputClick; // The popup is used for dialogging therefore we need to do the ask-for-connection on its open KeyDown event
 
-                MainController.DevicePropertiesPanelObj.OnLineratePreviewMouseUp += HeaderMain_OnlineratePreviewMouseUp;
+                MainController.DevicePropertiesPanelObj.OnLineratePreviewMouseUp += HeaderMain_OnLineratePreviewMouseUp;
                 MainController.DevicePropertiesPanelObj.OnClockFrequencyPreviewMouseUp += DevicePropertiesPanelObj_OnClockFrequencyPreviewMouseUp;
 
                 MainController.DevicePropertiesPanelObj.OnEyeModeClick += HeaderPanelObj_OnEyeModeClick;
