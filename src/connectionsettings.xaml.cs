@@ -18,13 +18,13 @@ namespace DSOGen3
     /// </summary>
     public partial class ConnectionSettings : MLChromelessWindow
     {
-        public static readonly DependencyProperty InpuFreqProperty =
+        public static readonly DependencyProperty InputFreqProperty =
           DependencyProperty.Register("InputFreq", typeof(ObservableCollection<string>), typeof(ConnectionSettings), new PropertyMetadata(new ObservableCollection<string> { "Baud/8", "Baud/16", "Baud/32", "Baud/64", "Baud/128", "Baud/256", "Baud/512", "Baud/1024" }));
 
         private ObservableCollection<string> InputFreq
         {
-            get { return (ObservableCollection<string>)GetValue(InpuFreqProperty); }
-            set { SetValue(InpuFreqProperty, value); }
+            get { return (ObservableCollection<string>)GetValue(InputFreqProperty); }
+            set { SetValue(InputFreqProperty, value); }
         }
 
         public static readonly DependencyProperty ChModeProperty =
@@ -149,7 +149,7 @@ namespace DSOGen3
                 // Only the left margins change; these offsets go with the 600 width, and the
                 // simulation branch uses its own set for 400.
                 this.tbtn.Margin = new Thickness(90, this.tbtn.Margin.Top, this.tbtn.Margin.Right, this.tbtn.Margin.Bottom);
-                this.tbtnSSTRQ.Margin = new Thickness(-35, this.tbtnSSTRQ.Margin.Top, this.tbtnSSTRQ.Margin.Right, this.tbtnSSTRQ.Margin.Bottom);
+                this.tbtnSSPRQ.Margin = new Thickness(-35, this.tbtnSSPRQ.Margin.Top, this.tbtnSSPRQ.Margin.Right, this.tbtnSSPRQ.Margin.Bottom);
                 this.lbl_pattern.Margin = new Thickness(-77, this.lbl_pattern.Margin.Top, this.lbl_pattern.Margin.Right, this.lbl_pattern.Margin.Bottom);
                 this.cmbPattern.Margin = new Thickness(-185, this.cmbPattern.Margin.Top, this.cmbPattern.Margin.Right, this.cmbPattern.Margin.Bottom);
                 this.lbl_linerate.Margin = new Thickness(-100, this.lbl_linerate.Margin.Top, this.lbl_linerate.Margin.Right, this.lbl_linerate.Margin.Bottom);
@@ -174,7 +174,7 @@ namespace DSOGen3
                 this.Ptb.Visibility = Visibility.Collapsed;
                 this.lbl_InputFreq.Visibility = Visibility.Hidden;
                 this.tbtn.Margin = new Thickness(20, this.tbtn.Margin.Top, this.tbtn.Margin.Right, this.tbtn.Margin.Bottom);
-                this.tbtnSSTRQ.Margin = new Thickness(20, this.tbtnSSTRQ.Margin.Top, this.tbtnSSTRQ.Margin.Right, this.tbtnSSTRQ.Margin.Bottom);
+                this.tbtnSSPRQ.Margin = new Thickness(20, this.tbtnSSPRQ.Margin.Top, this.tbtnSSPRQ.Margin.Right, this.tbtnSSPRQ.Margin.Bottom);
                 this.lbl_pattern.Margin = new Thickness(-20, this.lbl_pattern.Margin.Top, this.lbl_pattern.Margin.Right, this.lbl_pattern.Margin.Bottom);
                 this.cmbPattern.Margin = new Thickness(-125, this.cmbPattern.Margin.Top, this.cmbPattern.Margin.Right, this.cmbPattern.Margin.Bottom);
                 this.lbl_linerate.Margin = new Thickness(-10, this.lbl_linerate.Margin.Top, this.lbl_linerate.Margin.Right, this.lbl_linerate.Margin.Bottom);
@@ -243,7 +243,7 @@ namespace DSOGen3
                 this.lbl_linerate.IsEnabled = true;
                 this.sml.IsEnabled = true;
                 this.hlkMode.IsEnabled = true;
-                this.tbtnSSTRQ.IsEnabled = true;
+                this.tbtnSSPRQ.IsEnabled = true;
                 App.Context.Controls.IsVerticalSettingsEnabled = true;
                 // Keeps the pattern and mode controls in the main window's device panel in step
                 // with this dialog.
@@ -264,7 +264,7 @@ namespace DSOGen3
                 this.lbl_linerate.IsEnabled = false;
                 this.sml.IsEnabled = false;
                 this.hlkMode.IsEnabled = false;
-                this.tbtnSSTRQ.IsEnabled = false;
+                this.tbtnSSPRQ.IsEnabled = false;
                 App.Context.Controls.IsVerticalSettingsEnabled = false;
                 MainController.GetManager().DevicePropertiesPanelObj.ConfigSettings.cmbPattern.IsEnabled = false;
                 MainController.GetManager().DevicePropertiesPanelObj.ConfigSettings.hlkMode.IsEnabled = false;
@@ -389,7 +389,7 @@ namespace DSOGen3
                 App.Context.DSODevice.ConfigurationData.InputFrequency = LineRate * 1000 / int.Parse(cmbInputFreq.SelectedItem.ToString().Substring(cmbInputFreq.SelectedItem.ToString().IndexOf('/') + 1));
         }
 
-        private void tbtnSSTRQ_Checked(object sender, RoutedEventArgs e)
+        private void tbtnSSPRQ_Checked(object sender, RoutedEventArgs e)
         {
             App.Context.DefaultPatternLength = 65535;
             // Guards the case where this runs before cmbPattern is assigned; DefaultPatternLength
@@ -404,7 +404,7 @@ namespace DSOGen3
 
             }
         }
-        private void tbtnSSTRQ_Unchecked(object sender, RoutedEventArgs e)
+        private void tbtnSSPRQ_Unchecked(object sender, RoutedEventArgs e)
         {
             // Unchecking only unlocks the combo; the 65535 pattern length stays until another
             // pattern is chosen.
@@ -479,7 +479,7 @@ namespace DSOGen3
 
         private void Ptb_Checked(object sender, RoutedEventArgs e)
         {
-            // Ptb writes the same DefaultSSPRQ flag as tbtnSSTRQ, so whichever toggle changed last
+            // Ptb writes the same DefaultSSPRQ flag as tbtnSSPRQ, so whichever toggle changed last
             // decides it.
             App.Context.DefaultSSPRQ = true;
 
